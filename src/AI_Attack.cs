@@ -1,0 +1,60 @@
+using UnityEngine;
+
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+public class AI_Attack : AI_Action 
+{
+	public void initAction(WorldEntity target)
+	{
+		base.startAction(target);
+		entity_.direction = Mathf.Sign(target.transform.position.x - this.transform.position.x);
+		
+		entity_.changeState(WorldEntity.EntityState.Attacking);
+	}
+	
+	
+	public void onAttackLastFrame ()
+	{		
+		target_.takeDamage(entity_.getDamage(), entity_);
+		if(entity_.hasSword())
+		{
+			if(entity_.isDude())
+			{
+				if(entity_.isAlive())
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
+				else
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_kill);
+			}
+			else
+			{
+				if(entity_.isAlive())
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
+				else
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
+
+			}
+		}
+		else
+		{
+			if(entity_.isDude())
+			{
+				if(entity_.isAlive())
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_hit);
+				else
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_kill);
+			}
+			else
+			{
+				if(entity_.isAlive())
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_hit);
+				else
+				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_kill);
+			}
+		}
+
+		entity_.makeIdle();
+	}
+
+}

@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections;
+
+
+public class AI_Slide : AI_Action
+{
+    public AI_Slide() { }
+
+    public void initAction(bool flip){
+        startAction(null);
+        startAnimation(flip);
+    }
+
+    private void startAnimation(bool flip){
+        float offset = entity_.transform.localPosition.x;
+        // The slide moves 3 units, then is clamped so the collider's half width stays inside the
+        // left and right bounds.
+        offset += (flip)? 3.0f: -3.0f;
+        offset = Mathf.Clamp(offset, WorldManager.Instance.left_side_.transform.localPosition.x + entity_.GetComponent<Collider2D>().bounds.size.x / 2,
+                                        WorldManager.Instance.right_side_.transform.localPosition.x - entity_.GetComponent<Collider2D>().bounds.size.x / 2);
+
+        var h = new Hashtable();
+        h.Add("time", 0.25f);
+        h.Add("islocal", true);
+        h.Add("x", offset);
+        h.Add("oncompletetarget", gameObject);
+        h.Add("oncomplete", "onTweenCompleted");
+        h.Add("easetype", iTween.EaseType.linear);        
+
+        iTween.MoveTo(gameObject, h);
+    }
+
+    /// <summary>
+    /// This is called by name through iTween's oncomplete once the 0.25 second slide ends.
+    /// </summary>
+    private void onTweenCompleted(){
+        entity_.makeIdle();
+    }
+} 

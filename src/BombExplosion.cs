@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BombExplosion : MonoBehaviour {
+
+	/// <summary>
+	/// Destroys the whole game object, children included, when the explosion finishes.
+	/// </summary>
+	public void OnExplosionEnded(){
+		Destroy(gameObject);	
+	}
+}

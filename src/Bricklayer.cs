@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Upgrade rules come unchanged from Building.
+/// </summary>
+public class Bricklayer : Building {
+	void Update () {
+		
+	}
+}

@@ -1,0 +1,130 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Flips every puzzle tile in two 90-degree halves, swapping its day/night look at the midpoint.
+/// Tiles of the same resource start together, with each type 0.15s after the previous one; types
+/// not present leave no gap. The component destroys itself and calls back once every tile has
+/// finished.
+/// </summary>
+public class ChangePhase_Puzzle_Movement : MonoBehaviour {
+
+    private System.Action on_finished_callback_ = null;
+    private bool[] sync_state_ = null;
+    private List<Item> items_ = null;
+
+    public void startMovement(List<Item> items, System.Action callback = null)
+    {
+        on_finished_callback_ = callback;
+        sync_state_ = new bool[items.Count];
+        items_ = items;
+
+        float delay_step = 0.15f;
+        int index = 0;
+
+        foreach (Resource.ResourceType type in System.Enum.GetValues(typeof(Resource.ResourceType)))
+        {
+            if(type == Resource.ResourceType.Hole)
+            {
+                continue;
+            }
+
+            bool foundThisType = false;
+
+            for (int i = 0; i < items_.Count; ++i)
+            {
+                if (type == items[i].getResource())
+                {
+                    launchPhase1(i, delay_step * index);
+                    foundThisType = true;
+                }
+            }
+
+            // Only types that were found advance the delay, so the waves have no empty gaps.
+            index += foundThisType ? 1 : 0;
+        }
+    }
+
+    private void launchPhase1(int index, float delay)
+    {
+        System.Collections.Hashtable hash = new System.Collections.Hashtable();
+        hash.Add("time", 0.3f);
+        hash.Add("delay", delay);
+        hash.Add("islocal", true);
+        hash.Add("y", -90);
+        hash.Add("oncompletetarget", gameObject);
+        hash.Add("oncomplete", "launchPhase2");
+        hash.Add("oncompleteparams", index);
+        hash.Add("easetype", iTween.EaseType.linear);
+        iTween.RotateAdd(items_[index].gameObject, hash);
+    }
+
+    /// <summary>
+    /// iTween calls this by name through oncomplete. The look is swapped while the tile is edge-on,
+    /// and the rotation is moved to 90 so the second -90 ends at 0.
+    /// </summary>
+    private void launchPhase2(int index)
+    {
+        if (WorldManager.Instance.isDay())
+        {
+            items_[index].onEnterDay();
+        }
+        else
+        {
+            items_[index].onEnterNight();
+        }
+
+        items_[index].transform.localEulerAngles = Vector3.up * 90.0f;
+
+        System.Collections.Hashtable hash = new System.Collections.Hashtable();
+        hash.Add("time", 0.3f);
+        hash.Add("islocal", true);
+        hash.Add("y", -90);
+        hash.Add("oncompletetarget", gameObject);
+        hash.Add("oncomplete", "onAnimCompleted");
+        hash.Add("oncompleteparams", index);
+        hash.Add("easetype", iTween.EaseType.linear);
+        iTween.RotateAdd(items_[index].gameObject, hash);
+    }
+
+    private void onAnimCompleted(int index)
+    {
+        sync_state_[index] = true;
+        items_[index].transform.localEulerAngles = Vector3.zero;
+
+        if (areReady())
+        {
+            // The component is destroyed before the callback runs, so the callback may start a new
+            // movement without clashing with this one.
+            DestroyImmediate(this);
+            if (on_finished_callback_ != null)
+            {
+                on_finished_callback_();
+            }
+        }
+    }
+
+    private bool areReady()
+    {
+        foreach(bool b in sync_state_)
+        {
+            if (!b)
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    public void forceTerminate()
+    {
+        DestroyImmediate(this);
+
+        if (on_finished_callback_ != null)
+        {
+            on_finished_callback_();
+        }
+    }
+}

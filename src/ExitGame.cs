@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ExitGame : MonoBehaviour {
+    /// <summary>
+    /// Application.Quit has no effect in the editor.
+    /// </summary>
+    public void OnExitButtonPressed() {
+        Application.Quit();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Upgrade rules come unchanged from Building.
+/// </summary>
+public class Sawmill : Building {
+}
