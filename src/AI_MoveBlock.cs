@@ -100,7 +100,7 @@ public class AI_MoveBlock : AI_Action
 			
 		case MoveBlockPhase.DropBlock:
 			AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_blockdown);
-			target_building_.addBlock(block_.resource_type_);
+			target_building_.addBlock(block_.resource_type_, block_.current_quantity_);
 			Pool.Instance.returnItem<Block>(block_);
 			success_ = true;
 			dude_.makeIdle();

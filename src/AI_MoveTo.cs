@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 using DG.Tweening;
 
 public class AI_MoveTo : AI_Action

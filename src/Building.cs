@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LFG_50;
 using System.Collections;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 
 /// <summary>
 /// Player-controlled hero. Health, xp and level live on GameManager; shield and sword charges live

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 
 /// <summary>
 /// Base for timed effects. Each one is attached to a target, placed in the world pivot and

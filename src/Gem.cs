@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 
 /// <summary>
 /// Has no behaviour beyond WorldEntity; the Unity callbacks are empty.

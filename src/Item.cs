@@ -104,7 +104,7 @@ public class Item : MonoBehaviour
 				}
 				else
 				{
-					if ( WorldManager.Instance.isDragonActive() && resource.night_effect_ == Resource.NightEffect.Vanish )
+					if ( WorldManager.Instance.isDragonActive() && resource.night_effect_ == Resource.NightEffectType.Spawn )
 					{
 						sprite_.sprite = resource.getDragonSprite();
 					}

@@ -2,18 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class Vector2_Int
-{
-    public int x_;
-    public int y_;
-
-    public Vector2_Int(int x, int y)
-    {
-        x_ = x;
-        y_ = y;
-    }
-}
-
 public class PuzzleManager : MonoBehaviour
 {
     public static PuzzleManager Instance;
@@ -91,11 +79,11 @@ public class PuzzleManager : MonoBehaviour
                 Item action_item = getTileItem(col, row);
                 Resource action_resource = ResourceFactory.Instance.getResource(action_item.getResource());
 
-                // Mana tiles and tiles that already have a night effect are skipped. Every other
-                // tile plays the fade in and out.
+                // Mana tiles and tiles whose night effect is not Spawn are skipped. Spawn tiles
+                // queue the dragon's attacks, so they fade to the dragon look.
                 if(action_resource.type_ == Resource.ResourceType.Mana)
                     continue;
-                if (action_resource.night_effect_ != Resource.NightEffect.None)
+                if (action_resource.night_effect_ != Resource.NightEffectType.Spawn)
                     continue;
 
                 action_item.launchFadeInOutAnimation();
@@ -127,7 +115,7 @@ public class PuzzleManager : MonoBehaviour
                     continue;
 
                 //Second: Special case of the event building, if the item is on NoLevel, it means the first time it's loaded or the first level is up
-                if(building_resource == Resource.ResourceType.Event)
+                if(building_resource == Resource.ResourceType.Grain)
                 {
                     //Multiple conditions here based on the old event_level
                     if(item.using_level == -1) //this is the level up case or the first launch -> it would need to change the preview
@@ -921,7 +909,7 @@ public class PuzzleManager : MonoBehaviour
         // Side 0 and swap direction 0 mark the combos as coming from no swap.
         ComboRewardTile.Instance.swapSide(0);
 
-        GameManager.Instance.count("tiles_swapped");
+        GameManager.Instance.count("tiles_swapped", 1);
 
         List<Combo> combos = checkCombos();
         if (combos.Count > 0)
@@ -1085,7 +1073,7 @@ public class PuzzleManager : MonoBehaviour
 	{
         ComboRewardTile.Instance.swapSide(swap_direction);
 
-        GameManager.Instance.count("tiles_swapped");
+        GameManager.Instance.count("tiles_swapped", 1);
 
         List<Combo> combos =  checkCombos();
         if (combos.Count > 0) 
@@ -1192,23 +1180,4 @@ public class PuzzleManager : MonoBehaviour
     }
 
     #endregion
-}
-
-
-/// <summary>
-/// Result of one match run: members_ and coords_ are parallel lists, so an index removed from one
-/// must be removed from the other at the same time.
-/// </summary>
-public class Combo 
-{
-	public Combo (Resource.ResourceType type) 
-	{
-		members_ = new List<Item>();
-        coords_ = new List<Vector2_Int>();
-		resource_collected_ = type;
-	}
-
-	public List<Item> members_;
-    public List<Vector2_Int> coords_;
-	public Resource.ResourceType resource_collected_;
 }

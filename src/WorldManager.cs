@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using LFG_50;
 
 /// <summary>
 /// Singleton that owns the day/night cycle, the list of world entities, spells and the resource
@@ -1015,7 +1016,7 @@ public class WorldManager : MonoBehaviour
     {
         if (reward > 0)
         {
-            if (resource_type == Resource.ResourceType.Heal)
+            if (resource_type == Resource.ResourceType.Grain)
             {
                 healDude(reward);
             }
