@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 
 #if UNITY_EDITOR
 using UnityEditor;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LFG_50;
 
 
 public class AI_RaiseBuilding : AI_Action

@@ -216,7 +216,7 @@ public class Dude : WorldEntity
         float speed = base_speed_ * 1.5f;
         // Movement runs at a quarter of the boosted speed normally, and at half of it while haste
         // is active.
-        return WorldManager.Instance.isHasteEffectActive() ? speed / 2 : speed / 8;
+        return WorldManager.Instance.isHasteEffectActive() ? speed / 2 : speed / 4;
     }
     #endregion
 

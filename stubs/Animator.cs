@@ -13,7 +13,8 @@ namespace UnityEngine
 		public object parameter;
 	}
 
-	/// <summary>A state and its clip: it starts when parameter takes value (a trigger when value is null).</summary>
+	/// <summary>A state and its clip: it starts when parameter takes value (a trigger when value is null);
+	/// with no parameter it is the default state, played once the animator first runs.</summary>
 	public class AnimationClip
 	{
 		public string name;
@@ -61,6 +62,8 @@ namespace UnityEngine
 
 		bool Holds(AnimationClip clip)
 		{
+			if (clip.parameter == null)
+				return true;
 			if (!parameters_.TryGetValue(clip.parameter, out object v))
 				return false;
 			return clip.value == null ? v == null : Equals(v, clip.value);
@@ -82,7 +85,7 @@ namespace UnityEngine
 				{
 					playing_[clip] = 0;
 					state = clip.name;
-					if (clip.value == null)
+					if (clip.value == null && clip.parameter != null)
 						parameters_.Remove(clip.parameter);
 					else
 						held_.Add(clip);

@@ -109,6 +109,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Engine.FillDefaults(c);
 			c.gameObject_ = this;
 			components_.Add(c);
 			if (live)
@@ -285,7 +286,11 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects_)
+			{
 				go.destroyed_ = true;
+				foreach (Component c in go.components_)
+					c.destroyed_ = true;
+			}
 			objects_.Clear();
 			coroutines_.Clear();
 			invokes_.Clear();
@@ -612,6 +617,22 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (Serialized(f) && Copyable(f.FieldType))
 						f.SetValue(to, CopyValue(f.GetValue(from), map));
+		}
+
+		/// <summary>As Unity's serializer does: serialized arrays, lists and strings of a script start empty, not null.</summary>
+		internal static void FillDefaults(object o)
+		{
+			for (Type t = o.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (Serialized(f) && f.GetValue(o) == null)
+					{
+						if (f.FieldType == typeof(string))
+							f.SetValue(o, "");
+						else if (f.FieldType.IsArray && Copyable(f.FieldType))
+							f.SetValue(o, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+						else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && Copyable(f.FieldType))
+							f.SetValue(o, Activator.CreateInstance(f.FieldType));
+					}
 		}
 
 		static bool Copyable(Type t)
