@@ -573,7 +573,7 @@ public static class Scene
 		PausePanel pause = pauseGo.AddComponent<PausePanel>();
 		pause.settingsPanel = settings;
 		pause.myAnimator = Animate(pauseGo, ShowHide("isPaused", null, null));
-		Press(Make("PauseButton", pauseGo.transform, 0, 0), pause, "togglePause");
+		Press(Make("PauseButton", stats.transform, 0, 0), pause, "togglePause");
 
 		// Game over: the stats, continue and new game plus.
 		GameObject overGo = Panel("GameOverPanel", ui);

@@ -296,6 +296,7 @@ namespace UnityEngine
 			invokes_.Clear();
 			destroys_.Clear();
 			Time.Reset();
+			Application.quitting = false;
 			Input.SetTouches();
 			OnReset?.Invoke();
 		}

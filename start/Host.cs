@@ -1,0 +1,292 @@
+// The host's part of the engine: it loads the scene, runs frames at 1/30 s and turns typed commands
+// (design section 5) into touches, clicks and slider moves. Run returns what a command prints.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Host
+{
+	public const int FramesPerSecond = 30;
+	public const float FrameTime = 1f / FramesPerSecond;
+	/// <summary>Frames of Moved that a drag spends travelling from one tile to the other.</summary>
+	public const int DragFrames = 4;
+
+	bool quit_;
+
+	/// <summary>True after `quit`, or once the game itself has called Application.Quit.</summary>
+	public bool Done { get { return quit_ || Application.quitting; } }
+
+	/// <summary>Frames run since the scene was built.</summary>
+	public int FrameCount { get; private set; }
+
+	public Host(string saveDir, int seed)
+	{
+		Application.persistentDataPath = saveDir;
+		Directory.CreateDirectory(saveDir);
+		UnityEngine.Random.InitState(seed);
+		Engine.Reset();
+		EventDispatcher.ResetEvents();
+		Scene.Build();
+		Frames(FramesPerSecond);
+	}
+
+	/// <summary>Runs n frames with no touch (stops early once the game has quit).</summary>
+	public void Frames(int n)
+	{
+		for (int i = 0; i < n && !Done; i++)
+			Frame();
+	}
+
+	void Frame(params Touch[] touches)
+	{
+		Input.SetTouches(touches);
+		Engine.Step(FrameTime);
+		Input.SetTouches();
+		FrameCount++;
+	}
+
+	static Touch MakeTouch(Vector2 position, TouchPhase phase)
+	{
+		return new Touch { fingerId = 0, position = position, phase = phase };
+	}
+
+	/// <summary>The screen, as `show` prints it.</summary>
+	public string Show()
+	{
+		return ScreenText.Render();
+	}
+
+	/// <summary>Does one command line and returns what it prints (empty when it prints nothing).</summary>
+	public string Run(string line)
+	{
+		if (line == null)
+			return "";
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return "";
+		if (Done)
+			return "error: the game has quit";
+		string command = words[0].ToLowerInvariant();
+		switch (command)
+		{
+			case "tap":
+				return Tap(words);
+			case "drag":
+				return Drag(words);
+			case "press":
+				return Press(words);
+			case "slide":
+				return Slide(words);
+			case "wait":
+				return Wait(words);
+			case "show":
+				if (words.Length != 1)
+					return "error: show takes no arguments";
+				return Show();
+			case "quit":
+				if (words.Length != 1)
+					return "error: quit takes no arguments";
+				quit_ = true;
+				Application.Quit();
+				return "";
+			default:
+				return "error: unknown command '" + words[0] + "' (tap, drag, press, slide, wait, show, quit)";
+		}
+	}
+
+	// ---- tap and drag
+
+	string Tap(string[] words)
+	{
+		if (words.Length == 2)
+			return TapBuilding(words[1]);
+		if (words.Length != 3)
+			return "error: usage: tap COL ROW, or tap BUILDING";
+		Vector2 point;
+		string why = TilePoint("tap", words[1], words[2], out point);
+		if (why != null)
+			return why;
+		Frame(MakeTouch(point, TouchPhase.Began));
+		if (!Done)
+			Frame(MakeTouch(point, TouchPhase.Ended));
+		Frames(1);
+		return "";
+	}
+
+	string Drag(string[] words)
+	{
+		if (words.Length != 5)
+			return "error: usage: drag COL ROW COL2 ROW2";
+		Vector2 from, to;
+		string why = TilePoint("drag", words[1], words[2], out from);
+		if (why != null)
+			return why;
+		why = TilePoint("drag", words[3], words[4], out to);
+		if (why != null)
+			return why;
+		if (from == to)
+			return "error: cannot drag: both ends are the same tile";
+		Frame(MakeTouch(from, TouchPhase.Began));
+		for (int i = 1; i <= DragFrames && !Done; i++)
+			Frame(MakeTouch(Vector2.Lerp(from, to, (float)i / DragFrames), TouchPhase.Moved));
+		if (!Done)
+			Frame(MakeTouch(to, TouchPhase.Ended));
+		Frames(1);
+		return "";
+	}
+
+	/// <summary>The screen point of a tile given as displayed (column 0 at the left, row 0 at the top), or why there is none.</summary>
+	string TilePoint(string verb, string colText, string rowText, out Vector2 point)
+	{
+		point = Vector2.zero;
+		int col, row;
+		if (!int.TryParse(colText, NumberStyles.Integer, CultureInfo.InvariantCulture, out col) || !int.TryParse(rowText, NumberStyles.Integer, CultureInfo.InvariantCulture, out row))
+			return "error: cannot " + verb + ": '" + colText + " " + rowText + "' is not a column and a row";
+		if (!ScreenText.BoardShown())
+			return "error: cannot " + verb + ": no board is shown";
+		if (!Camera.main)
+			return "error: cannot " + verb + ": there is no camera";
+		PuzzleManager pm = PuzzleManager.Instance;
+		if (col < 0 || row < 0 || col >= pm.grid_columns_ || row >= pm.grid_rows_)
+			return "error: cannot " + verb + ": tile " + col + " " + row + " is outside the board (columns 0.." + (pm.grid_columns_ - 1) + ", rows 0.." + (pm.grid_rows_ - 1) + ")";
+		Item item = ScreenText.TileAt(pm, col, row);
+		if (!item || !item.gameObject.activeInHierarchy)
+			return "error: cannot " + verb + ": tile " + col + " " + row + " is not shown";
+		BoxCollider2D box = item.GetComponent<BoxCollider2D>();
+		Vector3 world = box ? box.bounds.center : item.transform.position;
+		point = Camera.main.WorldToScreenPoint(world);
+		return null;
+	}
+
+	string TapBuilding(string name)
+	{
+		int number;
+		if (int.TryParse(name, out number))
+			return "error: usage: tap COL ROW, or tap BUILDING";
+		Building building = FindBuilding(name);
+		if (!building)
+			return "error: cannot tap: no building named '" + name + "' (" + string.Join(", ", BuildingNames()) + ")";
+		// Buildings are picked by the puzzle's input handler, which runs only while the board is shown.
+		if (!ScreenText.BoardShown())
+			return "error: cannot tap: no board is shown";
+		if (!building.gameObject.activeInHierarchy)
+			return "error: cannot tap: the " + building.type_ + " is not shown";
+		if (!Camera.main)
+			return "error: cannot tap: there is no camera";
+		BoxCollider2D box = building.GetComponent<BoxCollider2D>();
+		if (!box)
+			box = building.GetComponentInChildren<BoxCollider2D>();
+		if (!box)
+			return "error: cannot tap: the " + building.type_ + " has no collider";
+		Vector2 point = Camera.main.WorldToScreenPoint(box.bounds.center);
+		Frame(MakeTouch(point, TouchPhase.Began));
+		if (!Done)
+			Frame(MakeTouch(point, TouchPhase.Ended));
+		Frames(1);
+		return "";
+	}
+
+	static List<Building> Buildings()
+	{
+		List<Building> list = new List<Building>();
+		WorldManager wm = WorldManager.Instance;
+		if (wm && wm.building_collection_ != null)
+		{
+			foreach (Building b in wm.building_collection_)
+				if (b)
+					list.Add(b);
+		}
+		if (list.Count == 0)
+			list.AddRange(ScreenText.FindAll<Building>());
+		return list;
+	}
+
+	static Building FindBuilding(string name)
+	{
+		foreach (Building b in Buildings())
+			if (string.Equals(b.type_.ToString(), name, StringComparison.OrdinalIgnoreCase))
+				return b;
+		foreach (Building b in Buildings())
+			if (string.Equals(b.GetType().Name, name, StringComparison.OrdinalIgnoreCase))
+				return b;
+		return null;
+	}
+
+	static List<string> BuildingNames()
+	{
+		List<string> names = new List<string>();
+		foreach (Building b in Buildings())
+			names.Add(b.type_.ToString());
+		return names;
+	}
+
+	// ---- press and slide
+
+	string Press(string[] words)
+	{
+		if (words.Length < 2)
+			return "error: usage: press NAME [N]";
+		// NAME is every word up to a last one that is a number (so a name may hold single spaces).
+		int n = 0, last = words.Length;
+		if (words.Length >= 3 && int.TryParse(words[words.Length - 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
+			last = words.Length - 1;
+		else
+			n = 0;
+		if (n < 0)
+			return "error: cannot press: '" + words[words.Length - 1] + "' is not a button number";
+		string name = string.Join(" ", words, 1, last - 1);
+		List<Button> buttons = ScreenText.ClickableButtons(name);
+		if (buttons.Count == 0 && words.Length == 3 && last == words.Length)
+			return "error: cannot press: '" + words[2] + "' is not a button number";
+		if (n >= buttons.Count)
+		{
+			if (buttons.Count == 0)
+				return "error: cannot press: no active interactable button named '" + name + "'";
+			return "error: cannot press: there " + (buttons.Count == 1 ? "is only 1 active interactable button" : "are only " + buttons.Count + " active interactable buttons") + " named '" + name + "' (0.." + (buttons.Count - 1) + ")";
+		}
+		buttons[n].onClick.Invoke();
+		Frames(1);
+		return "";
+	}
+
+	string Slide(string[] words)
+	{
+		if (words.Length != 3)
+			return "error: usage: slide NAME VALUE";
+		float value;
+		if (!float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value) || float.IsNaN(value) || float.IsInfinity(value))
+			return "error: cannot slide: '" + words[2] + "' is not a number";
+		Slider slider = null;
+		foreach (Slider s in ScreenText.InHierarchyOrder<Slider>())
+			if (s.gameObject.name == words[1] && s.gameObject.activeInHierarchy && s.enabled && s.interactable)
+			{
+				slider = s;
+				break;
+			}
+		if (!slider)
+			return "error: cannot slide: no active interactable slider named '" + words[1] + "'";
+		if (value < slider.minValue || value > slider.maxValue)
+			return "error: cannot slide: " + words[2] + " is outside " + ScreenText.Num(slider.minValue) + ".." + ScreenText.Num(slider.maxValue);
+		slider.value = value;
+		Frames(1);
+		return "";
+	}
+
+	// ---- wait
+
+	string Wait(string[] words)
+	{
+		if (words.Length != 2)
+			return "error: usage: wait SECONDS";
+		double seconds;
+		if (!double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || double.IsNaN(seconds) || double.IsInfinity(seconds) || seconds < 0)
+			return "error: cannot wait: '" + words[1] + "' is not a number of seconds";
+		if (seconds > 24 * 3600)
+			return "error: cannot wait: " + words[1] + " seconds is more than a day";
+		Frames((int)Math.Round(seconds * FramesPerSecond, MidpointRounding.AwayFromZero));
+		return "";
+	}
+}
