@@ -412,7 +412,7 @@ public static class Scene
 			Clip("attack", true, 0.6f, true, 0.6f, "onAttackLastFrame"),
 			Clip("building", true, 0.5f, true, 0.25f, "onHammer"),
 			Clip("carry_block", true, 0.5f, true),
-			Clip("looting", true, 1.2f, false, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
+			Clip("looting", true, 1.2f, true, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
 			Clip("die", null, 1.0f, false, 1.0f, "onDieLastFrame"));
 		dude.base_speed_ = 3.0f;
 		dude.levelUp = Make("LevelUp", hero.transform, 0, 1.0f, false);
