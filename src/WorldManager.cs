@@ -754,7 +754,6 @@ public class WorldManager : MonoBehaviour
             {
                 e.wiped_ = true;
                 e.die();
-                EventDispatcher.onMonsterKilled(e as Monster);
             }
         }
     }
