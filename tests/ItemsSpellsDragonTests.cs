@@ -212,7 +212,7 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void DragonAttacksFollowTheSpawnTilesAndFireMeltsTheIce()
+	public void DragonQueuesAttacksByResourceAndFireMeltsTheIce()
 	{
 		Host host = Start("attacks", true);
 		Game.level_ = 10;
