@@ -498,10 +498,10 @@ public static class Scene
 		GameObject stats = Panel("PlayerStats", ui);
 		PlayerStatusManager status = stats.AddComponent<PlayerStatusManager>();
 		status.ExpBarImage = Make("ExpBar", stats.transform, 0, 0).AddComponent<Image>();
-		status.HealthBar0 = Hearts("HealthBar0", stats.transform, 4);
-		status.HealthBar1 = Hearts("HealthBar1", stats.transform, 4);
-		status.HealthBar2 = Hearts("HealthBar2", stats.transform, 4);
-		status.HealthBar3 = Hearts("HealthBar3", stats.transform, 4);
+		status.HealthBar0 = Hearts("HealthBar0", stats.transform, 8);
+		status.HealthBar1 = Hearts("HealthBar1", stats.transform, 8);
+		status.HealthBar2 = Hearts("HealthBar2", stats.transform, 8);
+		status.HealthBar3 = Hearts("HealthBar3", stats.transform, 8);
 		status.SwordDurability = Durability("SwordDurability", stats.transform);
 		status.ShieldDurability = Durability("ShieldDurability", stats.transform);
 		status.OrbImage = new GameObject[4];
