@@ -155,7 +155,6 @@ public class Dude : WorldEntity
             // checked turns int overflow into an exception instead of a silent wrap to a negative
             // value.
             GameManager.Instance.xp_ = checked(GameManager.Instance.xp_ + amount);
-            EventDispatcher.onUpdateExp(GameManager.Instance.xp_);
         }
         catch (System.OverflowException)
         {
@@ -189,6 +188,7 @@ public class Dude : WorldEntity
                 this.Invoke("deactivateLevelUp", 3.0f);
             }
         }
+        EventDispatcher.onUpdateExp(GameManager.Instance.xp_);
     }
     public void deactivateLevelUp()
     {
