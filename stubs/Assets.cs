@@ -144,7 +144,9 @@ namespace UnityEngine
 		static List<AudioSource> sources_ = new List<AudioSource>();
 		static AudioSource() { Engine.OnStep += (scaled, unscaled) => { foreach (AudioSource s in sources_.ToArray()) s.Advance(unscaled); }; Engine.OnReset += () => sources_.Clear(); }
 
-		public AudioClip clip;
+		[SerializeField] AudioClip clip_;
+		/// <summary>Assigning another clip stops the one it replaces, as in Unity.</summary>
+		public AudioClip clip { get { return clip_; } set { if (value != clip_) Stop(); clip_ = value; } }
 		public bool loop;
 		public float volume = 1.0f;
 		public float time;
