@@ -331,6 +331,7 @@ static class ScreenText
 		Section(lines, "panels", part => RenderPanels(part, buttons, menu));
 		if (buttons != null)
 			Section(lines, "buttons", part => buttons.Rest(part));
+		lines.Add("clouds at x: " + Safe(Clouds));
 		lines.Add("music: " + Safe(Music));
 		return string.Join("\n", lines);
 	}
@@ -792,5 +793,16 @@ static class ScreenText
 		if (!music.isPlaying || !music.clip)
 			return "none";
 		return music.clip.name + (music.loop ? " (loop)" : "");
+	}
+
+	static string Clouds()
+	{
+		MainMenuCloudManager manager = Live(MainMenuCloudManager.Instance);
+		List<string> xs = new List<string>();
+		if (manager)
+			foreach (GameObject cloud in manager.clouds)
+				if (Shown(cloud))
+					xs.Add(Num(cloud.transform.position.x));
+		return xs.Count == 0 ? "none" : string.Join(" ", xs);
 	}
 }
