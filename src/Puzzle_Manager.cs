@@ -398,9 +398,8 @@ public class PuzzleManager : MonoBehaviour
         Item aux_item = null;
         for (int row = 0; row < grid_rows_; ++row)
         {
-            // Only columns 0 to grid_columns_-3 are scanned for Remove and Remove2 tiles, so such
-            // tiles in the last two columns stay in their combos.
-            for (int col = 0; col < grid_columns_ - 2; ++col)
+            // Every column is scanned for Remove and Remove2 tiles, which leave their combos.
+            for (int col = 0; col < grid_columns_; ++col)
             {
                 aux_item = getTileItem(col, row);
                 if (aux_item.current_effect_ == Item.Effect.Remove || aux_item.current_effect_ == Item.Effect.Remove2)
