@@ -218,8 +218,9 @@ public static class Scene
 		GameObject factory = Make("ResourceFactory", null, 0, 0);
 		ResourceFactory rf = factory.AddComponent<ResourceFactory>();
 		rf.corruptionFrames = Arts("corruption", 4);
-		rf.explosion1Frames = Arts("explosion1_", 4);
-		rf.explosion2Frames = Arts("explosion2_", 4);
+		// Removal frames (0.05 s each) end before the combo's 0.2 s hole fade, so their holes fill with it.
+		rf.explosion1Frames = Arts("explosion1_", 2);
+		rf.explosion2Frames = Arts("explosion2_", 2);
 		rf.resource_factory_ = new List<Resource> {
 			MakeResource(factory.transform, Resource.ResourceType.Grain, Resource.NightEffectType.Spawn,
 				Monster.MonsterType.Rat, Monster.MonsterType.Spider, Monster.MonsterType.Zombie, Monster.MonsterType.Skeleton, Monster.MonsterType.LizardMan),
