@@ -112,13 +112,10 @@ public class ComboCascadeMovement : MonoBehaviour
 	
 	public void forceFinish()
 	{
-		if ( items_ != null )
+		for ( int i = 0; i < items_.Count; ++i )
 		{
-			for ( int i = 0; i < items_.Count; ++i )
-			{
-				iTween.Stop( items_[ i ].item_.gameObject );
-				items_[ i ].item_.transform.localPosition = Vector3.zero;
-			}
+			iTween.Stop( items_[ i ].item_.gameObject );
+			items_[ i ].item_.transform.localPosition = Vector3.zero;
 		}
 		DestroyImmediate( this );
 	}
