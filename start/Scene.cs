@@ -182,7 +182,7 @@ public static class Scene
 		m.range_ = (float)row[4];
 		m.base_arrow_speed_ = (float)row[5];
 		m.magic_projectiles_ = (bool)row[6];
-		m.is_normal_arrow_ = !m.magic_projectiles_;
+		m.is_normal_arrow_ = type != typeof(FireElemental);
 		m.base_speed_ = (float)row[7];
 		m.barParent = Make("HealthBarParent", go.transform, 0, 0.8f);
 		m.healthBar = Make("HealthBar", m.barParent.transform, 0, 0);
@@ -228,7 +228,7 @@ public static class Scene
 			MakeResource(factory.transform, Resource.ResourceType.Clay, Resource.NightEffectType.Spawn,
 				Monster.MonsterType.Imp, Monster.MonsterType.Warlock, Monster.MonsterType.WaterElemental, Monster.MonsterType.EarthElemental, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Cloth, Resource.NightEffectType.Spawn,
-				Monster.MonsterType.FireElemental, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon, Monster.MonsterType.Lich, Monster.MonsterType.Demon),
+				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon),
 			MakeResource(factory.transform, Resource.ResourceType.Mana, Resource.NightEffectType.DragonAttack),
 		};
 
@@ -412,7 +412,7 @@ public static class Scene
 			Clip("attack", true, 0.6f, true, 0.6f, "onAttackLastFrame"),
 			Clip("building", true, 0.5f, true, 0.25f, "onHammer"),
 			Clip("carry_block", true, 0.5f, true),
-			Clip("looting", true, 1.2f, false, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
+			Clip("looting", true, 1.2f, true, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
 			Clip("die", null, 1.0f, false, 1.0f, "onDieLastFrame"));
 		dude.base_speed_ = 3.0f;
 		dude.levelUp = Make("LevelUp", hero.transform, 0, 1.0f, false);
