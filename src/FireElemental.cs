@@ -34,8 +34,8 @@ public class FireElemental : Monster
         if (this.transform.position.x - WorldManager.Instance.left_side_.position.x < ideal_distance
          || WorldManager.Instance.right_side_.position.x - this.transform.position.x < ideal_distance)
         {
-            if (dist_from_target >= this.GetComponent<Collider2D>().bounds.size.x * 0.5f
-                                  + target.GetComponent<Collider2D>().bounds.size.x * 0.5f)
+            if (dist_from_target > this.GetComponent<Collider2D>().bounds.size.x * 0.5f
+                                  + target.GetComponent<Collider2D>().bounds.size.x * 0.5f + 0.01f)
             {
                 return false;
             }

@@ -219,7 +219,7 @@ public class NightTests
 			m.transform.position = new Vector3(left + 0.2f, 2.458f, 0);
 			dude.transform.position = new Vector3(left + 1.7f, 2.458f, 0);
 			Assert.False(m.attackRange(dude));
-			dude.transform.position = new Vector3(left + 0.8f, 2.458f, 0);
+			dude.transform.position = new Vector3(left + 0.905f, 2.458f, 0);
 			Assert.True(m.attackRange(dude));
 			m.transform.position = new Vector3(left + 1.2f, 2.458f, 0);
 			dude.transform.position = new Vector3(left + 2.7f, 2.458f, 0);

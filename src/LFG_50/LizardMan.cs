@@ -38,7 +38,7 @@ namespace LFG_50
                 WorldManager.Instance.right_side_.position.x - transform.position.x < border_threshold)
             {
                 // Half widths of both colliders summed: colliders 1.0 and 0.6 wide give 0.8.
-                if (distance >= GetComponent<Collider2D>().bounds.size.x * 0.5f + target.GetComponent<Collider2D>().bounds.size.x * 0.5f)
+                if (distance > GetComponent<Collider2D>().bounds.size.x * 0.5f + target.GetComponent<Collider2D>().bounds.size.x * 0.5f + 0.01f)
                 {
                     return false;
                 }

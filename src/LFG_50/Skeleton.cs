@@ -45,7 +45,7 @@ namespace LFG_50
             if (transform.position.x - WorldManager.Instance.left_side_.position.x < border_threshold ||
                 WorldManager.Instance.right_side_.position.x - transform.position.x < border_threshold)
             {
-                if (distance >= GetComponent<Collider2D>().bounds.size.x * 0.5f + target.GetComponent<Collider2D>().bounds.size.x * 0.5f)
+                if (distance > GetComponent<Collider2D>().bounds.size.x * 0.5f + target.GetComponent<Collider2D>().bounds.size.x * 0.5f + 0.01f)
                 {
                     return false;
                 }
