@@ -182,7 +182,7 @@ public static class Scene
 		m.range_ = (float)row[4];
 		m.base_arrow_speed_ = (float)row[5];
 		m.magic_projectiles_ = (bool)row[6];
-		m.is_normal_arrow_ = !m.magic_projectiles_;
+		m.is_normal_arrow_ = type != typeof(FireElemental);
 		m.base_speed_ = (float)row[7];
 		m.barParent = Make("HealthBarParent", go.transform, 0, 0.8f);
 		m.healthBar = Make("HealthBar", m.barParent.transform, 0, 0);
@@ -229,7 +229,7 @@ public static class Scene
 			MakeResource(factory.transform, Resource.ResourceType.Clay, Resource.NightEffectType.Spawn,
 				Monster.MonsterType.Imp, Monster.MonsterType.Warlock, Monster.MonsterType.WaterElemental, Monster.MonsterType.EarthElemental, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Cloth, Resource.NightEffectType.Spawn,
-				Monster.MonsterType.FireElemental, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon, Monster.MonsterType.Lich, Monster.MonsterType.Demon),
+				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon),
 			MakeResource(factory.transform, Resource.ResourceType.Mana, Resource.NightEffectType.DragonAttack),
 		};
 
