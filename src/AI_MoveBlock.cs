@@ -111,9 +111,9 @@ public class AI_MoveBlock : AI_Action
 	
 	public override void terminateAction ()
 	{
-		if(!success_)
+		if(current_phase_ == MoveBlockPhase.GoBuilding)
 			WorldManager.Instance.storage_.returnBlock(block_);
-		else
+		else if(success_)
 			Pool.Instance.returnItem<Block>(block_);
 		
 		base.terminateAction();
