@@ -334,6 +334,7 @@ public static class Scene
 		DayNight_Art_Toggle art = go.AddComponent<DayNight_Art_Toggle>();
 		art.day_sprite = Renderer(Make("Day", go.transform, 0, 0), name + "_day");
 		art.night_sprite = Renderer(Make("Night", go.transform, 0, 0), name + "_night");
+		art.day_sprite.sortingOrder = 1;
 		CostBarsPivot bars = Make("CostBars", go.transform, 0, 1.0f).AddComponent<CostBarsPivot>();
 		bars.progress_bars_ = new ProgressBar[costTypes.Length];
 		for (int i = 0; i < costTypes.Length; i++)
@@ -412,7 +413,7 @@ public static class Scene
 			Clip("attack", true, 0.6f, true, 0.6f, "onAttackLastFrame"),
 			Clip("building", true, 0.5f, true, 0.25f, "onHammer"),
 			Clip("carry_block", true, 0.5f, true),
-			Clip("looting", true, 1.2f, false, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
+			Clip("looting", true, 1.2f, true, 0.5f, "onLootAnimationPhase2", 1.2f, "onLootAnimationFinished"),
 			Clip("die", null, 1.0f, false, 1.0f, "onDieLastFrame"));
 		dude.base_speed_ = 3.0f;
 		dude.levelUp = Make("LevelUp", hero.transform, 0, 1.0f, false);
