@@ -15,6 +15,8 @@ static class ScreenText
 
 	static readonly FieldInfo stateField_ = typeof(WorldEntity).GetField("current_state_", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 	static readonly FieldInfo storageRows_ = typeof(ResourceStorage).GetField("number_of_rows_", BindingFlags.Instance | BindingFlags.NonPublic);
+	static readonly FieldInfo barValue_ = typeof(ProgressBar).GetField("current_value_", BindingFlags.Instance | BindingFlags.NonPublic);
+	static readonly FieldInfo lockedField_ = typeof(SpellsAndScrip).GetField("locked", BindingFlags.Instance | BindingFlags.NonPublic);
 	static readonly FieldInfo storageCols_ = typeof(ResourceStorage).GetField("number_of_cols_", BindingFlags.Instance | BindingFlags.NonPublic);
 
 	// ---- the scene, in a stable order
@@ -415,6 +417,7 @@ static class ScreenText
 		if (Safe(() => wm.on_transition_ ? "y" : "") == "y")
 			sb.Append(" (changing)");
 		sb.Append(", sun ").Append(Safe(() => wm.celestial_position_ + "/" + wm.getMaxSteps(wm.isDay() ? WorldManager.DayCycleType.Day : WorldManager.DayCycleType.Night)));
+		sb.Append(Safe(() => " (" + (wm.celestial_.GetComponent<Animator>().GetBool("is_day") ? "sun" : "moon") + " at " + Num(wm.celestial_.transform.position.x) + " " + Num(wm.celestial_.transform.position.y) + ")"));
 		if (Safe(() => wm.isDragonActive() ? "y" : "") == "y")
 			sb.Append(", dragon");
 		if (Safe(() => gm.casualMode_ ? "y" : "") == "y")
@@ -443,6 +446,26 @@ static class ScreenText
 				sb.Append(Safe(() => Cell(TileAt(pm, c, r))));
 			lines.Add(sb.ToString().TrimEnd());
 		}
+		lines.Add("tiles: " + Safe(() => Look(pm)));
+	}
+
+	/// <summary>The look the tiles wear, told by their backgrounds: day, night, or both while they flip.</summary>
+	static string Look(PuzzleManager pm)
+	{
+		int day = 0, night = 0;
+		for (int r = 0; r < pm.grid_rows_; r++)
+			for (int c = 0; c < pm.grid_columns_; c++)
+			{
+				Item item = TileAt(pm, c, r);
+				if (item && item.background_.sprite)
+				{
+					if (Array.IndexOf(item.backgrounds_night, item.background_.sprite) >= 0)
+						night++;
+					else
+						day++;
+				}
+			}
+		return night == 0 ? "day look" : day == 0 ? "night look" : day + " in day look, " + night + " in night look";
 	}
 
 	static string Cell(Item item)
@@ -537,7 +560,7 @@ static class ScreenText
 		ItemEntry(items, buttons, "armor pack", ui.ItemSwordShield, ui.ItemSwordShieldUsage1, ui.ItemSwordShieldUsage2, ui.ItemSwordShieldUsage3);
 		ItemEntry(items, buttons, "potion", ui.ItemPotion, ui.ItemPotionUsage1, ui.ItemPotionUsage2, ui.ItemPotionUsage3);
 		ItemEntry(items, buttons, "dragon stone", ui.ItemDragon, ui.ItemDragonUsage);
-		lines.Add("items: " + (items.Count == 0 ? "none shown" : string.Join(", ", items)));
+		lines.Add("items: " + (items.Count == 0 ? "none shown" : string.Join(", ", items)) + (lockedField_.GetValue(ui) is true ? "  (item and spell buttons locked)" : ""));
 		List<string> spells = new List<string>();
 		if (Shown(ui.SpellContainerBorder))
 			spells.Add("tower border" + Press(buttons, ui.SpellContainerBorder));
@@ -607,11 +630,48 @@ static class ScreenText
 				needs.Add("hero level " + next.required_level_);
 			sb.Append("  next needs ").Append(needs.Count == 0 ? "nothing" : string.Join(", ", needs));
 		}
+		sb.Append(Safe(() => Bars(b)));
+		sb.Append(Safe(() => Art(b)));
 		if (wm.prioritized_building_ == b)
 			sb.Append(Shown(wm.star_pivot_) ? "  star" : "  priority");
 		if (!b.gameObject.activeInHierarchy)
 			sb.Append("  (not shown)");
 		return sb.ToString();
+	}
+
+	/// <summary>The cost bars, when shown: what each bar holds of its level's cost.</summary>
+	static string Bars(Building b)
+	{
+		if (!Shown(b.pivot_) || !b.pivot_.isEnabled())
+			return "";
+		List<string> bars = new List<string>();
+		foreach (ProgressBar bar in b.pivot_.progress_bars_)
+			if (Shown(bar))
+				bars.Add(barValue_.GetValue(bar) + "/" + bar.steps_);
+		return "  cost bars " + string.Join(" ", bars);
+	}
+
+	/// <summary>The art shown, top sprite first: each active day or night sprite that is not see-through, with its alpha, shade and scale while they change.</summary>
+	static string Art(Building b)
+	{
+		DayNight_Art_Toggle toggle = b.GetComponent<DayNight_Art_Toggle>();
+		List<string> shown = new List<string>();
+		bool nightOnTop = toggle.night_sprite.sortingOrder > toggle.day_sprite.sortingOrder;
+		foreach (SpriteRenderer r in nightOnTop ? new[] { toggle.night_sprite, toggle.day_sprite } : new[] { toggle.day_sprite, toggle.night_sprite })
+		{
+			float alpha = Mathf.Min(r.color.a, 1) * r.material.color.a;
+			if (!Shown(r) || !r.sprite || alpha <= 0)
+				continue;
+			string s = r.sprite.name;
+			if (alpha < 1)
+				s += " alpha " + Num(alpha);
+			if (r.material.color.r < 1)
+				s += " shade " + Num(r.material.color.r);
+			if (r.transform.localScale.x != 1)
+				s += " scale " + Num(r.transform.localScale.x);
+			shown.Add(s);
+		}
+		return "  art " + (shown.Count == 0 ? "none" : string.Join(" over ", shown));
 	}
 
 	/// <summary>Whether the hero may raise it now; the base check is asked only once the level's remaining costs exist, since asking first fills them in.</summary>
