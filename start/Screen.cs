@@ -417,11 +417,11 @@ static class ScreenText
 		if (Safe(() => wm.on_transition_ ? "y" : "") == "y")
 			sb.Append(" (changing)");
 		sb.Append(", sun ").Append(Safe(() => wm.celestial_position_ + "/" + wm.getMaxSteps(wm.isDay() ? WorldManager.DayCycleType.Day : WorldManager.DayCycleType.Night)));
-		sb.Append(Safe(() => " (" + (wm.celestial_.GetComponent<Animator>().GetBool("is_day") ? "sun" : "moon") + " at " + Num(wm.celestial_.transform.position.x) + " " + Num(wm.celestial_.transform.position.y) + ")"));
 		if (Safe(() => wm.isDragonActive() ? "y" : "") == "y")
 			sb.Append(", dragon");
 		if (Safe(() => gm.casualMode_ ? "y" : "") == "y")
 			sb.Append(", casual");
+		sb.Append(Safe(() => "  (" + (wm.celestial_.GetComponent<Animator>().GetBool("is_day") ? "sun" : "moon") + " at " + Num(wm.celestial_.transform.position.x) + " " + Num(wm.celestial_.transform.position.y) + ")"));
 		lines.Add(sb.ToString());
 	}
 
@@ -560,7 +560,9 @@ static class ScreenText
 		ItemEntry(items, buttons, "armor pack", ui.ItemSwordShield, ui.ItemSwordShieldUsage1, ui.ItemSwordShieldUsage2, ui.ItemSwordShieldUsage3);
 		ItemEntry(items, buttons, "potion", ui.ItemPotion, ui.ItemPotionUsage1, ui.ItemPotionUsage2, ui.ItemPotionUsage3);
 		ItemEntry(items, buttons, "dragon stone", ui.ItemDragon, ui.ItemDragonUsage);
-		lines.Add("items: " + (items.Count == 0 ? "none shown" : string.Join(", ", items)) + (lockedField_.GetValue(ui) is true ? "  (item and spell buttons locked)" : ""));
+		lines.Add("items: " + (items.Count == 0 ? "none shown" : string.Join(", ", items)));
+		if (lockedField_.GetValue(ui) is true)
+			lines.Add("locked: item and spell buttons");
 		List<string> spells = new List<string>();
 		if (Shown(ui.SpellContainerBorder))
 			spells.Add("tower border" + Press(buttons, ui.SpellContainerBorder));

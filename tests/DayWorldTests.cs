@@ -52,7 +52,7 @@ public class DayWorldTests
 		host.Run("drag 0 7 1 7");
 		host.Run("wait 4");
 		string screen = host.Run("show");
-		Assert.Contains("game: day 1, night, sun 0/15 (moon at -4.00 6.50)", screen);
+		Assert.Contains("game: day 1, night, sun 0/15  (moon at -4.00 6.50)", screen);
 		Assert.Contains("tiles: night look", screen);
 		Assert.Contains("storage: not shown", screen);
 		Assert.Contains("music: night_music_1_", screen);
@@ -65,7 +65,7 @@ public class DayWorldTests
 		World.celestial_position_ = 14;
 		GrainCombo();
 		host.Run("wait 10");
-		Assert.StartsWith("game: day 2, day, sun 0/20 (sun at -4.00 6.50)", Line(host, "game:"));
+		Assert.StartsWith("game: day 2, day, sun 0/20  (sun at -4.00 6.50)", Line(host, "game:"));
 		Assert.Equal("1", GameManager.Instance.getStat("nights"));
 		Assert.Equal("1", GameManager.Instance.getStat("row"));
 		Assert.Equal(2, ES2.Load<int>("gridlandSavefile0.sav?tag=day_number_"));
@@ -131,16 +131,16 @@ public class DayWorldTests
 		host.Run("wait 0.2");
 		Assert.Contains("art Home_day_0 alpha 0.", Line(host, "Home"));
 		Assert.EndsWith("over Home_night_0", Line(host, "Home"));
-		Assert.Contains("(item and spell buttons locked)", Line(host, "items:"));
+		Assert.Equal("locked: item and spell buttons", Line(host, "locked:"));
 		host.Run("wait 0.5");
 		Assert.EndsWith("art Home_night_0", Line(host, "Home"));
-		Assert.DoesNotContain("locked", Line(host, "items:"));
+		Assert.Equal("", Line(host, "locked:"));
 
 		host.Run("wait 3");
 		World.changePhase();
 		host.Run("wait 0.2");
 		Assert.EndsWith("over Home_day_0", Line(host, "Home"));
-		Assert.Contains("locked", Line(host, "items:"));
+		Assert.NotEqual("", Line(host, "locked:"));
 		host.Run("wait 0.5");
 		Assert.EndsWith("art Home_day_0", Line(host, "Home"));
 	}
