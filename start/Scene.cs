@@ -335,6 +335,7 @@ public static class Scene
 		DayNight_Art_Toggle art = go.AddComponent<DayNight_Art_Toggle>();
 		art.day_sprite = Renderer(Make("Day", go.transform, 0, 0), name + "_day");
 		art.night_sprite = Renderer(Make("Night", go.transform, 0, 0), name + "_night");
+		art.day_sprite.sortingOrder = 1;
 		CostBarsPivot bars = Make("CostBars", go.transform, 0, 1.0f).AddComponent<CostBarsPivot>();
 		bars.progress_bars_ = new ProgressBar[costTypes.Length];
 		for (int i = 0; i < costTypes.Length; i++)
