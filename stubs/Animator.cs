@@ -39,8 +39,10 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<string, object> parameters_ = new Dictionary<string, object>();
 		[NonSerialized] Dictionary<AnimationClip, float> playing_ = new Dictionary<AnimationClip, float>();
 		[NonSerialized] HashSet<AnimationClip> held_ = new HashSet<AnimationClip>();
-		/// <summary>The clip that started last, for the host's screen.</summary>
-		[NonSerialized] public string state = "";
+		[NonSerialized] AnimationClip last_;
+
+		/// <summary>The clip that started last while it still plays, for the host's screen.</summary>
+		public string state { get { return last_ != null && playing_.ContainsKey(last_) ? last_.name : ""; } }
 
 		public Animator() { animators_.Add(this); }
 
@@ -84,7 +86,7 @@ namespace UnityEngine
 				if (holds && (!held_.Contains(clip) || (clip.loop && !playing_.ContainsKey(clip))))
 				{
 					playing_[clip] = 0;
-					state = clip.name;
+					last_ = clip;
 					if (clip.value == null && clip.parameter != null)
 						parameters_.Remove(clip.parameter);
 					else
