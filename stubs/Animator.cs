@@ -49,11 +49,9 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { parameters_[name] = value; }
 		public bool GetBool(string name) { return parameters_.TryGetValue(name, out object v) && v is bool b && b; }
 		public void SetTrigger(string name) { parameters_[name] = null; }
-		public void ResetTrigger(string name) { parameters_.Remove(name); }
 		public void SetFloat(string name, float value) { parameters_[name] = value; }
 		public float GetFloat(string name) { return parameters_.TryGetValue(name, out object v) && v is float f ? f : 0; }
 		public void SetInteger(string name, int value) { parameters_[name] = value; }
-		public int GetInteger(string name) { return parameters_.TryGetValue(name, out object v) && v is int i ? i : 0; }
 
 		/// <summary>Old Unity member: stops every clip.</summary>
 		public void Stop()

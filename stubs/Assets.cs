@@ -45,7 +45,6 @@ namespace UnityEngine
 				lines.Add(pair.Key + "=" + pair.Value.ToString("R", CultureInfo.InvariantCulture));
 			System.IO.File.WriteAllLines(File, lines);
 		}
-		public static void Save() { }
 	}
 
 	public class Texture : Object

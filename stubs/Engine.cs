@@ -31,11 +31,10 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, null, null, parent); }
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation, null); }
+		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation); }
 
 		public static void Destroy(Object obj) { Engine.DestroyLater(obj, 0); }
 		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
@@ -166,7 +165,7 @@ namespace UnityEngine
 			bool received = false;
 			foreach (Component c in components_.ToArray())
 				if (c is MonoBehaviour mb && !c.destroyed_)
-					received |= Engine.Call(mb, methodName, value, true);
+					received |= Engine.Call(mb, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
@@ -204,7 +203,7 @@ namespace UnityEngine
 					return;
 				enabled_ = value;
 				if (this is MonoBehaviour mb && gameObject_.live && mb.awoken_)
-					Engine.Call(mb, value ? "OnEnable" : "OnDisable", null, false);
+					Engine.Call(mb, value ? "OnEnable" : "OnDisable", null);
 			}
 		}
 		public bool isActiveAndEnabled { get { return enabled_ && gameObject_.activeInHierarchy; } }
@@ -237,14 +236,11 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName_ == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine_ == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.invokes_.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time }); }
 		public void CancelInvoke() { Engine.invokes_.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes_.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes_.Exists(i => i.owner == this && i.method == methodName); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	/// <summary>
@@ -316,19 +312,19 @@ namespace UnityEngine
 				if (!mb.started_ && mb.enabled_)
 				{
 					mb.started_ = true;
-					Call(mb, "Start", null, false);
+					Call(mb, "Start", null);
 				}
 			foreach (MonoBehaviour mb in Live())
 				if (mb.started_ && mb.enabled_)
-					Call(mb, "Update", null, false);
+					Call(mb, "Update", null);
 			RunCoroutines(false);
 			foreach (Invocation i in invokes_.ToArray())
 				if (i.at <= Time.time && invokes_.Remove(i) && !i.owner.destroyed_)
-					Call(i.owner, i.method, null, false);
+					Call(i.owner, i.method, null);
 			OnStep?.Invoke(Time.deltaTime, Time.unscaledDeltaTime);
 			foreach (MonoBehaviour mb in Live())
 				if (mb.started_ && mb.enabled_)
-					Call(mb, "LateUpdate", null, false);
+					Call(mb, "LateUpdate", null);
 			RunCoroutines(true);
 			foreach (var d in destroys_.ToArray())
 				if (d.Value <= Time.time && destroys_.Remove(d))
@@ -355,10 +351,10 @@ namespace UnityEngine
 			if (!mb.awoken_)
 			{
 				mb.awoken_ = true;
-				Call(mb, "Awake", null, false);
+				Call(mb, "Awake", null);
 			}
 			if (mb.enabled_ && !mb.destroyed_ && mb.gameObject_.activeInHierarchy)
-				Call(mb, "OnEnable", null, false);
+				Call(mb, "OnEnable", null);
 		}
 
 		internal static void Activate(GameObject root)
@@ -377,7 +373,7 @@ namespace UnityEngine
 					{
 						StopCoroutines(mb, co => true);
 						if (mb.enabled_)
-							Call(mb, "OnDisable", null, false);
+							Call(mb, "OnDisable", null);
 					}
 		}
 
@@ -398,7 +394,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a message by name; a method with one parameter gets value. Returns whether one was found.</summary>
-		internal static bool Call(MonoBehaviour mb, string name, object value, bool withValue)
+		internal static bool Call(MonoBehaviour mb, string name, object value)
 		{
 			MethodInfo m = FindMethod(mb.GetType(), name);
 			if (m == null)
@@ -529,10 +525,10 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb && mb.awoken_ && !c.gameObject_.template_)
 			{
 				if (alone && mb.enabled_ && c.gameObject_.activeInHierarchy)
-					Call(mb, "OnDisable", null, false);
+					Call(mb, "OnDisable", null);
 				StopCoroutines(mb, co => true);
 				invokes_.RemoveAll(i => i.owner == mb);
-				Call(mb, "OnDestroy", null, false);
+				Call(mb, "OnDestroy", null);
 			}
 			c.destroyed_ = true;
 			if (alone)
@@ -542,12 +538,12 @@ namespace UnityEngine
 		internal static void SendToAll(string message)
 		{
 			foreach (MonoBehaviour mb in Live())
-				Call(mb, message, null, false);
+				Call(mb, message, null);
 		}
 
 		// ---- Instantiate: clones a hierarchy, copies serialized fields and remaps references inside it.
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null)
@@ -560,8 +556,6 @@ namespace UnityEngine
 			root.name = source.name + "(Clone)";
 			Transform t = root.transform;
 			t.parent_ = null;
-			if (parent != null)
-				t.SetParent(parent, false);
 			if (position.HasValue)
 				t.position = position.Value;
 			if (rotation.HasValue)
@@ -691,24 +685,19 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float timeScale = 1.0f;
-		public static int frameCount { get; private set; }
 
 		internal static void Advance(float dt)
 		{
 			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
-			unscaledTime += dt;
-			frameCount++;
 		}
 
 		internal static void Reset()
 		{
-			deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
+			deltaTime = unscaledDeltaTime = time = 0;
 			timeScale = 1.0f;
-			frameCount = 0;
 		}
 	}
 
@@ -716,7 +705,6 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get; set; } = "saves";
 		public static int targetFrameRate = -1;
-		public static bool isPlaying { get { return true; } }
 		/// <summary>Set once Quit has run OnApplicationQuit everywhere; the host then stops.</summary>
 		public static bool quitting { get; internal set; }
 

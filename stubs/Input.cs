@@ -42,7 +42,6 @@ namespace UnityEngine
 	{
 		public static Camera main;
 		public float orthographicSize = 5.0f;
-		public bool orthographic = true;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1.0f;
 		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 }
 
@@ -42,7 +41,7 @@ namespace UnityEngine.Events
 				if (call.target == null)
 					continue;
 				if (call.target is MonoBehaviour mb)
-					Engine.Call(mb, call.methodName, call.argument ?? value, true);
+					Engine.Call(mb, call.methodName, call.argument ?? value);
 				else if (call.target is GameObject go && call.methodName == "SetActive")
 					go.SetActive((bool)call.argument);
 			}
@@ -53,7 +52,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<Action> listeners_ = new List<Action>();
 		public void AddListener(Action call) { listeners_.Add(call); }
-		public void RemoveAllListeners() { listeners_.Clear(); }
 		public void Invoke()
 		{
 			InvokePersistent(null);
@@ -66,7 +64,6 @@ namespace UnityEngine.Events
 	{
 		[NonSerialized] List<Action<T>> listeners_ = new List<Action<T>>();
 		public void AddListener(Action<T> call) { listeners_.Add(call); }
-		public void RemoveAllListeners() { listeners_.Clear(); }
 		public void Invoke(T value)
 		{
 			InvokePersistent(value);
