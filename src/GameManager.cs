@@ -332,6 +332,8 @@ public class GameManager : MonoBehaviour
 	public void deleteGame(int slotNumber)
 	{
 		ES2.Delete(_getLoadFile(slotNumber));
+		if (slotNumber == currentGameSlot)
+			playing_ = false;
 	}
 
 	public void loadGame(int slotNumber)

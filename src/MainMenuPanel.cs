@@ -195,9 +195,8 @@ public class MainMenuPanel : MonoBehaviour
         }
 
         // Health is spread over three bars of healthPerHealthbar each. With 80, health 100 gives
-        // bar1 = 1 and bar2 = 20/80 = 0.25. Zero or negative health falls through to the second
-        // branch.
-        if (health > 0 && health < healthPerHealthbar)
+        // bar1 = 1 and bar2 = 20/80 = 0.25. Zero health leaves every bar empty.
+        if (health < healthPerHealthbar)
         {
             newGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = health / healthPerHealthbar;
             newGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = 0;

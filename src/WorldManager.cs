@@ -619,7 +619,7 @@ public class WorldManager : MonoBehaviour
                     if (!tc.opened_)
                     {
                         GameManager.Instance.inventory_.loot(tc.getLoot());
-                        
+                        EventDispatcher.OnLootItem();
                     }
                     tc.gone_ = true;
                 }
@@ -1066,7 +1066,7 @@ public class WorldManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the celestial body by one position whatever the steps argument is. Nothing happens
+    /// Moves the celestial body by the given number of steps. Nothing happens
     /// during freeze, while storage is not loaded, or while the celestial body is still moving. The
     /// phase only changes if the hero is alive; otherwise the position keeps growing.
     /// </summary>
@@ -1083,11 +1083,11 @@ public class WorldManager : MonoBehaviour
 
 				if (current_day_state_ == DayCycleType.Day)
 				{
-					celestial_position_++;
+					celestial_position_ += steps;
 				}
 				else
 				{
-					celestial_position_++;
+					celestial_position_ += steps;
 				}
 
 				if (celestial_position_ >= max_steps && dude_.isAlive())

@@ -225,11 +225,12 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void AdvanceTime_OneStepEachUntilThePhaseFlips_NoneWhileMovingFrozenOrClosed()
+	public void AdvanceTime_ItsStepsUntilThePhaseFlips_NoneWhileMovingFrozenOrClosed()
 	{
 		Host host = Village("day-time");
-		for (int i = 0; i < 19; i++)
+		for (int i = 0; i < 3; i++)
 			World.advanceTime(5);
+		World.advanceTime(4);
 		Assert.Equal(19, World.celestial_position_);
 		Assert.True(World.isDay());
 		World.advanceTime(1);

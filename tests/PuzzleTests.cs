@@ -160,8 +160,10 @@ public class PuzzleTests
 	{
 		Host host = Village("puzzle-stuck");
 		Board(Plain);
+		int before = WorldManager.Instance.celestial_position_;
 		Call("onCascadeAnimationFinished", 0);
-		Assert.True(WorldManager.Instance.celestial_position_ >= 2);
+		// The swap's own step, then the five that a new board skips.
+		Assert.Equal(before + 6, WorldManager.Instance.celestial_position_);
 		host.Run("wait 5");
 		Assert.DoesNotContain(" 0  G W S G W S G W", Tiles(host));
 		Assert.DoesNotContain(".", Tiles(host));
