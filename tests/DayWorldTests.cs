@@ -68,7 +68,7 @@ public class DayWorldTests
 		Assert.StartsWith("game: day 2, day, sun 0/20  (sun at -4.00 6.50)", Line(host, "game:"));
 		Assert.Equal("1", GameManager.Instance.getStat("nights"));
 		Assert.Equal("1", GameManager.Instance.getStat("row"));
-		Assert.Equal(2, ES2.Load<int>("gridlandSavefile0.sav?tag=day_number_"));
+		Assert.Equal(2, ES2.Load<int>(GameManager.Instance.getLoadFile(0) + "?tag=day_number_"));
 	}
 
 	[Fact]

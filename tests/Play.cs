@@ -5,7 +5,7 @@ static class Play
 {
 	public static string Folder(string name)
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "gridland-tests-" + System.Environment.ProcessId, name);
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Environment.ProcessId, name);
 		if (Directory.Exists(dir))
 			Directory.Delete(dir, true);
 		return dir;

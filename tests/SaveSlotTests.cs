@@ -12,7 +12,7 @@ public class SaveSlotTests
 
 	static bool Saved(int slot)
 	{
-		return File.Exists(Path.Combine(Application.persistentDataPath, "gridlandSavefile" + slot + ".sav"));
+		return File.Exists(Path.Combine(Application.persistentDataPath, GameManager.Instance.getLoadFile(slot)));
 	}
 
 	static void BackToMenu(Host host)
@@ -120,8 +120,8 @@ public class SaveSlotTests
 		wm.storage_.collectResource(Resource.ResourceType.Stone, 40);
 		wm.changePhase();
 		gm.saveGame();
-		int[] board = ES2.LoadArray<int>("gridlandSavefile0.sav?tag=_board_");
-		Assert.DoesNotContain("bomb", File.ReadAllText(Path.Combine(Application.persistentDataPath, "gridlandSavefile0.sav")).Replace("bombs_discovered_", ""));
+		int[] board = ES2.LoadArray<int>(gm.getLoadFile(0) + "?tag=_board_");
+		Assert.DoesNotContain("bomb", File.ReadAllText(Path.Combine(Application.persistentDataPath, gm.getLoadFile(0))).Replace("bombs_discovered_", ""));
 
 		gm.initiateNewGameVariables();
 		gm.setDifficulty(false);
