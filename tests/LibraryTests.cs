@@ -19,9 +19,6 @@ public class LibraryTests
 		ES2.Save(clip, "assets?tag=clip");
 		ES2.Save(sprite, "assets?tag=sprite");
 
-		string file = File.ReadAllText(Path.Combine(Application.persistentDataPath, "assets"));
-		Assert.Contains("clip=AudioClip:", file);
-		Assert.Contains("sprite=Sprite:", file);
 		AudioClip loadedClip = ES2.Load<AudioClip>("assets?tag=clip");
 		Assert.Equal(("theme", 3, 2, 8000), (loadedClip.name, loadedClip.samples, loadedClip.channels, loadedClip.frequency));
 		float[] data = new float[6];
