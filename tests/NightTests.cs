@@ -138,17 +138,17 @@ public class NightTests
 	}
 
 	[Fact]
-	public void ExperienceRaisesSeveralLevelsAndStopsAtTheCap()
+	public void ExperienceRaisesSeveralLevelsFillsTheBarAndStopsJustShortOfFullAtTheCap()
 	{
-		Play.NewGame("night-xp");
+		Host host = Play.NewGame("night-xp");
 		Game.health_ = 5;
 		World.dude_.gainExperience(250);
-		Assert.Equal(3, Game.level_);
-		Assert.Equal(50, Game.xp_);
-		Assert.Equal(50, Game.health_);
+		host.Run("wait 3");
+		Assert.Contains("health 50/50 (hearts max 0.63, now 0.63 0.00 0.00)  level 3  exp 50 (bar 0.14)", host.Run("show"));
 		Game.level_ = 26;
 		World.dude_.gainExperience(100000);
-		Assert.Equal(26, Game.level_);
+		host.Run("wait 3");
+		Assert.Contains("level 26  exp 27039 (bar 1.00)", host.Run("show"));
 		Assert.Equal(40 * 26 * 26 - 1, Game.xp_);
 	}
 

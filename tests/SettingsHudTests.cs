@@ -205,22 +205,6 @@ public class SettingsHudTests
 	}
 
 	[Fact]
-	public void ExpBarFillsTowardTheNextLevelAndStaysJustShortOfFullAtTheLevelCap()
-	{
-		Host host = Play.NewGame("sh-exp");
-		GameManager.Instance.xp_ = 38;
-		WorldManager.Instance.dude_.gainExperience(5);
-		host.Run("wait 3");
-		Assert.Contains("level 2  exp 3 (bar 0.02)", host.Run("show"));
-
-		GameManager.Instance.level_ = 26;
-		GameManager.Instance.xp_ = 27000;
-		WorldManager.Instance.dude_.gainExperience(100);
-		host.Run("wait 3");
-		Assert.Contains("level 26  exp 27039 (bar 1.00)", host.Run("show"));
-	}
-
-	[Fact]
 	public void DurabilityShowsTheItemLevelOfTheBlacksmithAndSawmill()
 	{
 		Host host = Play.NewGame("sh-durability");
