@@ -153,19 +153,6 @@ public class NightTests
 	}
 
 	[Fact]
-	public void CasualModeHalvesMonsterHealthAndDamageRoundingUp()
-	{
-		Play.NewGame("night-casual");
-		Monster m = Make(Monster.MonsterType.LizardMan, 2);
-		Assert.Equal(24, m.getMaxHealth());
-		Assert.Equal(6, m.getDamage());
-		Game.casualMode_ = true;
-		m.init(1);
-		Assert.Equal(6, m.getMaxHealth());
-		Assert.Equal(2, m.getDamage());
-	}
-
-	[Fact]
 	public void MoreTilesMatchedDropLootMoreOftenAndTheLichAlwaysDropsTheDragonStone()
 	{
 		Play.NewGame("night-drop");

@@ -68,7 +68,7 @@ public class SettingsHudTests
 	}
 
 	[Fact]
-	public void CasualModeHalvesTheHealthOfMonstersSpawnedAtNight()
+	public void CasualModeHalvesTheHealthAndDamageOfMonstersRoundingUp()
 	{
 		Host host = Play.NewGame("sh-casual");
 		host.Run("wait 6");
@@ -81,11 +81,13 @@ public class SettingsHudTests
 		Assert.Contains("Rat  x ", host.Run("show"));
 		Assert.Contains("hp 2/2", host.Run("show"));
 		Monster rat = (Monster)WorldManager.Instance.entities_.Find(e => e is Monster);
-		rat.base_damage_ = 4;
+		rat.base_damage_ = 3;
 		Assert.Equal(2, rat.getDamage());
 		host.Run("press DifficultyToggle");
 		Assert.Equal(4, rat.getMaxHealth());
-		Assert.Equal(4, rat.getDamage());
+		Assert.Equal(3, rat.getDamage());
+		rat.init(2);
+		Assert.Equal((8, 6), (rat.getMaxHealth(), rat.getDamage()));
 	}
 
 	[Fact]
