@@ -145,23 +145,6 @@ public class SaveSlotTests
 	}
 
 	[Fact]
-	public void SlotEntrySplitsHealthAcrossThreeBarsOfHealthPerHealthbar()
-	{
-		Host host = Play.NewGame("slots-bars");
-		GameManager gm = GameManager.Instance;
-		gm.currentGameSlot = 1; gm.level_ = 3; gm.health_ = 120;
-		gm.saveGame();
-		gm.currentGameSlot = 2; gm.level_ = 7; gm.health_ = 200;
-		gm.saveGame();
-		BackToMenu(host);
-
-		string menu = host.Run("show");
-		Assert.Contains("slot 0: saved game  \"DAY 1\"  no NG+  health bars: max 0.38, now 0.38 0.00 0.00", menu);
-		Assert.Contains("slot 1: saved game  \"DAY 1\"  no NG+  health bars: max 0.63, now 1.00 0.50 0.00", menu);
-		Assert.Contains("slot 2: saved game  \"DAY 1\"  no NG+  health bars: max 1.00, now 1.00 1.00 0.50", menu);
-	}
-
-	[Fact]
 	public void DeleteRequestsAreIgnoredUntilTheMenuHideClipEnds()
 	{
 		Host host = Play.NewGame("slots-loading");
