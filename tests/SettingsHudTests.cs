@@ -15,7 +15,7 @@ public class SettingsHudTests
 	}
 
 	[Fact]
-	public void SettingsPauseTheGameSetVolumesKeptAcrossRunsAndGoBackToTheMenu()
+	public void SettingsPauseTheGameSetVolumesClampedAndKeptAcrossRunsAndGoBackToTheMenu()
 	{
 		Host host = Play.NewGame("sh-settings");
 		host.Run("press SettingsButton");
@@ -36,6 +36,12 @@ public class SettingsHudTests
 		string open = host.Run("show");
 		Assert.Contains("settings open: MusicSlider 0.25 [slide MusicSlider VALUE], FxSlider 0.50", open);
 		Assert.Contains("music: day_music_ (loop)", open);
+		Assert.Equal(0.25f, AudioManager.Instance.music_channel_.volume);
+		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0.5f, s.volume));
+		AudioManager.Instance.setVolume(AudioManager.Channel.Music, 1.5f);
+		AudioManager.Instance.setVolume(AudioManager.Channel.Sound, -0.2f);
+		Assert.Equal(1f, AudioManager.Instance.getVolume(AudioManager.Channel.Music));
+		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
 		host.Run("press MainMenuButton");
 		host.Run("wait 1");
 		string menu = host.Run("show");
@@ -161,20 +167,6 @@ public class SettingsHudTests
 		before = Clouds(host);
 		host.Run("wait 5");
 		Assert.Equal(before, Clouds(host));
-	}
-
-	[Fact]
-	public void SetVolumeClampsToZeroToOneAndKeepsTheValueForTheNextRun()
-	{
-		Play.Start("sh-volume");
-		AudioManager.Instance.setVolume(AudioManager.Channel.Music, 1.5f);
-		AudioManager.Instance.setVolume(AudioManager.Channel.Sound, -0.2f);
-		Assert.Equal(1f, AudioManager.Instance.getVolume(AudioManager.Channel.Music));
-		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
-
-		new Host(Application.persistentDataPath, 1);
-		Assert.Equal(1f, AudioManager.Instance.music_channel_.volume);
-		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
 	}
 
 	[Fact]
