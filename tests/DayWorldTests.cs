@@ -257,22 +257,4 @@ public class DayWorldTests
 		Assert.Equal(15, World.celestial_position_);
 		Assert.False(World.isDay());
 	}
-
-	[Fact]
-	public void SaveAndLoad_KeepWhatEachBuildingStillNeeds()
-	{
-		Host host = Village("day-save");
-		Get(Building.BuildingType.Blacksmith).addBlock(Resource.ResourceType.Stone, 10);
-		Building sawmill = Get(Building.BuildingType.Sawmill);
-		sawmill.upgrade();
-		sawmill.addBlock(Resource.ResourceType.Wood, 25);
-		GameManager.Instance.saveGame();
-		host.Run("press MainMenuButton");
-		host.Run("wait 2");
-		host.Run("press LoadGame 0");
-		host.Run("wait 3");
-		Assert.Contains("not built (top level 4)  next needs Stone 20/30, Wood 30/30  cost bars 10/30 0/30", Line(host, "Blacksmith"));
-		Assert.Contains("level 0 (top level 4)  next needs Wood 35/60  cost bars 25/60  art Sawmill_day_0", Line(host, "Sawmill"));
-		Assert.EndsWith("next needs Wood 30/30, Stone 30/30  art none", Line(host, "Bricklayer"));
-	}
 }

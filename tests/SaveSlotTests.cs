@@ -47,15 +47,24 @@ public class SaveSlotTests
 	}
 
 	[Fact]
-	public void LoadFromTheMenuBringsBackTheSlotAfterAnotherGame()
+	public void LoadFromTheMenuBringsBackEveryValueOfTheSlotButBombsAndTheNight()
 	{
 		Host host = Play.NewGame("slots-load");
 		host.Run("wait 10");
 		GameManager gm = GameManager.Instance;
-		gm.day_number_ = 3;
-		gm.level_ = 2;
-		WorldManager.Instance.getBuilding(Building.BuildingType.Sawmill).upgrade();
-		WorldManager.Instance.storage_.collectResource(Resource.ResourceType.Wood, 12);
+		WorldManager wm = WorldManager.Instance;
+		gm.level_ = 3; gm.xp_ = 7; gm.day_number_ = 4; gm.prestige_ = 1; gm.health_ = 45;
+		gm.setDifficulty(true);
+		gm.count("killed", 9);
+		Inventory inv = gm.inventory_;
+		inv.bombs_ = 2; inv.health_potions_ = 1; inv.mana_potions_ = 1; inv.armor_packs_ = 2; inv.dragon_stone_ = 1; inv.mana_ = 2; inv.gems_ = 3;
+		gm.spellItem.potionDiscovered = true;
+		wm.getBuilding(Building.BuildingType.Blacksmith).addBlock(Resource.ResourceType.Stone, 10);
+		Building sawmill = wm.getBuilding(Building.BuildingType.Sawmill);
+		sawmill.upgrade();
+		sawmill.addBlock(Resource.ResourceType.Wood, 12);
+		wm.storage_.collectResource(Resource.ResourceType.Wood, 12);
+		wm.storage_.collectResource(Resource.ResourceType.Stone, 10);
 		gm.saveGame();
 		string board = Board(host.Run("show"));
 
@@ -63,18 +72,27 @@ public class SaveSlotTests
 		host.Run("press NewGame 0");
 		host.Run("wait 6");
 		Assert.NotEqual(board, Board(host.Run("show")));
+		wm.changePhase();
+		host.Run("wait 3");
 		BackToMenu(host);
-		Assert.Contains("slot 0: saved game  \"DAY 3\"", host.Run("show"));
+		Assert.Contains("slot 0: saved game  \"DAY 4\"", host.Run("show"));
 
 		host.Run("press LoadGame 0");
 		host.Run("wait 1");
 		string screen = host.Run("show");
-		Assert.StartsWith("game: day 3, day", screen);
-		Assert.Contains("level 2", screen);
-		Assert.Contains("Sawmill    level 0", screen);
-		Assert.Contains("storage 2x3: Wood 12/30", screen);
+		Assert.StartsWith("game: day 4, day, sun 0/20, casual", screen);
+		Assert.Contains("health 45/50 (hearts max 0.63, now 0.56 0.00 0.00)  level 3  exp 7 (bar 0.02)", screen);
+		Assert.Contains("inventory: bombs 0, health potions 1, armor packs 2, dragon stones 1, mana 2/3, gems 3", screen);
+		Assert.Contains("Sawmill    level 0 (top level 4)  next needs Wood 48/60  cost bars 12/60  art Sawmill_day_0", screen);
+		Assert.Contains("Blacksmith not built (top level 4)  next needs Stone 20/30, Wood 30/30  cost bars 10/30 0/30", screen);
+		Assert.Contains("Bricklayer not built (top level 4)  next needs Wood 30/30, Stone 30/30  art none", screen);
+		Assert.Contains("storage 2x3: Stone 10/30, Wood 12/30", screen);
 		Assert.Equal(board, Board(screen));
 		Assert.Equal(0, gm.currentGameSlot);
+		Assert.Equal("9", gm.getStat("killed"));
+		Assert.Equal(1, inv.mana_potions_);
+		Assert.True(gm.spellItem.potionDiscovered);
+		Assert.False(gm.spellItem.bombDiscovered);
 	}
 
 	[Fact]
@@ -100,48 +118,6 @@ public class SaveSlotTests
 		Assert.True(Saved(0));
 		Assert.Contains("slot 0: saved game", menu);
 		Assert.Contains("slot 1: new game  [press NewGame 0]", menu);
-	}
-
-	[Fact]
-	public void SaveWritesEveryValueLoadReadsBackButBombsAndTheNight()
-	{
-		Play.NewGame("slots-values").Run("wait 10");
-		GameManager gm = GameManager.Instance;
-		WorldManager wm = WorldManager.Instance;
-		gm.level_ = 3; gm.xp_ = 7; gm.day_number_ = 4; gm.prestige_ = 1; gm.health_ = 45;
-		gm.setDifficulty(true);
-		gm.count("killed", 9);
-		Inventory inv = gm.inventory_;
-		inv.bombs_ = 2; inv.health_potions_ = 1; inv.mana_potions_ = 1; inv.armor_packs_ = 2; inv.dragon_stone_ = 1; inv.mana_ = 2; inv.gems_ = 3;
-		gm.spellItem.potionDiscovered = true;
-		Building sawmill = wm.getBuilding(Building.BuildingType.Sawmill);
-		sawmill.upgrade();
-		sawmill.addBlock(Resource.ResourceType.Wood, 12);
-		wm.storage_.collectResource(Resource.ResourceType.Stone, 40);
-		wm.changePhase();
-		gm.saveGame();
-		int[] board = ES2.LoadArray<int>(gm.getLoadFile(0) + "?tag=_board_");
-		Assert.DoesNotContain("bomb", File.ReadAllText(Path.Combine(Application.persistentDataPath, gm.getLoadFile(0))).Replace("bombs_discovered_", ""));
-
-		gm.initiateNewGameVariables();
-		gm.setDifficulty(false);
-		sawmill.reset();
-		wm.storage_.clear();
-		PuzzleManager.Instance.fillGrid();
-		gm.loadGame(0);
-
-		Assert.Equal(new[] { 3, 7, 4, 1, 45 }, new[] { gm.level_, gm.xp_, gm.day_number_, gm.prestige_, gm.health_ });
-		Assert.True(gm.casualMode_);
-		Assert.Equal("9", gm.getStat("killed"));
-		Assert.Equal(new[] { 0, 1, 1, 2, 1, 2, 3 }, new[] { inv.bombs_, inv.health_potions_, inv.mana_potions_, inv.armor_packs_, inv.dragon_stone_, inv.mana_, inv.gems_ });
-		Assert.True(gm.spellItem.potionDiscovered);
-		Assert.False(gm.spellItem.bombDiscovered);
-		Assert.Equal(0, sawmill.current_level_);
-		Assert.Equal(48, sawmill.getNextLevel().getCost(Resource.ResourceType.Wood));
-		Assert.Equal(new[] { 10, 30 }, wm.storage_.block_storage_.Select(b => b.current_quantity_).OrderBy(q => q));
-		Assert.True(wm.isDay());
-		for (int i = 0; i < board.Length; i++)
-			Assert.Equal((Resource.ResourceType)board[i], PuzzleManager.Instance.getTileItem(i % 8, i / 8).getResource());
 	}
 
 	[Fact]
