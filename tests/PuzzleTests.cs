@@ -51,7 +51,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void TapSelectsThenAnAdjacentTapSwapsAndAFarTapOnlyDeselects()
+	public void TapSelectsAndAFarTapOrASecondTapOnTheSameTileOnlyDeselects()
 	{
 		Host host = Play.NewGame("puzzle-tap");
 		Board(Plain, "0 0 S");
@@ -61,14 +61,6 @@ public class PuzzleTests
 		host.Run("tap 1 1");
 		host.Run("tap 1 1");
 		Assert.Contains(" 0  S W S G W S G W\n 1  W S G W", Tiles(host));
-
-		host.Run("tap 1 0");
-		host.Run("tap 1 1");
-		Assert.Contains(" 0  S S S G W S G W\n 1  W W G", Tiles(host));
-		Assert.True(Pm.puzzle_input_handler.isLocked());
-		host.Run("wait 3");
-		Assert.DoesNotContain(".", Tiles(host));
-		Assert.False(Pm.puzzle_input_handler.isLocked());
 	}
 
 	[Fact]
@@ -98,13 +90,15 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void MatchTurnsToHolesPaysAndRefills()
+	public void AnAdjacentTapSwapsAndTheMatchTurnsToHolesPaysAndRefills()
 	{
 		Host host = Village("puzzle-match");
 		Board(Plain, "0 0 S");
 		Random.InitState(3);
 		host.Run("tap 1 0");
 		host.Run("tap 1 1");
+		Assert.Contains(" 0  S S S G W S G W\n 1  W W G", Tiles(host));
+		Assert.True(Pm.puzzle_input_handler.isLocked());
 		host.Run("wait 0.3");
 		Assert.Contains(" 0  . . . G W S G W", Tiles(host));
 		host.Run("wait 3");
