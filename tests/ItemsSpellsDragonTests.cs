@@ -185,19 +185,16 @@ public class ItemsSpellsDragonTests
 	{
 		Host host = Start("timers", true);
 		Monster rat = Spawn(Monster.MonsterType.Rat, 4.2f);
-		Transform cloud = MainMenuCloudManager.Instance.clouds[0].transform;
 		World.castFreezeTime();
-		float ratX = rat.transform.position.x, cloudX = cloud.position.x;
+		float ratX = rat.transform.position.x;
 		host.Run("wait 14.9");
 		Assert.True(World.isFreezeStateActive());
 		Assert.Equal(0f, rat.GetComponent<Animator>().speed);
 		Assert.Equal(ratX, rat.transform.position.x);
-		Assert.Equal(cloudX, cloud.position.x);
 		host.Run("wait 0.2");
 		Assert.False(World.isFreezeStateActive());
 		host.Run("wait 0.5");
 		Assert.NotEqual(ratX, rat.transform.position.x);
-		Assert.NotEqual(cloudX, cloud.position.x);
 
 		Game.inventory_.mana_ = 3;
 		World.castHaste();

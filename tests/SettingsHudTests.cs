@@ -167,6 +167,8 @@ public class SettingsHudTests
 		before = Clouds(host);
 		host.Run("wait 5");
 		Assert.Equal(before, Clouds(host));
+		host.Run("wait 11");
+		Assert.NotEqual(before, Clouds(host));
 	}
 
 	[Fact]
