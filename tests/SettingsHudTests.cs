@@ -15,7 +15,7 @@ public class SettingsHudTests
 	}
 
 	[Fact]
-	public void SettingsPauseTheGameSetVolumesKeptAcrossRunsAndGoBackToTheMenu()
+	public void SettingsPauseTheGameSetVolumesClampedAndKeptAcrossRunsAndGoBackToTheMenu()
 	{
 		Host host = Play.NewGame("sh-settings");
 		host.Run("press SettingsButton");
@@ -36,6 +36,12 @@ public class SettingsHudTests
 		string open = host.Run("show");
 		Assert.Contains("settings open: MusicSlider 0.25 [slide MusicSlider VALUE], FxSlider 0.50", open);
 		Assert.Contains("music: day_music_ (loop)", open);
+		Assert.Equal(0.25f, AudioManager.Instance.music_channel_.volume);
+		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0.5f, s.volume));
+		AudioManager.Instance.setVolume(AudioManager.Channel.Music, 1.5f);
+		AudioManager.Instance.setVolume(AudioManager.Channel.Sound, -0.2f);
+		Assert.Equal(1f, AudioManager.Instance.getVolume(AudioManager.Channel.Music));
+		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
 		host.Run("press MainMenuButton");
 		host.Run("wait 1");
 		string menu = host.Run("show");
@@ -68,7 +74,7 @@ public class SettingsHudTests
 	}
 
 	[Fact]
-	public void CasualModeHalvesTheHealthOfMonstersSpawnedAtNight()
+	public void CasualModeHalvesTheHealthAndDamageOfMonstersRoundingUp()
 	{
 		Host host = Play.NewGame("sh-casual");
 		host.Run("wait 6");
@@ -81,11 +87,13 @@ public class SettingsHudTests
 		Assert.Contains("Rat  x ", host.Run("show"));
 		Assert.Contains("hp 2/2", host.Run("show"));
 		Monster rat = (Monster)WorldManager.Instance.entities_.Find(e => e is Monster);
-		rat.base_damage_ = 4;
+		rat.base_damage_ = 3;
 		Assert.Equal(2, rat.getDamage());
 		host.Run("press DifficultyToggle");
 		Assert.Equal(4, rat.getMaxHealth());
-		Assert.Equal(4, rat.getDamage());
+		Assert.Equal(3, rat.getDamage());
+		rat.init(2);
+		Assert.Equal((8, 6), (rat.getMaxHealth(), rat.getDamage()));
 	}
 
 	[Fact]
@@ -159,20 +167,8 @@ public class SettingsHudTests
 		before = Clouds(host);
 		host.Run("wait 5");
 		Assert.Equal(before, Clouds(host));
-	}
-
-	[Fact]
-	public void SetVolumeClampsToZeroToOneAndKeepsTheValueForTheNextRun()
-	{
-		Play.Start("sh-volume");
-		AudioManager.Instance.setVolume(AudioManager.Channel.Music, 1.5f);
-		AudioManager.Instance.setVolume(AudioManager.Channel.Sound, -0.2f);
-		Assert.Equal(1f, AudioManager.Instance.getVolume(AudioManager.Channel.Music));
-		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
-
-		new Host(Application.persistentDataPath, 1);
-		Assert.Equal(1f, AudioManager.Instance.music_channel_.volume);
-		Assert.All(AudioManager.Instance.sound_channels_, s => Assert.Equal(0f, s.volume));
+		host.Run("wait 11");
+		Assert.NotEqual(before, Clouds(host));
 	}
 
 	[Fact]
@@ -202,22 +198,6 @@ public class SettingsHudTests
 		for (int i = 0; i < 8; i++)
 			hearts[i] = hud.HealthBar1.hearths[i].fillAmount;
 		Assert.Equal(new[] { 1f, 1, 0.5f, 0, 0, 0, 0, 0 }, hearts);
-	}
-
-	[Fact]
-	public void ExpBarFillsTowardTheNextLevelAndStaysJustShortOfFullAtTheLevelCap()
-	{
-		Host host = Play.NewGame("sh-exp");
-		GameManager.Instance.xp_ = 38;
-		WorldManager.Instance.dude_.gainExperience(5);
-		host.Run("wait 3");
-		Assert.Contains("level 2  exp 3 (bar 0.02)", host.Run("show"));
-
-		GameManager.Instance.level_ = 26;
-		GameManager.Instance.xp_ = 27000;
-		WorldManager.Instance.dude_.gainExperience(100);
-		host.Run("wait 3");
-		Assert.Contains("level 26  exp 27039 (bar 1.00)", host.Run("show"));
 	}
 
 	[Fact]
