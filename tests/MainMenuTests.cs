@@ -23,6 +23,9 @@ public class MainMenuTests
 		GameManager.Instance.level_ = 3;
 		GameManager.Instance.health_ = 120;
 		GameManager.Instance.saveGame();
+		GameManager.Instance.currentGameSlot = 2;
+		GameManager.Instance.health_ = 0;
+		GameManager.Instance.saveGame();
 		host.Run("press MainMenuButton");
 		host.Run("wait 1");
 
@@ -30,6 +33,6 @@ public class MainMenuTests
 		menu = host.Run("show");
 		Assert.Contains("slot 0: saved game  \"DAY 1\"  no NG+  health bars: max 1.00, now 1.00 1.00 0.50", menu);
 		Assert.Contains("slot 1: saved game  \"DAY 1\" \"2\"  NG+ 2  health bars: max 0.63, now 1.00 0.50 0.00", menu);
-		Assert.Contains("slot 2: new game", menu);
+		Assert.Contains("slot 2: saved game  \"DAY 1\" \"2\"  NG+ 2  health bars: max 0.63, now 0.00 0.00 0.00", menu);
 	}
 }

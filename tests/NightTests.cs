@@ -186,12 +186,16 @@ public class NightTests
 		Assert.Equal(3, inventory.bombs_);
 		Assert.Equal(1, inventory.dragon_stone_);
 		Assert.Equal(4, inventory.gems_);
-		World.spawnTreasure(new Vector3(4, 0, 0), Inventory.InventoryItem.HealthPotion);
+		World.spawnTreasure(new Vector3(4, 0, 0), Inventory.InventoryItem.Armor_Pack);
 		host.Run("wait 0.1");
 		World.changePhase();
-		Assert.Equal(1, inventory.health_potions_);
+		Assert.Equal(1, inventory.armor_packs_);
 		host.Run("wait 0.1");
 		Assert.Contains("entities: none", host.Run("show"));
+		// What dawn takes is discovered, so the next night shows its button.
+		World.changePhase();
+		host.Run("wait 3");
+		Assert.Matches("items: .*armor pack", host.Run("show"));
 	}
 
 	[Fact]

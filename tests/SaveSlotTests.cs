@@ -118,6 +118,9 @@ public class SaveSlotTests
 		Assert.True(Saved(0));
 		Assert.Contains("slot 0: saved game", menu);
 		Assert.Contains("slot 1: new game  [press NewGame 0]", menu);
+		// The deleted game was the one played last: quitting does not save it again.
+		host.Run("quit");
+		Assert.False(Saved(1));
 	}
 
 	[Fact]
