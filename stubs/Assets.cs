@@ -14,7 +14,6 @@ namespace UnityEngine
 		/// <summary>The host's call: registers an asset (a template) under its path.</summary>
 		public static void Register(string path, Object asset) { assets_[path] = asset; }
 		public static Object Load(string path) { return assets_.TryGetValue(path, out Object o) ? o : null; }
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 
 	public static class PlayerPrefs
@@ -92,24 +91,18 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public int sortingOrder;
 		public Material sharedMaterial;
 		[NonSerialized] Material material_;
 
 		/// <summary>The renderer's own copy of its shared material, made at first use, as in Unity.</summary>
-		public Material material
-		{
-			get { return material_ ?? (material_ = new Material(sharedMaterial)); }
-			set { material_ = value; }
-		}
+		public Material material { get { return material_ ?? (material_ = new Material(sharedMaterial)); } }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
 	}
 
 	public class AudioClip : Object

@@ -7,13 +7,10 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 61 }
+	public enum HideFlags { HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public class UnityException : Exception
-	{
-		public UnityException(string message) : base(message) { }
-	}
+	public class UnityException : Exception { }
 
 	public class Object
 	{
@@ -31,13 +28,11 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation); }
 
-		public static void Destroy(Object obj) { Engine.DestroyLater(obj, 0); }
-		public static void Destroy(Object obj, float t) { Engine.DestroyLater(obj, t); }
+		public static void Destroy(Object obj) { Engine.DestroyLater(obj); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
@@ -50,7 +45,6 @@ namespace UnityEngine
 							return c;
 			return null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 	}
 
 	public class GameObject : Object
@@ -58,7 +52,6 @@ namespace UnityEngine
 		[NonSerialized] internal List<Component> components_ = new List<Component>();
 		[NonSerialized] internal bool active_ = true;
 		[NonSerialized] internal bool template_;
-		[NonSerialized] internal bool awoken_;
 		public int layer;
 		public string tag = "Untagged";
 
@@ -68,11 +61,6 @@ namespace UnityEngine
 			this.name = name;
 			components_.Add(new Transform { gameObject_ = this });
 			Engine.Register(this);
-		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
 		}
 
 		public Transform transform { get { return (Transform)components_[0]; } }
@@ -159,7 +147,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
@@ -178,16 +165,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return gameObject_; } }
 		public Transform transform { get { return gameObject_.transform; } }
 		public override string name { get { return gameObject_.name; } set { gameObject_.name = value; } }
-		public string tag { get { return gameObject_.tag; } set { gameObject_.tag = value; } }
 
-		public Component GetComponent(Type type) { return gameObject_.GetComponent(type); }
 		public T GetComponent<T>() { return gameObject_.GetComponent<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject_.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject_.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject_.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { gameObject_.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { gameObject_.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject_.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -235,10 +218,8 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName_ == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine_ == routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 
 		public void Invoke(string methodName, float time) { Engine.invokes_.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time }); }
-		public void CancelInvoke() { Engine.invokes_.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Engine.invokes_.RemoveAll(i => i.owner == this && i.method == methodName); }
 
 	}
@@ -253,7 +234,7 @@ namespace UnityEngine
 		static List<GameObject> objects_ = new List<GameObject>();
 		static List<Coroutine> coroutines_ = new List<Coroutine>();
 		internal static List<Invocation> invokes_ = new List<Invocation>();
-		static List<KeyValuePair<Object, float>> destroys_ = new List<KeyValuePair<Object, float>>();
+		static List<Object> destroys_ = new List<Object>();
 		static Dictionary<(Type, string), MethodInfo> methods_ = new Dictionary<(Type, string), MethodInfo>();
 		internal static bool loading_;
 		internal static event Action<float, float> OnStep;
@@ -326,9 +307,9 @@ namespace UnityEngine
 				if (mb.started_ && mb.enabled_)
 					Call(mb, "LateUpdate", null);
 			RunCoroutines(true);
-			foreach (var d in destroys_.ToArray())
-				if (d.Value <= Time.time && destroys_.Remove(d))
-					DestroyNow(d.Key);
+			foreach (Object d in destroys_.ToArray())
+				if (destroys_.Remove(d))
+					DestroyNow(d);
 		}
 
 		static List<MonoBehaviour> Live()
@@ -482,10 +463,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void DestroyLater(Object obj, float t)
+		internal static void DestroyLater(Object obj)
 		{
 			if ((object)obj != null)
-				destroys_.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+				destroys_.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -725,6 +706,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 }

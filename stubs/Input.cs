@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public struct Touch
 	{
@@ -84,9 +84,7 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; set; }
-		public Vector2 point { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static class Physics2D
@@ -100,7 +98,7 @@ namespace UnityEngine
 					{
 						Bounds b = box.bounds;
 						if (box.enabled && origin.x >= b.min.x && origin.x <= b.max.x && origin.y >= b.min.y && origin.y <= b.max.y)
-							return new RaycastHit2D { collider = box, point = origin };
+							return new RaycastHit2D { collider = box };
 					}
 			return new RaycastHit2D();
 		}

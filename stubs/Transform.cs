@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		[System.NonSerialized] internal Transform parent_;
@@ -67,12 +65,8 @@ namespace UnityEngine
 				Engine.Deactivate(before);
 		}
 
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
+		/// <summary>Moves in the object's own space, as Unity's default Space.Self does.</summary>
+		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 
 		public int childCount { get { return children_.Count; } }
 		public Transform GetChild(int index) { return children_[index]; }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI and events: Image, Text, Button, Slider and CanvasGroup keep their state;
-// a UnityEvent holds persistent calls (target, method name, optional argument) and runtime listeners.
+// a UnityEvent holds persistent calls (target, method name, optional argument).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -50,26 +50,12 @@ namespace UnityEngine.Events
 
 	public class UnityEvent : UnityEventBase
 	{
-		[NonSerialized] List<Action> listeners_ = new List<Action>();
-		public void AddListener(Action call) { listeners_.Add(call); }
-		public void Invoke()
-		{
-			InvokePersistent(null);
-			foreach (Action a in listeners_.ToArray())
-				a();
-		}
+		public void Invoke() { InvokePersistent(null); }
 	}
 
 	public class UnityEvent<T> : UnityEventBase
 	{
-		[NonSerialized] List<Action<T>> listeners_ = new List<Action<T>>();
-		public void AddListener(Action<T> call) { listeners_.Add(call); }
-		public void Invoke(T value)
-		{
-			InvokePersistent(value);
-			foreach (Action<T> a in listeners_.ToArray())
-				a(value);
-		}
+		public void Invoke(T value) { InvokePersistent(value); }
 	}
 }
 
@@ -82,7 +68,6 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public Sprite sprite;
 		public float fillAmount = 1.0f;
 	}
 

@@ -38,7 +38,7 @@ public class ItemsSpellsDragonTests
 		Game.inventory_.dragon_stone_ = 1;
 		Game.inventory_.useItem(Inventory.InventoryItem.CallDragon);
 		host.Run("wait 7");
-		return Object.FindObjectOfType<Dragon>();
+		return (Dragon)Object.FindObjectOfType(typeof(Dragon));
 	}
 
 	// ---- One short run per job
@@ -58,11 +58,11 @@ public class ItemsSpellsDragonTests
 
 		Monster rat = Spawn(Monster.MonsterType.Rat, 3f), demon = Spawn(Monster.MonsterType.Demon, -3f);
 		host.Run("press ItemBomb");
-		Assert.True(Object.FindObjectOfType<BombExplosion>() != null);
+		Assert.True(Object.FindObjectOfType(typeof(BombExplosion)) != null);
 		Assert.Equal(-16, rat.hp);
 		Assert.Equal(4, demon.hp);
 		host.Run("wait 1");
-		Assert.True(Object.FindObjectOfType<BombExplosion>() == null);
+		Assert.True(Object.FindObjectOfType(typeof(BombExplosion)) == null);
 
 		Game.health_ = 5;
 		host.Run("press ItemPotion");
@@ -108,7 +108,7 @@ public class ItemsSpellsDragonTests
 		Assert.True(demon.wiped_);
 		Assert.Equal("1", Game.getStat("killed"));
 		Assert.False(demon);
-		Dragon dragon = Object.FindObjectOfType<Dragon>();
+		Dragon dragon = (Dragon)Object.FindObjectOfType(typeof(Dragon));
 		Assert.True(dragon.hostile_);
 		for (int i = 0; i < 64; i++)
 		{
@@ -151,7 +151,7 @@ public class ItemsSpellsDragonTests
 		Assert.Equal(4, rat.hp);
 		Assert.Equal(5, Game.health_);
 		Assert.Equal(0, World.dude_.current_sword_);
-		Assert.True(Object.FindObjectOfType<BombExplosion>() == null);
+		Assert.True(Object.FindObjectOfType(typeof(BombExplosion)) == null);
 	}
 
 	[Fact]

@@ -62,7 +62,7 @@ public class SettingsHudTests
 
 		host.Run("press SettingsButton");
 		host.Run("press PauseButton");
-		Assert.False(Object.FindObjectOfType<PausePanel>().isPaused);
+		Assert.False(((PausePanel)Object.FindObjectOfType(typeof(PausePanel))).isPaused);
 		host.Run("press SettingsButton");
 		Assert.Equal(1f, Time.timeScale);
 	}
@@ -179,7 +179,7 @@ public class SettingsHudTests
 	public void HealthFillsThreeBarsOfEightyAndTheOutlineHasAHeartPerTenMaxHealth()
 	{
 		Host host = Play.NewGame("sh-hearts");
-		PlayerStatusManager hud = Object.FindObjectOfType<PlayerStatusManager>();
+		PlayerStatusManager hud = (PlayerStatusManager)Object.FindObjectOfType(typeof(PlayerStatusManager));
 		int[][] cases = { new[] { 3, 50, 25 }, new[] { 8, 100, 100 }, new[] { 20, 220, 170 } };
 		foreach (int[] c in cases)
 		{
@@ -227,7 +227,7 @@ public class SettingsHudTests
 		WorldManager.Instance.changePhase();
 		Building smith = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Stone);
 		Building sawmill = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Wood);
-		PlayerStatusManager hud = Object.FindObjectOfType<PlayerStatusManager>();
+		PlayerStatusManager hud = (PlayerStatusManager)Object.FindObjectOfType(typeof(PlayerStatusManager));
 		// Blacksmith level, Sawmill level, sword look, shield look.
 		int[][] cases = { new[] { 1, 0, 0, 0 }, new[] { 2, 4, 1, 1 }, new[] { 4, 1, 1, 0 }, new[] { 5, 2, 2, 1 } };
 		foreach (int[] c in cases)
