@@ -1,4 +1,4 @@
-// Replacement for DOTween: DOMoveX tweens with an ease, an unscaled-time option, a completion callback and pause/play of all, stepped by the engine stand-in's frame.
+// Replacement for DOTween: linear DOMoveX tweens with an unscaled-time option, a completion callback and pause/play of all, stepped by the engine stand-in's frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,7 +7,8 @@ namespace DG.Tweening
 {
 	public delegate void TweenCallback();
 
-	public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+	/// <summary>The one ease the game names.</summary>
+	public enum Ease { Linear }
 
 	/// <summary>Tweens being played; each steps once a frame until it completes or its target is destroyed.</summary>
 	public static class DOTween
@@ -75,7 +76,6 @@ namespace DG.Tweening
 		internal Action<float> setter_;
 		internal float to_, duration_, from_, elapsed_;
 		internal bool snapping_, started_, paused_, killed_, independent_;
-		internal Ease ease_ = Ease.OutQuad;
 		internal TweenCallback onComplete_;
 
 		/// <summary>Moves time on by dt; returns true once the end value is reached.</summary>
@@ -88,20 +88,9 @@ namespace DG.Tweening
 			}
 			elapsed_ += dt;
 			float t = duration_ > 0f ? Mathf.Clamp01(elapsed_ / duration_) : 1f;
-			float value = from_ + (to_ - from_) * Eased(t);
+			float value = from_ + (to_ - from_) * t;
 			setter_(snapping_ ? Mathf.Round(value) : value);
 			return t >= 1f;
-		}
-
-		float Eased(float t)
-		{
-			switch (ease_)
-			{
-				case Ease.Linear: return t;
-				case Ease.InQuad: return t * t;
-				case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-				default: return 1f - (1f - t) * (1f - t);
-			}
 		}
 	}
 
@@ -109,11 +98,8 @@ namespace DG.Tweening
 
 	public static class TweenSettingsExtensions
 	{
-		public static T SetEase<T>(this T t, Ease ease) where T : Tween
-		{
-			t.ease_ = ease;
-			return t;
-		}
+		/// <summary>Linear, the only ease there is here.</summary>
+		public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
 
 		/// <summary>True: the tween runs on unscaled time, ignoring Time.timeScale.</summary>
 		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween

@@ -13,21 +13,8 @@ using UnityEngine;
 /// </summary>
 public class iTween
 {
-	/// <summary>Families in threes (in, out, in-out), in the order of the curves in EaseIn.</summary>
-	public enum EaseType
-	{
-		easeInQuad, easeOutQuad, easeInOutQuad,
-		easeInCubic, easeOutCubic, easeInOutCubic,
-		easeInQuart, easeOutQuart, easeInOutQuart,
-		easeInQuint, easeOutQuint, easeInOutQuint,
-		easeInSine, easeOutSine, easeInOutSine,
-		easeInExpo, easeOutExpo, easeInOutExpo,
-		easeInCirc, easeOutCirc, easeInOutCirc,
-		easeInBounce, easeOutBounce, easeInOutBounce,
-		easeInBack, easeOutBack, easeInOutBack,
-		easeInElastic, easeOutElastic, easeInOutElastic,
-		linear
-	}
+	/// <summary>The curves the game names, and easeOutExpo, iTween's default.</summary>
+	public enum EaseType { easeOutExpo, easeInBack, easeOutElastic, linear }
 
 	enum Kind { Move, Scale, Rotate, Value, Fade, Shake }
 
@@ -67,8 +54,7 @@ public class iTween
 		delay_ = Float("delay", 0f);
 		local_ = args_["islocal"] is bool local && local;
 		unscaled_ = args_["ignoretimescale"] is bool unscaled && unscaled;
-		object ease = args_["easetype"];
-		ease_ = ease is EaseType type ? type : ease is string name ? (EaseType)Enum.Parse(typeof(EaseType), name, true) : EaseType.easeOutExpo;
+		ease_ = args_["easetype"] is EaseType ease ? ease : EaseType.easeOutExpo;
 		tweens_.Add(this);
 	}
 
@@ -295,50 +281,14 @@ public class iTween
 	{
 		if (type == EaseType.linear || t <= 0f || t >= 1f)
 			return Mathf.Clamp01(t);
-		int family = (int)type / 3;
-		switch ((int)type % 3)
+		switch (type)
 		{
-			case 0:
-				return EaseIn(family, t, false);
-			case 1:
-				return 1f - EaseIn(family, 1f - t, false);
+			case EaseType.easeInBack:
+				return t * t * ((1.70158f + 1f) * t - 1.70158f);
+			case EaseType.easeOutElastic:
+				return 1f + Mathf.Pow(2f, -10f * t) * Mathf.Sin((t - 0.3f / 4f) * 2f * Mathf.PI / 0.3f);
 			default:
-				return t < 0.5f ? EaseIn(family, 2f * t, true) / 2f : 1f - EaseIn(family, 2f - 2f * t, true) / 2f;
+				return 1f - Mathf.Pow(2f, -10f * t);
 		}
-	}
-
-	/// <summary>The ease-in curve of a family; out and in-out mirror it. In-out back and elastic are wider.</summary>
-	static float EaseIn(int family, float t, bool inOut)
-	{
-		switch (family)
-		{
-			case 0: return t * t;
-			case 1: return t * t * t;
-			case 2: return t * t * t * t;
-			case 3: return t * t * t * t * t;
-			case 4: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case 5: return Mathf.Pow(2f, 10f * (t - 1f));
-			case 6: return 1f - Mathf.Sqrt(1f - t * t);
-			case 7: return 1f - BounceOut(1f - t);
-			case 8:
-				float s = inOut ? 1.70158f * 1.525f : 1.70158f;
-				return t * t * ((s + 1f) * t - s);
-			default:
-				float period = inOut ? 0.45f : 0.3f;
-				return -Mathf.Pow(2f, 10f * (t - 1f)) * Mathf.Sin((t - 1f - period / 4f) * 2f * Mathf.PI / period);
-		}
-	}
-
-	/// <summary>Four parabolic arcs, each bounce lower than the one before (in units of 1/2.75 of the time).</summary>
-	static float BounceOut(float t)
-	{
-		t *= 2.75f;
-		if (t < 1f)
-			return t * t;
-		if (t < 2f)
-			return (t - 1.5f) * (t - 1.5f) + 0.75f;
-		if (t < 2.5f)
-			return (t - 2.25f) * (t - 2.25f) + 0.9375f;
-		return (t - 2.625f) * (t - 2.625f) + 0.984375f;
 	}
 }
