@@ -33,7 +33,7 @@ public static class ES2
 	static readonly Dictionary<Type, string> BuiltInNames = new Dictionary<Type, string>
 	{
 		{ typeof(bool), "bool" }, { typeof(int), "int" }, { typeof(float), "float" },
-		{ typeof(byte), "byte" }, { typeof(string), "string" }, { typeof(Vector2), "Vector2" },
+		{ typeof(string), "string" }, { typeof(Vector2), "Vector2" },
 		{ typeof(Rect), "Rect" }, { typeof(Texture2D), "Texture2D" },
 	};
 
@@ -105,8 +105,7 @@ public static class ES2
 	{
 		int query = path.IndexOf('?');
 		file = Path.Combine(Application.persistentDataPath, query < 0 ? path : path.Substring(0, query));
-		tag = query < 0 ? null : path.Substring(query + 1).Split('&')
-			.Where(p => p.StartsWith("tag=", StringComparison.Ordinal)).Select(p => p.Substring(4)).FirstOrDefault();
+		tag = query < 0 ? null : path.Substring(query + "?tag=".Length);
 	}
 
 	static int FindLine(IList<string> lines, string tag)
@@ -129,12 +128,9 @@ public static class ES2
 	/// <summary>The ES2Type in the loaded assemblies that handles a type, or null.</summary>
 	internal static ES2Type TypeFor(Type type)
 	{
-		lock (es2Types)
-		{
-			if (!es2Types.ContainsKey(type))
-				FindES2Types(); // an assembly loaded since the last search may hold it
-			return es2Types.TryGetValue(type, out ES2Type es2Type) ? es2Type : null;
-		}
+		if (!es2Types.ContainsKey(type))
+			FindES2Types(); // an assembly loaded since the last search may hold it
+		return es2Types.TryGetValue(type, out ES2Type es2Type) ? es2Type : null;
 	}
 
 	static void FindES2Types()
@@ -254,7 +250,7 @@ public static class ES2
 			case Vector2 v: return Numbers(v.x, v.y);
 			case Rect r: return Numbers(r.x, r.y, r.width, r.height);
 			case Texture2D t: return Numbers(t.width, t.height);
-			default: return Convert.ToString(value, Inv); // int, float, byte, string
+			default: return Convert.ToString(value, Inv); // int, float, string
 		}
 	}
 
@@ -382,7 +378,6 @@ public class ES2Writer
 			case bool b: writer.Write(b); break;
 			case int i: writer.Write(i); break;
 			case float f: writer.Write(f); break;
-			case byte b: writer.Write(b); break;
 			case string s: writer.Write(s); break;
 			case Vector2 v: writer.Write(v.x); writer.Write(v.y); break;
 			case Rect r: writer.Write(r.x); writer.Write(r.y); writer.Write(r.width); writer.Write(r.height); break;
@@ -425,7 +420,6 @@ public class ES2Reader
 		if (type == typeof(bool)) return reader.ReadBoolean();
 		if (type == typeof(int)) return reader.ReadInt32();
 		if (type == typeof(float)) return reader.ReadSingle();
-		if (type == typeof(byte)) return reader.ReadByte();
 		if (type == typeof(string)) return reader.ReadString();
 		if (type == typeof(Vector2)) return new Vector2(reader.ReadSingle(), reader.ReadSingle());
 		if (type == typeof(Rect)) return new Rect(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
