@@ -1,271 +1,122 @@
-// Stand-in for Unity's maths types (Vector2/3, Quaternion, Color, Rect, Bounds, Mathf, Random): plain C#, written from Unity's documented behaviour.
+// Stand-in for Unity's maths types (Vector2/3, Quaternion, Color, Rect, Bounds, Mathf, Random): the members the game
+// calls, written from Unity's documented behaviour.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
 	public struct Vector2
 	{
-		public float x;
-		public float y;
+		public float x, y;
 
-		public Vector2(float x, float y)
-		{
-			this.x = x;
-			this.y = y;
-		}
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-		public static Vector2 zero => new Vector2(0f, 0f);
-		public static Vector2 one => new Vector2(1f, 1f);
-		public static Vector2 up => new Vector2(0f, 1f);
-		public static Vector2 down => new Vector2(0f, -1f);
-		public static Vector2 left => new Vector2(-1f, 0f);
-		public static Vector2 right => new Vector2(1f, 0f);
+		public static Vector2 zero { get { return new Vector2(0, 0); } }
+		public static Vector2 one { get { return new Vector2(1, 1); } }
 
-		public float sqrMagnitude => x * x + y * y;
-		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+		public float sqrMagnitude { get { return x * x + y * y; } }
 
-		public Vector2 normalized
-		{
-			get
-			{
-				float mag = magnitude;
-				return mag > 1E-05f ? this / mag : zero;
-			}
-		}
-
-		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-		public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-
+		/// <summary>From a to b; t is clamped to 0..1.</summary>
 		public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
 
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 toTarget = target - current;
-			float sqrDist = toTarget.sqrMagnitude;
-			if (sqrDist == 0f || (maxDistanceDelta >= 0f && sqrDist <= maxDistanceDelta * maxDistanceDelta))
-			{
-				return target;
-			}
-			return current + toTarget / (float)Math.Sqrt(sqrDist) * maxDistanceDelta;
-		}
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 
-		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
-		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
-		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+		/// <summary>As Unity documents: true when the vectors lie within a distance of 1e-5 of each other.</summary>
+		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-5f * 1e-5f; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public override bool Equals(object o) { return o is Vector2 v && x == v.x && y == v.y; }
+		public override int GetHashCode() { return HashCode.Combine(x, y); }
 
-		// Unity compares vectors approximately: equal when the squared distance is below 1e-5 squared.
-		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-
-		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
-
-		public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
-		public override int GetHashCode() => HashCode.Combine(x, y);
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-		}
+		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 	}
 
 	public struct Vector3
 	{
-		public float x;
-		public float y;
-		public float z;
+		public float x, y, z;
 
-		public Vector3(float x, float y, float z)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-		}
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-		public static Vector3 zero => new Vector3(0f, 0f, 0f);
-		public static Vector3 one => new Vector3(1f, 1f, 1f);
-		public static Vector3 up => new Vector3(0f, 1f, 0f);
-		public static Vector3 down => new Vector3(0f, -1f, 0f);
-		public static Vector3 left => new Vector3(-1f, 0f, 0f);
-		public static Vector3 right => new Vector3(1f, 0f, 0f);
-		public static Vector3 forward => new Vector3(0f, 0f, 1f);
-		public static Vector3 back => new Vector3(0f, 0f, -1f);
+		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
+		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
+		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
+		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
+		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
-		public float sqrMagnitude => x * x + y * y + z * z;
-		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
+		/// <summary>Length 1 in the same direction; a vector too short to normalize gives zero.</summary>
+		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		public void Normalize() { this = normalized; }
+		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 
-		public Vector3 normalized
-		{
-			get
-			{
-				float mag = magnitude;
-				return mag > 1E-05f ? this / mag : zero;
-			}
-		}
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
+		/// <summary>Component by component.</summary>
+		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
-		public void Normalize()
-		{
-			this = normalized;
-		}
-
-		public void Set(float newX, float newY, float newZ)
-		{
-			x = newX;
-			y = newY;
-			z = newZ;
-		}
-
-		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-
-		public static Vector3 Cross(Vector3 a, Vector3 b)
-		{
-			return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-		}
-
-		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-		}
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 toTarget = target - current;
-			float sqrDist = toTarget.sqrMagnitude;
-			if (sqrDist == 0f || (maxDistanceDelta >= 0f && sqrDist <= maxDistanceDelta * maxDistanceDelta))
-			{
-				return target;
-			}
-			return current + toTarget / (float)Math.Sqrt(sqrDist) * maxDistanceDelta;
-		}
-
-		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
-		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-
-		// Unity compares vectors approximately: equal when the squared distance is below 1e-5 squared.
-		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
-		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
-		public override bool Equals(object other) => other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
-		public override int GetHashCode() => HashCode.Combine(x, y, z);
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-		}
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 	}
 
 	public struct Quaternion
 	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
+		public float x, y, z, w;
 
-		public Quaternion(float x, float y, float z, float w)
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+
+		/// <summary>A turn of angle degrees about axis.</summary>
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-			this.w = w;
+			Vector3 n = axis.normalized;
+			float half = angle * Mathf.Deg2Rad / 2, s = Mathf.Sin(half);
+			return new Quaternion(n.x * s, n.y * s, n.z * s, Mathf.Cos(half));
 		}
 
-		public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+		/// <summary>Degrees; as Unity documents, z degrees about the z axis, then x about the x axis, then y about the y axis.</summary>
+		public static Quaternion Euler(float x, float y, float z) { return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward); }
+		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-		// Degrees. Unity applies Z first, then X, then Y (each about the fixed world axes): q = qy * qx * qz.
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-		}
-
-		public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-		// Degrees, each in [0, 360), inverting Euler's Z-X-Y convention.
+		/// <summary>The angles Euler would take to build this rotation, each in degrees from 0 up to 360.</summary>
 		public Vector3 eulerAngles
 		{
 			get
 			{
-				// Rotation-matrix terms of R = Ry * Rx * Rz, worked in double for accuracy near +-90 degrees of X.
-				double sinX = 2.0 * ((double)w * x - (double)y * z);
-				double m10 = 2.0 * ((double)x * y + (double)w * z);
-				double m11 = 1.0 - 2.0 * ((double)x * x + (double)z * z);
-				double cosX = Math.Sqrt(m10 * m10 + m11 * m11);
-				double ex = Math.Atan2(sinX, cosX);
-				double ey;
-				double ez;
-				if (cosX < 1E-06)
-				{
-					// Gimbal lock: Y and Z turn about the same axis, so put all of it in Y.
-					ey = Math.Atan2(-2.0 * ((double)x * z - (double)w * y), 1.0 - 2.0 * ((double)y * y + (double)z * z));
-					ez = 0.0;
-				}
+				// Read back from the rotation matrix of y * x * z: its row 1, column 2 is -sin x.
+				float sinX = Mathf.Clamp(2 * (w * x - y * z), -1, 1);
+				float ex = Mathf.Asin(sinX), ey, ez = 0;
+				if (Mathf.Abs(sinX) > 0.999999f)
+					ey = Mathf.Atan2(2 * (w * y - x * z), 1 - 2 * (y * y + z * z)); // x at +-90: y and z turn about one axis, all put in y
 				else
 				{
-					ey = Math.Atan2(2.0 * ((double)x * z + (double)w * y), 1.0 - 2.0 * ((double)x * x + (double)y * y));
-					ez = Math.Atan2(m10, m11);
+					ey = Mathf.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
+					ez = Mathf.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
 				}
-				return new Vector3(WrapDegrees(ToDegrees(ex)), WrapDegrees(ToDegrees(ey)), WrapDegrees(ToDegrees(ez)));
-			}
-			set
-			{
-				this = Euler(value);
+				return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
 			}
 		}
 
-		private static float ToDegrees(double radians) => (float)(radians * 180.0 / Math.PI);
-
-		private static float WrapDegrees(float angle)
+		static float Degrees(float radians)
 		{
-			angle %= 360f;
-			if (angle < 0f)
-			{
-				angle += 360f;
-			}
-			// Also turns -0 into 0.
-			return angle >= 360f || angle == 0f ? 0f : angle;
+			float d = radians * Mathf.Rad2Deg;
+			if (d < 0)
+				d += 360;
+			return d >= 360 || d == 0 ? 0 : d;
 		}
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
-		{
-			Vector3 n = axis.normalized;
-			double half = angle * Mathf.Deg2Rad * 0.5;
-			float s = (float)Math.Sin(half);
-			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-		}
+		/// <summary>The opposite turn (rotations are unit quaternions, so the conjugate).</summary>
+		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Inverse(Quaternion q)
-		{
-			float sqrNorm = Dot(q, q);
-			if (sqrNorm <= 0f)
-			{
-				return q;
-			}
-			return new Quaternion(-q.x / sqrNorm, -q.y / sqrNorm, -q.z / sqrNorm, q.w / sqrNorm);
-		}
-
+		/// <summary>The turn b, then a.</summary>
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{
 			return new Quaternion(
@@ -275,257 +126,89 @@ namespace UnityEngine
 				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 		}
 
+		/// <summary>v turned by q: v + 2w (u x v) + 2 u x (u x v), with u = (x, y, z).</summary>
 		public static Vector3 operator *(Quaternion q, Vector3 v)
 		{
-			// v' = v + 2w(u x v) + 2u x (u x v), with u the vector part of q.
-			Vector3 u = new Vector3(q.x, q.y, q.z);
-			Vector3 t = 2f * Vector3.Cross(u, v);
+			Vector3 u = new Vector3(q.x, q.y, q.z), t = 2 * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
-		}
-
-		// Unity treats rotations as equal when their dot product is within 1e-6 of 1.
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-		public override bool Equals(object other) => other is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 		}
 	}
 
 	public struct Color
 	{
-		public float r;
-		public float g;
-		public float b;
-		public float a;
+		public float r, g, b, a;
 
-		public Color(float r, float g, float b, float a)
-		{
-			this.r = r;
-			this.g = g;
-			this.b = b;
-			this.a = a;
-		}
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
-		public Color(float r, float g, float b) : this(r, g, b, 1f)
-		{
-		}
-
-		public static Color white => new Color(1f, 1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f, 1f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
-		public static Color red => new Color(1f, 0f, 0f, 1f);
-		public static Color green => new Color(0f, 1f, 0f, 1f);
-		public static Color blue => new Color(0f, 0f, 1f, 1f);
-		public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color grey => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color cyan => new Color(0f, 1f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f, 1f);
-
-		public static Color Lerp(Color a, Color b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-		}
-
-		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-		public static Color operator *(Color a, float d) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-		public static Color operator *(float d, Color a) => new Color(a.r * d, a.g * d, a.b * d, a.a * d);
-
-		// Unity compares colours like 4D vectors: equal when the squared distance is below 1e-5 squared.
-		public static bool operator ==(Color a, Color b)
-		{
-			float dr = a.r - b.r;
-			float dg = a.g - b.g;
-			float db = a.b - b.b;
-			float da = a.a - b.a;
-			return dr * dr + dg * dg + db * db + da * da < 9.99999944E-11f;
-		}
-
-		public static bool operator !=(Color a, Color b) => !(a == b);
-
-		public override bool Equals(object other) => other is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
-		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-		}
+		public static Color white { get { return new Color(1, 1, 1, 1); } }
+		public static Color black { get { return new Color(0, 0, 0, 1); } }
+		public static Color magenta { get { return new Color(1, 0, 1, 1); } }
 	}
 
 	public struct Rect
 	{
-		public float x;
-		public float y;
-		public float width;
-		public float height;
+		public float x, y, width, height;
 
-		public Rect(float x, float y, float width, float height)
-		{
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
-		}
-
-		public float xMin => x;
-		public float xMax => x + width;
-		public float yMin => y;
-		public float yMax => y + height;
-		public Vector2 position => new Vector2(x, y);
-		public Vector2 size => new Vector2(width, height);
-		public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-		public Vector2 min => new Vector2(xMin, yMin);
-		public Vector2 max => new Vector2(xMax, yMax);
-
-		// Unity's test is inclusive of the min edges and exclusive of the max edges.
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-		}
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 
 	public struct Bounds
 	{
-		public Vector3 center;
-		public Vector3 extents;
+		public Vector3 center, extents;
 
-		public Bounds(Vector3 center, Vector3 size)
-		{
-			this.center = center;
-			extents = size * 0.5f;
-		}
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
 
-		public Vector3 size
-		{
-			get => extents * 2f;
-			set => extents = value * 0.5f;
-		}
-
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
-		public override string ToString()
-		{
-			return "Center: " + center + ", Extents: " + extents;
-		}
+		public Vector3 size { get { return extents * 2; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float Epsilon = float.Epsilon;
-		public const float Deg2Rad = PI * 2f / 360f;
-		public const float Rad2Deg = 1f / Deg2Rad;
+		public const float Deg2Rad = PI / 180;
+		public const float Rad2Deg = 180 / PI;
 
-		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int value) => Math.Abs(value);
-		public static float Min(float a, float b) => a < b ? a : b;
-		public static int Min(int a, int b) => a < b ? a : b;
-		public static float Max(float a, float b) => a > b ? a : b;
-		public static int Max(int a, int b) => a > b ? a : b;
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Min(float a, float b) { return Math.Min(a, b); }
+		public static int Min(int a, int b) { return Math.Min(a, b); }
+		public static float Max(float a, float b) { return Math.Max(a, b); }
+		public static int Max(int a, int b) { return Math.Max(a, b); }
+		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+		public static float Clamp01(float value) { return Clamp(value, 0, 1); }
 
-		public static float Clamp(float value, float min, float max)
-		{
-			if (value < min)
-			{
-				return min;
-			}
-			return value > max ? max : value;
-		}
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Asin(float f) { return (float)Math.Asin(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 
-		public static int Clamp(int value, int min, int max)
-		{
-			if (value < min)
-			{
-				return min;
-			}
-			return value > max ? max : value;
-		}
-
-		public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
-
-		public static float Sqrt(float f) => (float)Math.Sqrt(f);
-		public static float Sin(float f) => (float)Math.Sin(f);
-		public static float Cos(float f) => (float)Math.Cos(f);
-		public static float Asin(float f) => (float)Math.Asin(f);
-		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
-		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-
-		public static float Floor(float f) => (float)Math.Floor(f);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
-		public static float Ceil(float f) => (float)Math.Ceiling(f);
-		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-
-		// Halfway values round to the even integer, as in Unity.
-		public static float Round(float f) => (float)Math.Round(f);
-		public static int RoundToInt(float f) => (int)Math.Round(f);
-
-		// Zero counts as positive: Sign(0) is 1.
-		public static float Sign(float f) => f >= 0f ? 1f : -1f;
-
-		public static bool Approximately(float a, float b)
-		{
-			return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-		}
-
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if (Math.Abs(target - current) <= maxDelta)
-			{
-				return target;
-			}
-			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Math.Abs(t - length);
-		}
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		/// <summary>A value halfway between two integers goes to the even one, as Unity documents.</summary>
+		public static float Round(float f) { return (float)Math.Round(f); }
+		/// <summary>1 for zero or more, -1 below zero, as Unity documents.</summary>
+		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
 	}
 
 	public static class Random
 	{
-		private static System.Random generator = new System.Random();
+		static System.Random generator_ = new System.Random();
 
-		public static void InitState(int seed)
-		{
-			generator = new System.Random(seed);
-		}
+		public static void InitState(int seed) { generator_ = new System.Random(seed); }
 
-		// In [0, 1], both ends included.
-		public static float value => generator.Next(0, (1 << 24) + 1) / (float)(1 << 24);
+		/// <summary>From 0 to 1, both included.</summary>
+		public static float value { get { return generator_.Next(0, (1 << 24) + 1) / (float)(1 << 24); } }
 
-		// Max is excluded; returns min when max <= min.
-		public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
+		/// <summary>min included, max excluded; min when max is not above it.</summary>
+		public static int Range(int min, int max) { return max <= min ? min : generator_.Next(min, max); }
 
-		// Both ends included.
-		public static float Range(float min, float max) => min + (max - min) * value;
+		/// <summary>Both ends included.</summary>
+		public static float Range(float min, float max) { return min + (max - min) * value; }
 	}
 }
