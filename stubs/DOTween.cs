@@ -56,7 +56,14 @@ namespace DG.Tweening
 					else if (tween.Advance(tween.independent_ ? unscaled : scaled))
 					{
 						Kill(tween);
-						tween.onComplete_?.Invoke();
+						try
+						{
+							tween.onComplete_?.Invoke();
+						}
+						catch (Exception e)
+						{
+							Engine.Report(e);
+						}
 					}
 				}
 		}

@@ -390,10 +390,13 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e)
 			{
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				Report(e.InnerException);
 			}
 			return true;
 		}
+
+		/// <summary>An exception thrown by script code goes to standard error, as to Unity's console, and the frame goes on.</summary>
+		internal static void Report(Exception e) { Console.Error.WriteLine(e); }
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
@@ -440,7 +443,19 @@ namespace UnityEngine
 			while (!co.done_)
 			{
 				IEnumerator top = co.stack_.Peek();
-				if (!top.MoveNext())
+				bool more;
+				try
+				{
+					more = top.MoveNext();
+				}
+				catch (Exception e)
+				{
+					Report(e); // the coroutine ends there
+					co.done_ = true;
+					coroutines_.Remove(co);
+					return;
+				}
+				if (!more)
 				{
 					co.stack_.Pop();
 					if (co.stack_.Count == 0)
