@@ -428,6 +428,8 @@ namespace UnityEngine
 				return Time.time < co.until_;
 			if (w is Coroutine inner)
 				return !inner.done_;
+			if (w is WaitForFixedUpdate)
+				return Time.deltaTime == 0; // no fixed step runs while time stands still
 			return false;
 		}
 
