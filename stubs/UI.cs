@@ -68,7 +68,9 @@ namespace UnityEngine.UI
 
 	public class Image : Graphic
 	{
-		public float fillAmount = 1.0f;
+		[SerializeField] float fillAmount_ = 1.0f;
+		/// <summary>Kept within 0 and 1, as in Unity.</summary>
+		public float fillAmount { get { return fillAmount_; } set { fillAmount_ = Mathf.Clamp01(value); } }
 	}
 
 	public class Text : Graphic
