@@ -12,14 +12,11 @@ public static class Program
 		for (int i = 0; i < args.Length; i++)
 		{
 			string arg = args[i];
-			if (arg == "--seed" || arg.StartsWith("--seed=", StringComparison.Ordinal))
+			if (arg == "--seed")
 			{
-				string value = arg == "--seed" ? (i + 1 < args.Length ? args[++i] : null) : arg.Substring("--seed=".Length);
-				if (value == null || !int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
+				if (i + 1 >= args.Length || !int.TryParse(args[++i], NumberStyles.Integer, CultureInfo.InvariantCulture, out seed))
 					return Usage("--seed needs a whole number");
 			}
-			else if (arg == "--help" || arg == "-h")
-				return Usage(null);
 			else if (arg.StartsWith("--", StringComparison.Ordinal) || saveDir != null)
 				return Usage("unexpected argument '" + arg + "'");
 			else
@@ -48,9 +45,8 @@ public static class Program
 
 	static int Usage(string problem)
 	{
-		if (problem != null)
-			Console.Error.WriteLine("start: " + problem);
+		Console.Error.WriteLine("start: " + problem);
 		Console.Error.WriteLine("usage: dotnet run --project start -- [SAVE_DIR] [--seed N]");
-		return problem == null ? 0 : 2;
+		return 2;
 	}
 }
