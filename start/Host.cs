@@ -261,7 +261,7 @@ public class Host
 			return "error: cannot slide: '" + words[2] + "' is not a number";
 		Slider slider = null;
 		foreach (Slider s in ScreenText.InHierarchyOrder<Slider>())
-			if (s.gameObject.name == words[1] && s.gameObject.activeInHierarchy && s.enabled && s.interactable)
+			if (s.gameObject.name == words[1] && ScreenText.Reachable(s))
 			{
 				slider = s;
 				break;

@@ -556,20 +556,21 @@ public static class Scene
 		spells.ItemPotionUsage2 = Make("ItemPotionUsage2", spells.ItemPotion.transform, 0, 0, false);
 		spells.ItemPotionUsage3 = Make("ItemPotionUsage3", spells.ItemPotion.transform, 0, 0, false);
 
-		// Settings: the camera and the panel slide in; the sliders set the volumes.
+		// Settings: the camera and the content with the controls slide in; the button that opens them stays.
 		GameObject settingsGo = Panel("SettingsPanel", ui);
 		SettingsPanel settings = settingsGo.AddComponent<SettingsPanel>();
 		settings.myCamAnimator = Animate(Make("CameraRig", settingsGo.transform, 0, 0), ShowHide("isShown", null, null));
 		settings.mySettinsAnimator = Animate(Make("SettingsContent", settingsGo.transform, 0, 0), ShowHide("isShown", null, null));
-		settings.music_slider_ = Make("MusicSlider", settingsGo.transform, 0, 0).AddComponent<Slider>();
+		Transform content = settings.mySettinsAnimator.transform;
+		settings.music_slider_ = Make("MusicSlider", content, 0, 0).AddComponent<Slider>();
 		settings.music_slider_.onValueChanged.AddPersistentListener(audio, "setMusicVolume", settings.music_slider_);
-		settings.fx_slider_ = Make("FxSlider", settingsGo.transform, 0, 0).AddComponent<Slider>();
+		settings.fx_slider_ = Make("FxSlider", content, 0, 0).AddComponent<Slider>();
 		settings.fx_slider_.onValueChanged.AddPersistentListener(audio, "setFXVolume", settings.fx_slider_);
 		Press(Make("SettingsButton", settingsGo.transform, 0, 0), settings, "toggleVisibleAnimator");
-		Press(Make("MainMenuButton", settingsGo.transform, 0, 0), settings, "goBackToMain");
-		GameObject difficulty = Make("DifficultyToggle", settingsGo.transform, 0, 0);
+		Press(Make("MainMenuButton", content, 0, 0), settings, "goBackToMain");
+		GameObject difficulty = Make("DifficultyToggle", content, 0, 0);
 		Animator difficultyAnimator = Animate(difficulty, Clip("isEasy", true, 0.3f, false), Clip("isEasy", false, 0.3f, false));
-		Press(Make("ExitButton", settingsGo.transform, 0, 0), Make("ExitGame", ui, 0, 0).AddComponent<ExitGame>(), "OnExitButtonPressed");
+		Press(Make("ExitButton", content, 0, 0), Make("ExitGame", ui, 0, 0).AddComponent<ExitGame>(), "OnExitButtonPressed");
 
 		GameObject pauseGo = Panel("PausePanel", ui);
 		PausePanel pause = pauseGo.AddComponent<PausePanel>();

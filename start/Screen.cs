@@ -68,15 +68,22 @@ static class ScreenText
 		return inactive;
 	}
 
-	/// <summary>A button that a click reaches: active in the hierarchy, enabled, interactable, under no closed canvas group.</summary>
-	public static bool Clickable(Button b)
+	/// <summary>A button or slider that a click reaches: active in the hierarchy, enabled, interactable, under no
+	/// closed canvas group and on no panel slid out of view (one whose animator has isShown false: the closed
+	/// settings panel, the main menu during a game).</summary>
+	public static bool Reachable(Selectable control)
 	{
-		if (!b || !b.gameObject.activeInHierarchy || !b.enabled || !b.interactable)
+		if (!control.gameObject.activeInHierarchy || !control.enabled || !control.interactable)
 			return false;
-		for (Transform t = b.transform; t != null; t = t.parent)
+		for (Transform t = control.transform; t != null; t = t.parent)
+		{
 			foreach (CanvasGroup g in t.gameObject.GetComponents<CanvasGroup>())
 				if (g.enabled && !g.interactable)
 					return false;
+			Animator a = t.gameObject.GetComponent<Animator>();
+			if (a && a.clips.Exists(c => c.parameter == "isShown") && !a.GetBool("isShown"))
+				return false;
+		}
 		return true;
 	}
 
@@ -85,7 +92,7 @@ static class ScreenText
 	{
 		List<Button> list = new List<Button>();
 		foreach (Button b in InHierarchyOrder<Button>())
-			if (b.gameObject.name == name && Clickable(b))
+			if (b.gameObject.name == name && Reachable(b))
 				list.Add(b);
 		return list;
 	}
@@ -212,20 +219,17 @@ static class ScreenText
 		readonly Dictionary<Button, string> command_ = new Dictionary<Button, string>();
 		readonly HashSet<Button> printed_ = new HashSet<Button>();
 
-		/// <summary>Numbers every clickable button by name; the main menu's own are left out when it has slid away.</summary>
-		public Buttons(bool menuShown)
+		/// <summary>Numbers every reachable button by name, as `press` counts them.</summary>
+		public Buttons()
 		{
 			Dictionary<string, int> counts = new Dictionary<string, int>();
-			MainMenuPanel menu = Menu;
 			foreach (Button b in InHierarchyOrder<Button>())
-				if (Clickable(b))
+				if (Reachable(b))
 				{
 					string name = b.gameObject.name;
 					int n;
 					counts.TryGetValue(name, out n);
 					counts[name] = n + 1;
-					if (!menuShown && menu && Under(b.transform, menu.transform))
-						continue;
 					all_.Add(b);
 					command_[b] = "[press " + name + " " + n + "]";
 				}
@@ -309,39 +313,21 @@ static class ScreenText
 	public static string Render()
 	{
 		List<string> lines = new List<string>();
-		bool menu = false;
-		try
-		{
-			menu = MenuShown();
-		}
-		catch (Exception)
-		{
-		}
-		Buttons buttons = null;
-		try
-		{
-			buttons = new Buttons(menu);
-		}
-		catch (Exception)
-		{
-			lines.Add("buttons: ?");
-		}
+		bool menu = MenuShown();
+		Buttons buttons = new Buttons();
 		if (menu)
-			Section(lines, "main menu", part => RenderMenu(part, buttons));
+			RenderMenu(lines, buttons);
 		else
 			RenderGame(lines, buttons);
-		Section(lines, "panels", part => RenderPanels(part, buttons, menu));
-		if (buttons != null)
-			Section(lines, "buttons", part => buttons.Rest(part));
-		lines.Add("clouds at x: " + Safe(Clouds));
-		lines.Add("music: " + Safe(Music));
+		RenderPanels(lines, buttons, menu);
+		buttons.Rest(lines);
+		lines.Add("clouds at x: " + Clouds());
+		lines.Add("music: " + Music());
 		return string.Join("\n", lines);
 	}
 
 	static string Press(Buttons buttons, GameObject go)
 	{
-		if (buttons == null)
-			return "";
 		string s = buttons.In(go);
 		return s.Length > 0 ? "  " + s : "";
 	}
@@ -590,7 +576,7 @@ static class ScreenText
 			if (Shown(u))
 				shown++;
 		Button b = item.GetComponent<Button>();
-		string state = b && !Clickable(b) ? " (button off)" : "";
+		string state = b && !Reachable(b) ? " (button off)" : "";
 		items.Add(name + " " + shown + "/" + uses.Length + state + Press(buttons, item));
 	}
 
@@ -805,7 +791,7 @@ static class ScreenText
 			List<string> sliders = new List<string>();
 			foreach (Slider s in settings.GetComponentsInChildren<Slider>())
 				if (s.enabled)
-					sliders.Add(Words(s.gameObject.name) + " " + Num(s.value) + (s.interactable ? " [slide " + s.gameObject.name + " VALUE]" : ""));
+					sliders.Add(Words(s.gameObject.name) + " " + Num(s.value) + (Reachable(s) ? " [slide " + s.gameObject.name + " VALUE]" : ""));
 			open.Add("settings open" + (sliders.Count > 0 ? ": " + string.Join(", ", sliders) : "") + Press(buttons, settings.gameObject));
 		}
 		PausePanel pause = Find<PausePanel>();

@@ -267,6 +267,7 @@ public class DayWorldTests
 		sawmill.upgrade();
 		sawmill.addBlock(Resource.ResourceType.Wood, 25);
 		GameManager.Instance.saveGame();
+		host.Run("press SettingsButton");
 		host.Run("press MainMenuButton");
 		host.Run("wait 2");
 		host.Run("press LoadGame 0");

@@ -13,12 +13,14 @@ public class MainMenuTests
 
 		host.Run("press NewGame 0");
 		host.Run("wait 6");
+		host.Run("press SettingsButton");
 		host.Run("press MainMenuButton");
 		host.Run("press NewGame 0");
 		host.Run("wait 6");
 		GameManager.Instance.prestige_ = 2;
 		GameManager.Instance.health_ = 100;
 		GameManager.Instance.saveGame();
+		host.Run("press SettingsButton");
 		host.Run("press MainMenuButton");
 		host.Run("wait 1");
 

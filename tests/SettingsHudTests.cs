@@ -72,7 +72,9 @@ public class SettingsHudTests
 	{
 		Host host = Play.NewGame("sh-casual");
 		host.Run("wait 6");
+		host.Run("press SettingsButton");
 		host.Run("press DifficultyToggle");
+		host.Run("press SettingsButton");
 		Assert.Contains("sun 0/20, casual", host.Run("show"));
 		WorldManager.Instance.changePhase();
 		host.Run("wait 3");
@@ -83,6 +85,8 @@ public class SettingsHudTests
 		Monster rat = (Monster)WorldManager.Instance.entities_.Find(e => e is Monster);
 		rat.base_damage_ = 4;
 		Assert.Equal(2, rat.getDamage());
+		host.Run("wait 3");
+		host.Run("press SettingsButton");
 		host.Run("press DifficultyToggle");
 		Assert.Equal(4, rat.getMaxHealth());
 		Assert.Equal(4, rat.getDamage());
@@ -93,6 +97,7 @@ public class SettingsHudTests
 	{
 		Host host = Play.NewGame("sh-exit");
 		GameManager.Instance.day_number_ = 7;
+		host.Run("press SettingsButton");
 		host.Run("press ExitButton");
 		Assert.True(host.Done);
 		Assert.Equal(7, ES2.Load<int>(GameManager.Instance.getLoadFile(0) + "?tag=day_number_"));
@@ -100,6 +105,7 @@ public class SettingsHudTests
 		host = Play.NewGame("sh-exit");
 		GameManager.Instance.saveOnQuit = false;
 		GameManager.Instance.day_number_ = 7;
+		host.Run("press SettingsButton");
 		host.Run("press ExitButton");
 		Assert.True(host.Done);
 		Assert.Equal(1, ES2.Load<int>(GameManager.Instance.getLoadFile(0) + "?tag=day_number_"));
