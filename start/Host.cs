@@ -1,5 +1,6 @@
-// The host's part of the engine: it loads the scene, runs frames at 1/30 s and turns typed commands
-// (design section 5) into touches, clicks and slider moves. Run returns what a command prints.
+// The host's part of the engine: it loads the scene, runs frames at 1/30 s and turns the typed commands
+// (tap, drag, press, slide, wait, show, quit) into touches, clicks, slider moves and frames, refusing in
+// one line what cannot be done. Run returns what a command prints.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,9 +19,6 @@ public class Host
 
 	/// <summary>True after `quit`, or once the game itself has called Application.Quit.</summary>
 	public bool Done { get { return quit_ || Application.quitting; } }
-
-	/// <summary>Frames run since the scene was built.</summary>
-	public int FrameCount { get; private set; }
 
 	public Host(string saveDir, int seed)
 	{
@@ -45,12 +43,20 @@ public class Host
 		Input.SetTouches(touches);
 		Engine.Step(FrameTime);
 		Input.SetTouches();
-		FrameCount++;
 	}
 
 	static Touch MakeTouch(Vector2 position, TouchPhase phase)
 	{
 		return new Touch { fingerId = 0, position = position, phase = phase };
+	}
+
+	/// <summary>A touch that begins at a screen point and ends there on the next frame.</summary>
+	void TouchAt(Vector2 point)
+	{
+		Frame(MakeTouch(point, TouchPhase.Began));
+		if (!Done)
+			Frame(MakeTouch(point, TouchPhase.Ended));
+		Frames(1);
 	}
 
 	/// <summary>The screen, as `show` prints it.</summary>
@@ -109,10 +115,7 @@ public class Host
 		string why = TilePoint("tap", words[1], words[2], out point);
 		if (why != null)
 			return why;
-		Frame(MakeTouch(point, TouchPhase.Began));
-		if (!Done)
-			Frame(MakeTouch(point, TouchPhase.Ended));
-		Frames(1);
+		TouchAt(point);
 		return "";
 	}
 
@@ -147,17 +150,13 @@ public class Host
 			return "error: cannot " + verb + ": '" + colText + " " + rowText + "' is not a column and a row";
 		if (!ScreenText.BoardShown())
 			return "error: cannot " + verb + ": no board is shown";
-		if (!Camera.main)
-			return "error: cannot " + verb + ": there is no camera";
 		PuzzleManager pm = PuzzleManager.Instance;
 		if (col < 0 || row < 0 || col >= pm.grid_columns_ || row >= pm.grid_rows_)
 			return "error: cannot " + verb + ": tile " + col + " " + row + " is outside the board (columns 0.." + (pm.grid_columns_ - 1) + ", rows 0.." + (pm.grid_rows_ - 1) + ")";
-		Item item = ScreenText.TileAt(pm, col, row);
-		if (!item || !item.gameObject.activeInHierarchy)
+		Item item = pm.getTileItem(col, row);
+		if (!item.gameObject.activeInHierarchy)
 			return "error: cannot " + verb + ": tile " + col + " " + row + " is not shown";
-		BoxCollider2D box = item.GetComponent<BoxCollider2D>();
-		Vector3 world = box ? box.bounds.center : item.transform.position;
-		point = Camera.main.WorldToScreenPoint(world);
+		point = Camera.main.WorldToScreenPoint(item.GetComponent<BoxCollider2D>().bounds.center);
 		return null;
 	}
 
@@ -174,43 +173,14 @@ public class Host
 			return "error: cannot tap: no board is shown";
 		if (!building.gameObject.activeInHierarchy)
 			return "error: cannot tap: the " + building.type_ + " is not shown";
-		if (!Camera.main)
-			return "error: cannot tap: there is no camera";
-		BoxCollider2D box = building.GetComponent<BoxCollider2D>();
-		if (!box)
-			box = building.GetComponentInChildren<BoxCollider2D>();
-		if (!box)
-			return "error: cannot tap: the " + building.type_ + " has no collider";
-		Vector2 point = Camera.main.WorldToScreenPoint(box.bounds.center);
-		Frame(MakeTouch(point, TouchPhase.Began));
-		if (!Done)
-			Frame(MakeTouch(point, TouchPhase.Ended));
-		Frames(1);
+		TouchAt(Camera.main.WorldToScreenPoint(building.GetComponent<BoxCollider2D>().bounds.center));
 		return "";
-	}
-
-	static List<Building> Buildings()
-	{
-		List<Building> list = new List<Building>();
-		WorldManager wm = WorldManager.Instance;
-		if (wm && wm.building_collection_ != null)
-		{
-			foreach (Building b in wm.building_collection_)
-				if (b)
-					list.Add(b);
-		}
-		if (list.Count == 0)
-			list.AddRange(ScreenText.FindAll<Building>());
-		return list;
 	}
 
 	static Building FindBuilding(string name)
 	{
-		foreach (Building b in Buildings())
+		foreach (Building b in WorldManager.Instance.building_collection_)
 			if (string.Equals(b.type_.ToString(), name, StringComparison.OrdinalIgnoreCase))
-				return b;
-		foreach (Building b in Buildings())
-			if (string.Equals(b.GetType().Name, name, StringComparison.OrdinalIgnoreCase))
 				return b;
 		return null;
 	}
@@ -218,7 +188,7 @@ public class Host
 	static List<string> BuildingNames()
 	{
 		List<string> names = new List<string>();
-		foreach (Building b in Buildings())
+		foreach (Building b in WorldManager.Instance.building_collection_)
 			names.Add(b.type_.ToString());
 		return names;
 	}
@@ -227,20 +197,13 @@ public class Host
 
 	string Press(string[] words)
 	{
-		if (words.Length < 2)
+		if (words.Length != 2 && words.Length != 3)
 			return "error: usage: press NAME [N]";
-		// NAME is every word up to a last one that is a number (so a name may hold single spaces).
-		int n = 0, last = words.Length;
-		if (words.Length >= 3 && int.TryParse(words[words.Length - 1], NumberStyles.Integer, CultureInfo.InvariantCulture, out n))
-			last = words.Length - 1;
-		else
-			n = 0;
-		if (n < 0)
-			return "error: cannot press: '" + words[words.Length - 1] + "' is not a button number";
-		string name = string.Join(" ", words, 1, last - 1);
-		List<Button> buttons = ScreenText.ClickableButtons(name);
-		if (buttons.Count == 0 && words.Length == 3 && last == words.Length)
+		int n = 0;
+		if (words.Length == 3 && (!int.TryParse(words[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out n) || n < 0))
 			return "error: cannot press: '" + words[2] + "' is not a button number";
+		string name = words[1];
+		List<Button> buttons = ScreenText.ClickableButtons(name);
 		if (n >= buttons.Count)
 		{
 			if (buttons.Count == 0)
@@ -284,8 +247,6 @@ public class Host
 		double seconds;
 		if (!double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || double.IsNaN(seconds) || double.IsInfinity(seconds) || seconds < 0)
 			return "error: cannot wait: '" + words[1] + "' is not a number of seconds";
-		if (seconds > 24 * 3600)
-			return "error: cannot wait: " + words[1] + " seconds is more than a day";
 		Frames((int)Math.Round(seconds * FramesPerSecond, MidpointRounding.AwayFromZero));
 		return "";
 	}

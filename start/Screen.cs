@@ -49,11 +49,6 @@ static class ScreenText
 		return found;
 	}
 
-	public static List<T> FindAll<T>() where T : Component
-	{
-		return InHierarchyOrder<T>();
-	}
-
 	/// <summary>The first T in the scene, preferring one that is active.</summary>
 	static T Find<T>() where T : Component
 	{
@@ -129,41 +124,10 @@ static class ScreenText
 		return animShown || Shown(menu.coverUp);
 	}
 
+	/// <summary>The board, whose grid the puzzle lays out from column 0 at the left and row 0 at the top.</summary>
 	public static bool BoardShown()
 	{
-		try
-		{
-			PuzzleManager pm = Puzzle;
-			if (!Shown(pm) || MenuShown())
-				return false;
-			if (pm.grid_pivot_ && !pm.grid_pivot_.gameObject.activeInHierarchy)
-				return false;
-			return pm.grid_rows_ > 0 && pm.grid_columns_ > 0 && pm.getTileItem(0, 0);
-		}
-		catch (Exception)
-		{
-			return false;
-		}
-	}
-
-	/// <summary>The tile shown at a column and row counted from the left and from the top.</summary>
-	public static Item TileAt(PuzzleManager pm, int col, int row)
-	{
-		int rows = pm.grid_rows_, cols = pm.grid_columns_;
-		// The grid's own indices: row 0 is the top when its squares sit higher than the last row's.
-		int gridRow = row, gridCol = col;
-		Vector3 first = SquarePosition(pm.getTileItem(0, 0));
-		if (rows > 1 && first.y < SquarePosition(pm.getTileItem(0, rows - 1)).y)
-			gridRow = rows - 1 - row;
-		if (cols > 1 && first.x > SquarePosition(pm.getTileItem(cols - 1, 0)).x)
-			gridCol = cols - 1 - col;
-		return pm.getTileItem(gridCol, gridRow);
-	}
-
-	static Vector3 SquarePosition(Item item)
-	{
-		Transform t = item.transform.parent != null ? item.transform.parent : item.transform;
-		return t.position;
+		return Shown(Puzzle) && !MenuShown();
 	}
 
 	// ---- formatting
@@ -430,10 +394,10 @@ static class ScreenText
 			StringBuilder sb = new StringBuilder();
 			sb.Append(r.ToString(CultureInfo.InvariantCulture).PadLeft(2)).Append("  ");
 			for (int c = 0; c < pm.grid_columns_; c++)
-				sb.Append(Safe(() => Cell(TileAt(pm, c, r))));
+				sb.Append(Cell(pm.getTileItem(c, r)));
 			lines.Add(sb.ToString().TrimEnd());
 		}
-		lines.Add("tiles: " + Safe(() => Look(pm)));
+		lines.Add("tiles: " + Look(pm));
 	}
 
 	/// <summary>The look the tiles wear, told by their backgrounds: day, night, or both while they flip.</summary>
@@ -443,8 +407,8 @@ static class ScreenText
 		for (int r = 0; r < pm.grid_rows_; r++)
 			for (int c = 0; c < pm.grid_columns_; c++)
 			{
-				Item item = TileAt(pm, c, r);
-				if (item && item.background_.sprite)
+				Item item = pm.getTileItem(c, r);
+				if (item.background_.sprite)
 				{
 					if (Array.IndexOf(item.backgrounds_night, item.background_.sprite) >= 0)
 						night++;
