@@ -398,7 +398,7 @@ public static class Scene
 		GameObject sun = Make("Celestial", go.transform, 0, 0);
 		Celestial celestial = sun.AddComponent<Celestial>();
 		Renderer(sun, "sun");
-		Animate(sun);
+		Animate(sun).SetBool("is_day", true); // as the game starts, by day
 		celestial.node_sunrise_ = Make("NodeSunrise", go.transform, -4.5f, 5.5f).transform;
 		celestial.node_first_step_ = Make("NodeFirstStep", go.transform, -4.0f, 6.5f).transform;
 		celestial.node_last_step_ = Make("NodeLastStep", go.transform, 4.0f, 6.5f).transform;

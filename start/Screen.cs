@@ -1,5 +1,5 @@
 // `show`: the screen as plain text, either the main menu or the game, with the press command beside
-// every button it shows. Nothing here changes the game; a value that cannot be read prints '?'.
+// every button it shows. Nothing here changes the game.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 static class ScreenText
 {
-	public const string BoardLegend = "G grain, W wood, S stone, C clay, T cloth, M mana, . hole; lowercase = selected, * after = exploding, ~ after = blasted";
+	public const string BoardLegend = "G grain, W wood, S stone, C clay, T cloth, M mana, . hole; lowercase = selected, * after = exploding, ~ after = blasted, ^ after = dragon look";
 
 	static readonly FieldInfo stateField_ = typeof(WorldEntity).GetField("current_state_", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 	static readonly FieldInfo storageRows_ = typeof(ResourceStorage).GetField("number_of_rows_", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -140,34 +140,6 @@ static class ScreenText
 	static string Quote(string s)
 	{
 		return s == null ? "\"\"" : "\"" + s.Replace("\n", " ") + "\"";
-	}
-
-	static string Safe(Func<string> f)
-	{
-		try
-		{
-			string s = f();
-			return s ?? "?";
-		}
-		catch (Exception)
-		{
-			return "?";
-		}
-	}
-
-	static void Section(List<string> lines, string name, Action<List<string>> render)
-	{
-		List<string> part = new List<string>();
-		try
-		{
-			render(part);
-		}
-		catch (Exception)
-		{
-			part.Clear();
-			part.Add(name + ": ?");
-		}
-		lines.AddRange(part);
 	}
 
 	static string Words(string name)
@@ -302,11 +274,6 @@ static class ScreenText
 	{
 		lines.Add("main menu");
 		MainMenuPanel menu = Menu;
-		if (!menu.slotsList)
-		{
-			lines.Add("  slots: ?");
-			return;
-		}
 		List<GameSlot> slots = new List<GameSlot>();
 		foreach (GameSlot s in menu.slotsList.GetComponentsInChildren<GameSlot>())
 			if (s && s.gameObject.activeInHierarchy)
@@ -316,7 +283,7 @@ static class ScreenText
 		if (ordered.Count == 0)
 			lines.Add("  no slots");
 		foreach (GameSlot slot in ordered)
-			lines.Add("  " + Safe(() => SlotLine(slot)) + Press(buttons, slot.gameObject));
+			lines.Add("  " + SlotLine(slot) + Press(buttons, slot.gameObject));
 	}
 
 	static string SlotLine(GameSlot slot)
@@ -333,9 +300,8 @@ static class ScreenText
 			sb.Append("  ").Append(string.Join(" ", texts));
 		if (load)
 		{
-			sb.Append("  ").Append(Safe(() => Shown(load.ngPlusIndicator) ? "NG+ " + (load.prestigeLabel ? load.prestigeLabel.text : "?") : "no NG+"));
-			sb.Append("  health bars: max ").Append(Safe(() => Num(load.HealthBar0.fillAmount)));
-			sb.Append(", now ").Append(Safe(() => Num(load.HealthBar1.fillAmount))).Append(' ').Append(Safe(() => Num(load.HealthBar2.fillAmount))).Append(' ').Append(Safe(() => Num(load.HealthBar3.fillAmount)));
+			sb.Append("  ").Append(Shown(load.ngPlusIndicator) ? "NG+ " + load.prestigeLabel.text : "no NG+");
+			sb.Append("  health bars: ").Append(Hearts(load.HealthBar0, load.HealthBar1, load.HealthBar2, load.HealthBar3));
 		}
 		foreach (DeleteConfirmationPanel d in slot.GetComponentsInChildren<DeleteConfirmationPanel>())
 			if (Shown(d.confirmation))
@@ -343,19 +309,26 @@ static class ScreenText
 		return sb.ToString();
 	}
 
+	/// <summary>The heart bars' fills: the bar of the most health, then the three of the health now.</summary>
+	static string Hearts(HealthBarController max, HealthBarController now1, HealthBarController now2, HealthBarController now3)
+	{
+		return "max " + Num(max.fillAmount) + ", now " + Num(now1.fillAmount) + " " + Num(now2.fillAmount) + " " + Num(now3.fillAmount);
+	}
+
 	// ---- the game
 
 	static void RenderGame(List<string> lines, Buttons buttons)
 	{
-		Section(lines, "game", RenderPhase);
-		Section(lines, "board", RenderBoard);
-		Section(lines, "hud", part => RenderHud(part, buttons));
-		Section(lines, "inventory", RenderInventory);
-		Section(lines, "items", part => RenderItems(part, buttons));
-		Section(lines, "buildings", RenderBuildings);
-		Section(lines, "storage", RenderStorage);
-		Section(lines, "hero", RenderHero);
-		Section(lines, "entities", RenderEntities);
+		RenderPhase(lines);
+		RenderBoard(lines);
+		RenderHud(lines, buttons);
+		RenderInventory(lines);
+		RenderItems(lines, buttons);
+		RenderBuildings(lines);
+		RenderStorage(lines);
+		RenderHero(lines);
+		RenderEntities(lines);
+		RenderProjectiles(lines);
 	}
 
 	static void RenderPhase(List<string> lines)
@@ -363,16 +336,16 @@ static class ScreenText
 		GameManager gm = Game;
 		WorldManager wm = World;
 		StringBuilder sb = new StringBuilder("game: day ");
-		sb.Append(Safe(() => gm.day_number_.ToString()));
-		sb.Append(", ").Append(Safe(() => wm.isDay() ? "day" : "night"));
-		if (Safe(() => wm.on_transition_ ? "y" : "") == "y")
+		sb.Append(gm.day_number_);
+		sb.Append(", ").Append(wm.isDay() ? "day" : "night");
+		if (wm.on_transition_)
 			sb.Append(" (changing)");
-		sb.Append(", sun ").Append(Safe(() => wm.celestial_position_ + "/" + wm.getMaxSteps(wm.isDay() ? WorldManager.DayCycleType.Day : WorldManager.DayCycleType.Night)));
-		if (Safe(() => wm.isDragonActive() ? "y" : "") == "y")
+		sb.Append(", sun ").Append(wm.celestial_position_ + "/" + wm.getMaxSteps(wm.isDay() ? WorldManager.DayCycleType.Day : WorldManager.DayCycleType.Night));
+		if (wm.isDragonActive())
 			sb.Append(", dragon");
-		if (Safe(() => gm.casualMode_ ? "y" : "") == "y")
+		if (gm.casualMode_)
 			sb.Append(", casual");
-		sb.Append(Safe(() => "  (" + (wm.celestial_.GetComponent<Animator>().GetBool("is_day") ? "sun" : "moon") + " at " + Num(wm.celestial_.transform.position.x) + " " + Num(wm.celestial_.transform.position.y) + ")"));
+		sb.Append("  (" + (wm.celestial_.GetComponent<Animator>().GetBool("is_day") ? "sun" : "moon") + " at " + Num(wm.celestial_.transform.position.x) + " " + Num(wm.celestial_.transform.position.y) + ")");
 		lines.Add(sb.ToString());
 	}
 
@@ -421,8 +394,6 @@ static class ScreenText
 
 	static string Cell(Item item)
 	{
-		if (!item)
-			return "? ";
 		char letter;
 		switch (item.getResource())
 		{
@@ -438,10 +409,13 @@ static class ScreenText
 		if (Shown(item.selected_frame_))
 			letter = char.ToLowerInvariant(letter);
 		char mark = ' ';
+		Resource resource = ResourceFactory.Instance.getResource(item.getResource());
 		if (item.current_effect_ == Item.Effect.Explode)
 			mark = '*';
 		else if (item.current_effect_ == Item.Effect.Remove || item.current_effect_ == Item.Effect.Remove2)
 			mark = '~';
+		else if (resource && item.sprite_.sprite == resource.getDragonSprite())
+			mark = '^';
 		return letter.ToString() + mark;
 	}
 
@@ -454,27 +428,23 @@ static class ScreenText
 			return;
 		}
 		GameManager gm = Game;
-		Dude dude = World ? World.dude_ : null;
+		Dude dude = World.dude_;
 		StringBuilder sb = new StringBuilder("hud: health ");
-		sb.Append(Safe(() => gm.health_ + "/" + gm.maxHealth()));
-		sb.Append(" (hearts max ").Append(Safe(() => Num(hud.HealthBar0.fillAmount)));
-		sb.Append(", now ").Append(Safe(() => Num(hud.HealthBar1.fillAmount))).Append(' ').Append(Safe(() => Num(hud.HealthBar2.fillAmount))).Append(' ').Append(Safe(() => Num(hud.HealthBar3.fillAmount))).Append(')');
-		sb.Append("  level ").Append(Safe(() => gm.level_.ToString()));
-		sb.Append("  exp ").Append(Safe(() => gm.xp_.ToString())).Append(" (bar ").Append(Safe(() => Num(hud.ExpBarImage.fillAmount))).Append(')');
+		sb.Append(gm.health_ + "/" + gm.maxHealth());
+		sb.Append(" (hearts ").Append(Hearts(hud.HealthBar0, hud.HealthBar1, hud.HealthBar2, hud.HealthBar3)).Append(')');
+		sb.Append("  level ").Append(gm.level_);
+		sb.Append("  exp ").Append(gm.xp_).Append(" (bar ").Append(Num(hud.ExpBarImage.fillAmount)).Append(')');
 		lines.Add(sb.ToString());
 		sb = new StringBuilder("     ");
-		sb.Append(Safe(() => Durability("sword", hud.SwordDurability, dude.current_sword_, gm.maxSword())));
-		sb.Append("  ").Append(Safe(() => Durability("shield", hud.ShieldDurability, dude.current_shield_, gm.maxShield())));
-		sb.Append("  ").Append(Safe(() =>
-		{
-			List<string> orbs = new List<string>();
-			for (int i = 0; i < hud.OrbImage.Length; i++)
-				if (Shown(hud.OrbImage[i]))
-					orbs.Add((i + 1).ToString());
-			return orbs.Count == 0 ? "no gem orb" : "gem orb " + string.Join(" ", orbs);
-		}));
-		sb.Append("  ").Append(Safe(() => Shown(hud.dayLabel) ? "day label " + Quote(hud.dayLabel.text) + " (alpha " + Num(hud.dayLabel.color.a) + ")" : "no day label"));
-		if (Safe(() => Shown(hud.SelectionStar) ? "y" : "") == "y")
+		sb.Append(Durability("sword", hud.SwordDurability, dude.current_sword_, gm.maxSword()));
+		sb.Append("  ").Append(Durability("shield", hud.ShieldDurability, dude.current_shield_, gm.maxShield()));
+		List<string> orbs = new List<string>();
+		for (int i = 0; i < hud.OrbImage.Length; i++)
+			if (Shown(hud.OrbImage[i]))
+				orbs.Add((i + 1).ToString());
+		sb.Append("  ").Append(orbs.Count == 0 ? "no gem orb" : "gem orb " + string.Join(" ", orbs));
+		sb.Append("  ").Append(Shown(hud.dayLabel) ? "day label " + Quote(hud.dayLabel.text) + " (alpha " + Num(hud.dayLabel.color.a) + ")" : "no day label");
+		if (Shown(hud.SelectionStar))
 			sb.Append("  selection star");
 		lines.Add(sb.ToString() + Press(buttons, hud.gameObject));
 	}
@@ -483,19 +453,14 @@ static class ScreenText
 	{
 		if (!Shown(bar))
 			return name + " " + value + "/" + max + " (bar hidden)";
-		return name + " " + value + "/" + max + " (bar " + Num(bar.fillAmount) + ", look " + bar.itemLevel + ")";
+		return name + " " + value + "/" + max + " (bar " + Num(bar.DurabilityBar.fillAmount) + ", look " + bar.itemLevel + ")";
 	}
 
 	static void RenderInventory(List<string> lines)
 	{
 		Inventory inv = Game.inventory_;
-		if (inv == null)
-		{
-			lines.Add("inventory: ?");
-			return;
-		}
 		lines.Add("inventory: bombs " + inv.bombs_ + ", health potions " + inv.health_potions_ + ", armor packs " + inv.armor_packs_
-			+ ", dragon stones " + inv.dragon_stone_ + ", mana " + inv.mana_ + "/" + Safe(() => Game.maxMana().ToString()) + ", gems " + inv.gems_);
+			+ ", dragon stones " + inv.dragon_stone_ + ", mana " + inv.mana_ + "/" + Game.maxMana() + ", gems " + inv.gems_);
 	}
 
 	static void RenderItems(List<string> lines, Buttons buttons)
@@ -548,13 +513,8 @@ static class ScreenText
 	{
 		WorldManager wm = World;
 		lines.Add("buildings:");
-		if (wm.building_collection_ == null)
-		{
-			lines.Add("  ?");
-			return;
-		}
 		foreach (Building b in wm.building_collection_)
-			lines.Add("  " + Safe(() => BuildingLine(wm, b)));
+			lines.Add("  " + BuildingLine(wm, b));
 	}
 
 	static string BuildingLine(WorldManager wm, Building b)
@@ -568,7 +528,7 @@ static class ScreenText
 			sb.Append("  complete");
 		else
 		{
-			if (Safe(() => Ready(b, next) ? "y" : "") == "y")
+			if (Ready(b, next))
 				sb.Append("  ready to raise");
 			List<string> needs = new List<string>();
 			BuildingLevel_Cost[] cost = next.cost_ ?? new BuildingLevel_Cost[0];
@@ -578,13 +538,10 @@ static class ScreenText
 				int remaining = left != null && left.Length > 0 ? RemainingOf(left, cost[i].resource_type_) : cost[i].amount_;
 				needs.Add(cost[i].resource_type_ + " " + remaining + "/" + cost[i].amount_);
 			}
-			// Home's own rule ignores the level's required hero level.
-			if (!(b is Home) && next.required_level_ > Game.level_)
-				needs.Add("hero level " + next.required_level_);
 			sb.Append("  next needs ").Append(needs.Count == 0 ? "nothing" : string.Join(", ", needs));
 		}
-		sb.Append(Safe(() => Bars(b)));
-		sb.Append(Safe(() => Art(b)));
+		sb.Append(Bars(b));
+		sb.Append(Art(b));
 		if (wm.prioritized_building_ == b)
 			sb.Append(Shown(wm.star_pivot_) ? "  star" : "  priority");
 		if (!b.gameObject.activeInHierarchy)
@@ -653,17 +610,17 @@ static class ScreenText
 			lines.Add("storage: not shown");
 			return;
 		}
-		string size = Safe(() => storageRows_.GetValue(storage) + "x" + storageCols_.GetValue(storage));
+		string size = storageRows_.GetValue(storage) + "x" + storageCols_.GetValue(storage);
 		List<string> blocks = new List<string>();
 		foreach (Block block in storage.block_storage_)
 			if (block)
-				blocks.Add(block.resource_type_ + " " + block.current_quantity_ + "/30");
+				blocks.Add(block.resource_type_ + " " + block.current_quantity_ + "/" + Constants.kBlock_Max_Space);
 		lines.Add("storage " + size + (storage.loaded_ ? "" : " (not open)") + ": " + (blocks.Count == 0 ? "empty" : string.Join(", ", blocks)));
 	}
 
 	static string State(WorldEntity e)
 	{
-		return Safe(() => stateField_.GetValue(e).ToString());
+		return stateField_.GetValue(e).ToString();
 	}
 
 	static string ActionOf(WorldEntity e)
@@ -691,10 +648,10 @@ static class ScreenText
 		GameManager gm = Game;
 		StringBuilder sb = new StringBuilder("hero: x ");
 		sb.Append(Num(dude.transform.position.x));
-		sb.Append("  health ").Append(Safe(() => gm.health_ + "/" + gm.maxHealth()));
+		sb.Append("  health ").Append(gm.health_ + "/" + gm.maxHealth());
 		sb.Append("  state ").Append(State(dude));
-		sb.Append("  action ").Append(Safe(() => ActionOf(dude)));
-		sb.Append(Safe(() => Anim(dude)));
+		sb.Append("  action ").Append(ActionOf(dude));
+		sb.Append(Anim(dude));
 		if (dude.gone_)
 			sb.Append("  gone");
 		if (Shown(dude.levelUp))
@@ -709,7 +666,7 @@ static class ScreenText
 		if (wm.entities_ != null)
 			foreach (WorldEntity e in wm.entities_)
 				if (e && !(e is Dude))
-					found.Add("  " + Safe(() => EntityLine(e)));
+					found.Add("  " + EntityLine(e));
 		if (found.Count == 0)
 		{
 			lines.Add("entities: none");
@@ -726,13 +683,13 @@ static class ScreenText
 		sb.Append("  x ").Append(Num(e.transform.position.x));
 		Monster m = e as Monster;
 		if (m)
-			sb.Append("  hp ").Append(e.hp).Append('/').Append(Safe(() => m.getMaxHealth().ToString()));
+			sb.Append("  hp ").Append(e.hp).Append('/').Append(m.getMaxHealth());
 		TreasureChest chest = e as TreasureChest;
 		if (chest)
 			sb.Append(chest.opened_ ? "  opened" : "  closed");
 		sb.Append("  state ").Append(State(e));
-		sb.Append("  action ").Append(Safe(() => ActionOf(e)));
-		sb.Append(Safe(() => Anim(e)));
+		sb.Append("  action ").Append(ActionOf(e));
+		sb.Append(Anim(e));
 		if (m && !m.hostile_)
 			sb.Append("  not hostile");
 		if (e.hidden_)
@@ -742,6 +699,19 @@ static class ScreenText
 		if (!e.gameObject.activeInHierarchy)
 			sb.Append("  (not shown)");
 		return sb.ToString();
+	}
+
+	/// <summary>Arrows, fire and magic bolts in flight (the dragon's fireball shows its fire): the visual the projectile shows, and its x.</summary>
+	static void RenderProjectiles(List<string> lines)
+	{
+		List<string> found = new List<string>();
+		foreach (Projectile p in InHierarchyOrder<Projectile>())
+			if (Shown(p))
+				foreach (Transform look in p.transform)
+					if (look.gameObject.activeSelf)
+						found.Add(look.name + " x " + Num(p.transform.position.x));
+		if (found.Count > 0)
+			lines.Add("projectiles: " + string.Join(", ", found));
 	}
 
 	// ---- panels and music
@@ -766,15 +736,14 @@ static class ScreenText
 		{
 			Animator a = over.GetComponent<Animator>();
 			if (a && a.GetBool("is_shown"))
-				open.Add(Safe(() => GameOverLine(over)) + Press(buttons, over.gameObject));
+				open.Add(GameOverLine(over) + Press(buttons, over.gameObject));
 		}
 		GameManager gm = Game;
 		if (!menu && gm && gm.itemsToShowOnGameOver != null)
 			foreach (GameObject go in gm.itemsToShowOnGameOver)
 				if (Shown(go))
 				{
-					CanvasGroup g = go.GetComponent<CanvasGroup>();
-					open.Add("fade to black (alpha " + (g ? Num(g.alpha) : "?") + ")");
+					open.Add("fade to black (alpha " + Num(go.GetComponent<CanvasGroup>().alpha) + ")");
 					break;
 				}
 		if (open.Count == 0)
@@ -791,17 +760,14 @@ static class ScreenText
 			if (f.FieldType == typeof(Text) && f.Name.StartsWith("value_", StringComparison.Ordinal))
 			{
 				Text t = f.GetValue(over) as Text;
-				stats.Add(Words(f.Name.Substring(6)) + " " + (t ? t.text : "?"));
+				stats.Add(Words(f.Name.Substring(6)) + " " + t.text);
 			}
 		return "game over" + (Shown(over.title) ? " (title shown)" : "") + ": " + string.Join(", ", stats);
 	}
 
 	static string Music()
 	{
-		AudioManager audio = Live(AudioManager.Instance);
-		AudioSource music = audio ? audio.music_channel_ : null;
-		if (!music)
-			return "?";
+		AudioSource music = AudioManager.Instance.music_channel_;
 		if (!music.isPlaying || !music.clip)
 			return "none";
 		return music.clip.name + (music.loop ? " (loop)" : "");
