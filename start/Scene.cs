@@ -14,6 +14,7 @@ public static class Scene
 	public static void Build()
 	{
 		Engine.BeginLoad();
+		monsters_.Clear();
 		GameObject camera = Make("Main Camera", null, 0, 0);
 		camera.transform.position = new Vector3(0, 0, -10);
 		Camera.main = camera.AddComponent<Camera>();
@@ -229,7 +230,7 @@ public static class Scene
 			MakeResource(factory.transform, Resource.ResourceType.Clay, Resource.NightEffectType.Spawn,
 				Monster.MonsterType.Imp, Monster.MonsterType.Warlock, Monster.MonsterType.WaterElemental, Monster.MonsterType.EarthElemental, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Cloth, Resource.NightEffectType.Spawn,
-				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon),
+				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Mana, Resource.NightEffectType.DragonAttack),
 		};
 
@@ -248,7 +249,9 @@ public static class Scene
 		p.items_ = new List<PoolableItem>();
 		AddPooled(p, BlockPrefab(), 40);
 		AddPooled(p, RewardTilePrefab(), 40);
-		AddPooled(p, ProjectilePrefab(), 10);
+		// A night ends after 15 kills, so it holds 15 shooters, each with at most 4 shots in flight (the longest
+		// flight, a Skeleton's 3 * 2 / 2 + 0.2 = 3.2 s, over its 0.8 s attack clip), and the dragon's fireball.
+		AddPooled(p, ProjectilePrefab(), Constants.kCelestial_Night_Steps * 4 + 1);
 		AddPooled(p, Entity("FireEffect", typeof(FireEffect), 1.5f, 1.0f), 2);
 		AddPooled(p, Entity("FreezeEffect", typeof(FreezeEffect), 1.5f, 1.0f), 2);
 		AddPooled(p, DragonPrefab(), 1);

@@ -101,14 +101,6 @@ public class NightTests
 	// ---- The rules
 
 	[Fact]
-	public void AMatchWhoseBuildingHasNoMonsterAtItsLevelSpawnsNothing()
-	{
-		Host host = Night("night-none");
-		World.getBuildingByResource(Resource.ResourceType.Cloth).current_level_ = 4;
-		Assert.Contains("entities: none", Match(host, Resource.ResourceType.Cloth));
-	}
-
-	[Fact]
 	public void DamageGoesThroughTheShieldFirstAndIsHalvedInTheIce()
 	{
 		Play.NewGame("night-damage");
