@@ -121,7 +121,6 @@ public static class Scene
 		audio.sound_channels_ = new List<AudioSource>();
 		for (int i = 0; i < 4; i++)
 			audio.sound_channels_.Add(Make("Effects" + i, go.transform, 0, 0).AddComponent<AudioSource>());
-		audio.sound_channel_ = audio.sound_channels_[0];
 		return audio;
 	}
 
@@ -326,7 +325,8 @@ public static class Scene
 
 	// ---- The world above: buildings, the sun, the hero, the storage
 
-	/// <summary>type, class, resource, x, costs per level (amounts of one resource each, in blocks of 30)</summary>
+	/// <summary>A building named name of class type and kind, fed by resource, at x, with levels levels; each level
+	/// costs 30 times its number of each of costTypes.</summary>
 	static Building MakeBuilding(Transform parent, string name, System.Type type, Building.BuildingType kind, Resource.ResourceType resource, float x, int levels, params Resource.ResourceType[] costTypes)
 	{
 		GameObject go = Make(name, parent, x, 4.2f);
@@ -355,7 +355,6 @@ public static class Scene
 		for (int level = 0; level < levels; level++)
 		{
 			BuildingLevel l = new BuildingLevel();
-			l.name_ = name + " " + (level + 1);
 			l.daySprite_ = Art(name + "_day_" + level);
 			l.nightSprite_ = Art(name + "_night_" + level);
 			l.priority_ = level + 1;
@@ -421,7 +420,7 @@ public static class Scene
 			Clip("die", null, 1.0f, false, 1.0f, "onDieLastFrame"));
 		dude.base_speed_ = 3.0f;
 		dude.levelUp = Make("LevelUp", hero.transform, 0, 1.0f, false);
-		dude.blockPivot = Make("Block_Pivot", hero.transform, 0, 0.8f);
+		Make("Block_Pivot", hero.transform, 0, 0.8f); // AI_MoveBlock finds it by name to carry a block
 		world.dude_ = dude;
 
 		GameObject store = Make("ResourceStorage", pivot, -2.5f, 1.0f);
