@@ -207,8 +207,8 @@ public class Host
 		if (n >= buttons.Count)
 		{
 			if (buttons.Count == 0)
-				return "error: cannot press: no active interactable button named '" + name + "'";
-			return "error: cannot press: there " + (buttons.Count == 1 ? "is only 1 active interactable button" : "are only " + buttons.Count + " active interactable buttons") + " named '" + name + "' (0.." + (buttons.Count - 1) + ")";
+				return "error: cannot press: no button named '" + name + "' is shown";
+			return "error: cannot press: there " + (buttons.Count == 1 ? "is only 1 button" : "are only " + buttons.Count + " buttons") + " named '" + name + "' shown (0.." + (buttons.Count - 1) + ")";
 		}
 		buttons[n].onClick.Invoke();
 		Frames(1);
@@ -230,7 +230,7 @@ public class Host
 				break;
 			}
 		if (!slider)
-			return "error: cannot slide: no active interactable slider named '" + words[1] + "'";
+			return "error: cannot slide: no slider named '" + words[1] + "' is shown";
 		if (value < slider.minValue || value > slider.maxValue)
 			return "error: cannot slide: " + words[2] + " is outside " + ScreenText.Num(slider.minValue) + ".." + ScreenText.Num(slider.maxValue);
 		slider.value = value;

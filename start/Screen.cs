@@ -124,7 +124,8 @@ static class ScreenText
 		return animShown || Shown(menu.coverUp);
 	}
 
-	/// <summary>The board, whose grid the puzzle lays out from column 0 at the left and row 0 at the top.</summary>
+	/// <summary>The board is on the screen once the main menu has slid away; the puzzle lays its grid out from column 0
+	/// at the left and row 0 at the top, as the commands count them.</summary>
 	public static bool BoardShown()
 	{
 		return Shown(Puzzle) && !MenuShown();
