@@ -14,6 +14,7 @@ public static class Scene
 	public static void Build()
 	{
 		Engine.BeginLoad();
+		monsters_.Clear();
 		GameObject camera = Make("Main Camera", null, 0, 0);
 		camera.transform.position = new Vector3(0, 0, -10);
 		Camera.main = camera.AddComponent<Camera>();
@@ -120,7 +121,6 @@ public static class Scene
 		audio.sound_channels_ = new List<AudioSource>();
 		for (int i = 0; i < 4; i++)
 			audio.sound_channels_.Add(Make("Effects" + i, go.transform, 0, 0).AddComponent<AudioSource>());
-		audio.sound_channel_ = audio.sound_channels_[0];
 		return audio;
 	}
 
@@ -229,7 +229,7 @@ public static class Scene
 			MakeResource(factory.transform, Resource.ResourceType.Clay, Resource.NightEffectType.Spawn,
 				Monster.MonsterType.Imp, Monster.MonsterType.Warlock, Monster.MonsterType.WaterElemental, Monster.MonsterType.EarthElemental, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Cloth, Resource.NightEffectType.Spawn,
-				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon),
+				Monster.MonsterType.FireElemental, Monster.MonsterType.LizardMan, Monster.MonsterType.HauntedArmour, Monster.MonsterType.Demon, Monster.MonsterType.Lich),
 			MakeResource(factory.transform, Resource.ResourceType.Mana, Resource.NightEffectType.DragonAttack),
 		};
 
@@ -248,7 +248,9 @@ public static class Scene
 		p.items_ = new List<PoolableItem>();
 		AddPooled(p, BlockPrefab(), 40);
 		AddPooled(p, RewardTilePrefab(), 40);
-		AddPooled(p, ProjectilePrefab(), 10);
+		// A night ends after 15 kills, so it holds 15 shooters, each with at most 4 shots in flight (the longest
+		// flight, a Skeleton's 3 * 2 / 2 + 0.2 = 3.2 s, over its 0.8 s attack clip), and the dragon's fireball.
+		AddPooled(p, ProjectilePrefab(), Constants.kCelestial_Night_Steps * 4 + 1);
 		AddPooled(p, Entity("FireEffect", typeof(FireEffect), 1.5f, 1.0f), 2);
 		AddPooled(p, Entity("FreezeEffect", typeof(FreezeEffect), 1.5f, 1.0f), 2);
 		AddPooled(p, DragonPrefab(), 1);
@@ -323,7 +325,8 @@ public static class Scene
 
 	// ---- The world above: buildings, the sun, the hero, the storage
 
-	/// <summary>type, class, resource, x, costs per level (amounts of one resource each, in blocks of 30)</summary>
+	/// <summary>A building named name of class type and kind, fed by resource, at x, with levels levels; each level
+	/// costs 30 times its number of each of costTypes.</summary>
 	static Building MakeBuilding(Transform parent, string name, System.Type type, Building.BuildingType kind, Resource.ResourceType resource, float x, int levels, params Resource.ResourceType[] costTypes)
 	{
 		GameObject go = Make(name, parent, x, 4.2f);
@@ -352,7 +355,6 @@ public static class Scene
 		for (int level = 0; level < levels; level++)
 		{
 			BuildingLevel l = new BuildingLevel();
-			l.name_ = name + " " + (level + 1);
 			l.daySprite_ = Art(name + "_day_" + level);
 			l.nightSprite_ = Art(name + "_night_" + level);
 			l.priority_ = level + 1;
@@ -398,7 +400,7 @@ public static class Scene
 		GameObject sun = Make("Celestial", go.transform, 0, 0);
 		Celestial celestial = sun.AddComponent<Celestial>();
 		Renderer(sun, "sun");
-		Animate(sun);
+		Animate(sun).SetBool("is_day", true); // as the game starts, by day
 		celestial.node_sunrise_ = Make("NodeSunrise", go.transform, -4.5f, 5.5f).transform;
 		celestial.node_first_step_ = Make("NodeFirstStep", go.transform, -4.0f, 6.5f).transform;
 		celestial.node_last_step_ = Make("NodeLastStep", go.transform, 4.0f, 6.5f).transform;
@@ -418,7 +420,7 @@ public static class Scene
 			Clip("die", null, 1.0f, false, 1.0f, "onDieLastFrame"));
 		dude.base_speed_ = 3.0f;
 		dude.levelUp = Make("LevelUp", hero.transform, 0, 1.0f, false);
-		dude.blockPivot = Make("Block_Pivot", hero.transform, 0, 0.8f);
+		Make("Block_Pivot", hero.transform, 0, 0.8f); // AI_MoveBlock finds it by name to carry a block
 		world.dude_ = dude;
 
 		GameObject store = Make("ResourceStorage", pivot, -2.5f, 1.0f);
@@ -556,20 +558,21 @@ public static class Scene
 		spells.ItemPotionUsage2 = Make("ItemPotionUsage2", spells.ItemPotion.transform, 0, 0, false);
 		spells.ItemPotionUsage3 = Make("ItemPotionUsage3", spells.ItemPotion.transform, 0, 0, false);
 
-		// Settings: the camera and the panel slide in; the sliders set the volumes.
+		// Settings: the camera and the content with the controls slide in; the button that opens them stays.
 		GameObject settingsGo = Panel("SettingsPanel", ui);
 		SettingsPanel settings = settingsGo.AddComponent<SettingsPanel>();
 		settings.myCamAnimator = Animate(Make("CameraRig", settingsGo.transform, 0, 0), ShowHide("isShown", null, null));
 		settings.mySettinsAnimator = Animate(Make("SettingsContent", settingsGo.transform, 0, 0), ShowHide("isShown", null, null));
-		settings.music_slider_ = Make("MusicSlider", settingsGo.transform, 0, 0).AddComponent<Slider>();
+		Transform content = settings.mySettinsAnimator.transform;
+		settings.music_slider_ = Make("MusicSlider", content, 0, 0).AddComponent<Slider>();
 		settings.music_slider_.onValueChanged.AddPersistentListener(audio, "setMusicVolume", settings.music_slider_);
-		settings.fx_slider_ = Make("FxSlider", settingsGo.transform, 0, 0).AddComponent<Slider>();
+		settings.fx_slider_ = Make("FxSlider", content, 0, 0).AddComponent<Slider>();
 		settings.fx_slider_.onValueChanged.AddPersistentListener(audio, "setFXVolume", settings.fx_slider_);
 		Press(Make("SettingsButton", settingsGo.transform, 0, 0), settings, "toggleVisibleAnimator");
-		Press(Make("MainMenuButton", settingsGo.transform, 0, 0), settings, "goBackToMain");
-		GameObject difficulty = Make("DifficultyToggle", settingsGo.transform, 0, 0);
+		Press(Make("MainMenuButton", content, 0, 0), settings, "goBackToMain");
+		GameObject difficulty = Make("DifficultyToggle", content, 0, 0);
 		Animator difficultyAnimator = Animate(difficulty, Clip("isEasy", true, 0.3f, false), Clip("isEasy", false, 0.3f, false));
-		Press(Make("ExitButton", settingsGo.transform, 0, 0), Make("ExitGame", ui, 0, 0).AddComponent<ExitGame>(), "OnExitButtonPressed");
+		Press(Make("ExitButton", content, 0, 0), Make("ExitGame", ui, 0, 0).AddComponent<ExitGame>(), "OnExitButtonPressed");
 
 		GameObject pauseGo = Panel("PausePanel", ui);
 		PausePanel pause = pauseGo.AddComponent<PausePanel>();

@@ -16,6 +16,7 @@ public class MainMenuTests
 		GameManager.Instance.level_ = 7;
 		GameManager.Instance.health_ = 200;
 		GameManager.Instance.saveGame();
+		host.Run("press SettingsButton");
 		host.Run("press MainMenuButton");
 		host.Run("press NewGame 0");
 		host.Run("wait 6");
@@ -26,6 +27,7 @@ public class MainMenuTests
 		GameManager.Instance.currentGameSlot = 2;
 		GameManager.Instance.health_ = 0;
 		GameManager.Instance.saveGame();
+		host.Run("press SettingsButton");
 		host.Run("press MainMenuButton");
 		host.Run("wait 1");
 

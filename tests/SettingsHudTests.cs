@@ -78,7 +78,9 @@ public class SettingsHudTests
 	{
 		Host host = Play.NewGame("sh-casual");
 		host.Run("wait 6");
+		host.Run("press SettingsButton");
 		host.Run("press DifficultyToggle");
+		host.Run("press SettingsButton");
 		Assert.Contains("sun 0/20, casual", host.Run("show"));
 		WorldManager.Instance.changePhase();
 		host.Run("wait 3");
@@ -89,6 +91,8 @@ public class SettingsHudTests
 		Monster rat = (Monster)WorldManager.Instance.entities_.Find(e => e is Monster);
 		rat.base_damage_ = 3;
 		Assert.Equal(2, rat.getDamage());
+		host.Run("wait 3");
+		host.Run("press SettingsButton");
 		host.Run("press DifficultyToggle");
 		Assert.Equal(4, rat.getMaxHealth());
 		Assert.Equal(3, rat.getDamage());
@@ -101,6 +105,7 @@ public class SettingsHudTests
 	{
 		Host host = Play.NewGame("sh-exit");
 		GameManager.Instance.day_number_ = 7;
+		host.Run("press SettingsButton");
 		host.Run("press ExitButton");
 		Assert.True(host.Done);
 		Assert.Equal(7, ES2.Load<int>(GameManager.Instance.getLoadFile(0) + "?tag=day_number_"));
@@ -108,6 +113,7 @@ public class SettingsHudTests
 		host = Play.NewGame("sh-exit");
 		GameManager.Instance.saveOnQuit = false;
 		GameManager.Instance.day_number_ = 7;
+		host.Run("press SettingsButton");
 		host.Run("press ExitButton");
 		Assert.True(host.Done);
 		Assert.Equal(1, ES2.Load<int>(GameManager.Instance.getLoadFile(0) + "?tag=day_number_"));
