@@ -47,7 +47,7 @@ public class Host
 
 	static Touch MakeTouch(Vector2 position, TouchPhase phase)
 	{
-		return new Touch { fingerId = 0, position = position, phase = phase };
+		return new Touch { position = position, phase = phase };
 	}
 
 	/// <summary>A touch that begins at a screen point and ends there on the next frame.</summary>
