@@ -208,12 +208,12 @@ public class PlayerStatusManager : MonoBehaviour
         {
             if (!coroutineHealthIsRunning)
             {
-                StartCoroutine(UpdateHealthBarCorroutine());
+                StartCoroutine("UpdateHealthBarCorroutine");
             }
             else
             {
-                StopCoroutine(UpdateHealthBarCorroutine());
-                StartCoroutine(UpdateHealthBarCorroutine());
+                StopCoroutine("UpdateHealthBarCorroutine");
+                StartCoroutine("UpdateHealthBarCorroutine");
             }
         }
     }

@@ -207,6 +207,26 @@ public class SettingsHudTests
 	}
 
 	[Fact]
+	public void ASecondHitWhileTheHeartsEaseDownDoesNotHurryThem()
+	{
+		// Frames until the hearts show 10 health: after one hit of 20, and after two of 10 three frames apart.
+		int[] frames = new int[2];
+		for (int run = 0; run < 2; run++)
+		{
+			Host host = Play.NewGame("sh-hits" + run);
+			PlayerStatusManager hud = (PlayerStatusManager)Object.FindObjectOfType(typeof(PlayerStatusManager));
+			WorldManager.Instance.dude_.takeDamage(20 - 10 * run);
+			for (; hud.HealthBar1.fillAmount > 10 / 80f; frames[run]++)
+			{
+				if (run == 1 && frames[run] == 3)
+					WorldManager.Instance.dude_.takeDamage(10);
+				host.Run("wait 0.03");
+			}
+		}
+		Assert.True(frames[1] >= frames[0], frames[1] + " frames after two hits, " + frames[0] + " after one");
+	}
+
+	[Fact]
 	public void DurabilityShowsTheItemLevelOfTheBlacksmithAndSawmill()
 	{
 		Host host = Play.NewGame("sh-durability");
