@@ -179,13 +179,14 @@ public class AudioManager : MonoBehaviour
 
     public void unPause(Channel channel)
     {
-        // Play resumes from the paused position; on a stopped source it starts over.
+        // Play resumes the music from the paused position; on a stopped source it starts over.
+        // UnPause resumes only the effect sources that were paused.
         if (channel == Channel.Music)
             music_channel_.Play();
         else
         {
             foreach (AudioSource source in sound_channels_)
-                source.Play();
+                source.UnPause();
         }
     }
 

@@ -144,6 +144,7 @@ namespace UnityEngine
 		public float time;
 		[NonSerialized] float delay_;
 		[NonSerialized] bool playing_;
+		[NonSerialized] bool paused_;
 
 		public bool isPlaying { get { return playing_ && delay_ <= 0; } }
 
@@ -153,16 +154,25 @@ namespace UnityEngine
 			if (!playing_)
 				sources_.Add(this);
 			playing_ = true;
+			paused_ = false;
 			delay_ = delay;
 		}
 		public void Pause()
 		{
+			paused_ |= playing_;
 			playing_ = false;
 			sources_.Remove(this);
+		}
+		/// <summary>Resumes a paused source where it stopped; a source that is not paused stays as it is.</summary>
+		public void UnPause()
+		{
+			if (paused_)
+				PlayDelayed(delay_);
 		}
 		public void Stop()
 		{
 			Pause();
+			paused_ = false;
 			time = 0;
 		}
 

@@ -273,6 +273,23 @@ public class SettingsHudTests
 	}
 
 	[Fact]
+	public void UnpausingEffectsResumesOnlyThoseThatWerePaused()
+	{
+		Host host = Play.Start("sh-effects-pause");
+		AudioManager audio = AudioManager.Instance;
+		audio.play(AudioManager.Channel.Sound, audio.fx_hammer);
+		host.Run("wait 0.3");
+		audio.play(AudioManager.Channel.Sound, audio.fx_match);
+		host.Run("wait 0.3");
+		// The hammer has ended; the match is paused halfway.
+		audio.pause(AudioManager.Channel.Sound);
+		host.Run("wait 1");
+		audio.unPause(AudioManager.Channel.Sound);
+		Assert.Equal(new[] { false, true, false, false }, audio.sound_channels_.ConvertAll(s => s.isPlaying));
+		Assert.Equal(0.3f, audio.sound_channels_[1].time, 0.05f);
+	}
+
+	[Fact]
 	public void NightMusicPlaysItsFirstTrackToTheEndThenLoopsTheSecond()
 	{
 		Host host = Play.NewGame("sh-music");
