@@ -149,7 +149,7 @@ public class Constants
 		/// <summary>
 		/// 180 divided by pi.
 		/// </summary>
-		public const float kAngle_RadiansToDegrees = 57.295826f;
+		public const float kAngle_RadiansToDegrees = 57.29578f;
 		public const float kAttackRange_FireElemental = 2;
 		public const float kAttackRange_Skeleton = 2;
 		public const float kAttackRange_Lizardman = 2;
