@@ -30,7 +30,7 @@ public class Pool : MonoBehaviour {
 			if(item.gameobject_.GetComponent<T>() != null) {
 				try {
 					GameObject result = item.items_.Find((GameObject obj) => {
-						return obj.activeInHierarchy == false;
+						return obj.activeSelf == false;
 					}
 					);
 					if(result != null)
