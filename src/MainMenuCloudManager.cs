@@ -36,6 +36,7 @@ public class MainMenuCloudManager : MonoBehaviour
 
 	void OnDestroy() {
 		_Instance = null;
+		EventDispatcher.OnExitGameHandler -= UnPauseClouds;
 	}
 	void Start () 
 	{

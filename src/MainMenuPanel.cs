@@ -32,6 +32,11 @@ public class MainMenuPanel : MonoBehaviour
         EventDispatcher.OnExitGameHandler += onOpenMainMenuPanel;
     }
 
+    public void OnDestroy()
+    {
+        EventDispatcher.OnExitGameHandler -= onOpenMainMenuPanel;
+    }
+
     public void Start()
     {
         Time.timeScale = 1;
