@@ -65,6 +65,13 @@ public class PlayerStatusManager : MonoBehaviour
     {
     }
 
+    void OnDisable()
+    {
+        // Hiding the HUD stops the bar coroutines before their ends, which would clear these.
+        coroutineExpIsRunning = coroutineHealthIsRunning = coroutineSwordShieldIsRunning = false;
+        expUpdatePerFrame = healthUpdatePerFrame = swordUpdatePerFrame = shieldUpdatePerFrame = 0;
+    }
+
     void RegisterEvents()
     {
         // Avoid multiple event subscription (in case of clicking continue when game is already active)

@@ -227,6 +227,21 @@ public class SettingsHudTests
 	}
 
 	[Fact]
+	public void TheExpBarStillEasesAfterTheMenuCutItsLastEaseShort()
+	{
+		Host host = Play.NewGame("sh-exp-menu");
+		WorldManager.Instance.dude_.gainExperience(10);
+		host.Run("wait 0.03");
+		host.Run("press SettingsButton");
+		host.Run("press MainMenuButton");
+		host.Run("press LoadGame 0");
+		host.Run("wait 6");
+		WorldManager.Instance.dude_.gainExperience(10);
+		host.Run("wait 2");
+		Assert.Contains("level 1  exp 10 (bar 0.25)", host.Run("show"));
+	}
+
+	[Fact]
 	public void DurabilityShowsTheItemLevelOfTheBlacksmithAndSawmill()
 	{
 		Host host = Play.NewGame("sh-durability");
