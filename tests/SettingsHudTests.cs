@@ -207,6 +207,41 @@ public class SettingsHudTests
 	}
 
 	[Fact]
+	public void ASecondHitWhileTheHeartsEaseDownDoesNotHurryThem()
+	{
+		// Frames until the hearts show 10 health: after one hit of 20, and after two of 10 three frames apart.
+		int[] frames = new int[2];
+		for (int run = 0; run < 2; run++)
+		{
+			Host host = Play.NewGame("sh-hits" + run);
+			PlayerStatusManager hud = (PlayerStatusManager)Object.FindObjectOfType(typeof(PlayerStatusManager));
+			WorldManager.Instance.dude_.takeDamage(20 - 10 * run);
+			for (; hud.HealthBar1.fillAmount > 10 / 80f; frames[run]++)
+			{
+				if (run == 1 && frames[run] == 3)
+					WorldManager.Instance.dude_.takeDamage(10);
+				host.Run("wait 0.03");
+			}
+		}
+		Assert.True(frames[1] >= frames[0], frames[1] + " frames after two hits, " + frames[0] + " after one");
+	}
+
+	[Fact]
+	public void TheExpBarStillEasesAfterTheMenuCutItsLastEaseShort()
+	{
+		Host host = Play.NewGame("sh-exp-menu");
+		WorldManager.Instance.dude_.gainExperience(10);
+		host.Run("wait 0.03");
+		host.Run("press SettingsButton");
+		host.Run("press MainMenuButton");
+		host.Run("press LoadGame 0");
+		host.Run("wait 6");
+		WorldManager.Instance.dude_.gainExperience(10);
+		host.Run("wait 2");
+		Assert.Contains("level 1  exp 10 (bar 0.25)", host.Run("show"));
+	}
+
+	[Fact]
 	public void DurabilityShowsTheItemLevelOfTheBlacksmithAndSawmill()
 	{
 		Host host = Play.NewGame("sh-durability");
@@ -250,6 +285,23 @@ public class SettingsHudTests
 		audio.play(AudioManager.Channel.Sound, audio.fx_bomb);
 		Assert.Equal(audio.fx_bomb, sources[0].clip);
 		Assert.Equal(audio.fx_match, sources[1].clip);
+	}
+
+	[Fact]
+	public void UnpausingEffectsResumesOnlyThoseThatWerePaused()
+	{
+		Host host = Play.Start("sh-effects-pause");
+		AudioManager audio = AudioManager.Instance;
+		audio.play(AudioManager.Channel.Sound, audio.fx_hammer);
+		host.Run("wait 0.3");
+		audio.play(AudioManager.Channel.Sound, audio.fx_match);
+		host.Run("wait 0.3");
+		// The hammer has ended; the match is paused halfway.
+		audio.pause(AudioManager.Channel.Sound);
+		host.Run("wait 1");
+		audio.unPause(AudioManager.Channel.Sound);
+		Assert.Equal(new[] { false, true, false, false }, audio.sound_channels_.ConvertAll(s => s.isPlaying));
+		Assert.Equal(0.3f, audio.sound_channels_[1].time, 0.05f);
 	}
 
 	[Fact]
