@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Flips every puzzle tile in two 90-degree halves, swapping its day/night look at the midpoint.
-/// Tiles of the same resource start together, with each type 0.15s after the previous one; types
-/// not present leave no gap. The component destroys itself and calls back once every tile has
-/// finished.
+/// Flips every puzzle tile but the holes in two 90-degree halves, swapping its day/night look at the
+/// midpoint. Tiles of the same resource start together, with each type 0.15s after the previous one;
+/// types not present leave no gap. The component destroys itself and calls back once every flipped
+/// tile has finished.
 /// </summary>
 public class ChangePhase_Puzzle_Movement : MonoBehaviour {
 
@@ -27,6 +27,11 @@ public class ChangePhase_Puzzle_Movement : MonoBehaviour {
         {
             if(type == Resource.ResourceType.Hole)
             {
+                // Holes are not flipped, so they count as finished from the start.
+                for (int i = 0; i < items_.Count; ++i)
+                {
+                    sync_state_[i] = items_[i].getResource() == type;
+                }
                 continue;
             }
 
@@ -120,6 +125,13 @@ public class ChangePhase_Puzzle_Movement : MonoBehaviour {
 
     public void forceTerminate()
     {
+        // Flips still turning are stopped and laid flat, so their callbacks reach no later movement.
+        for (int i = 0; i < items_.Count; ++i)
+        {
+            iTween.Stop(items_[i].gameObject, "rotate");
+            items_[i].transform.localEulerAngles = Vector3.zero;
+        }
+
         DestroyImmediate(this);
 
         if (on_finished_callback_ != null)

@@ -93,6 +93,14 @@ public class iTween
 				tween.Remove();
 	}
 
+	/// <summary>Removes the object's tweens of one type ("move", "scale", "rotate", ...), as iTween's Stop(target, type).</summary>
+	public static void Stop(GameObject target, string type)
+	{
+		foreach (iTween tween in tweens_.ToArray())
+			if ((object)tween.target_ == target && tween.kind_.ToString().StartsWith(type, StringComparison.OrdinalIgnoreCase))
+				tween.Remove();
+	}
+
 	/// <summary>The object's tweens, running or waiting out their delay.</summary>
 	public static int Count(GameObject target)
 	{

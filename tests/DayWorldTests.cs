@@ -258,4 +258,27 @@ public class DayWorldTests
 		Assert.Equal(15, World.celestial_position_);
 		Assert.False(World.isDay());
 	}
+
+	[Fact]
+	public void TheTilesFlipWithAHoleOnTheBoardAndWhenTheNextChangeComesMidFlip()
+	{
+		Host host = Village("day-flip");
+		// A hole (a combo still falling) is not flipped, and the flip still ends: the settings open.
+		PuzzleManager.Instance.getTileItem(0, 0).setResource(Resource.ResourceType.Hole, true);
+		World.changePhase();
+		host.Run("wait 3");
+		host.Run("press SettingsButton");
+		Assert.Contains("settings open", host.Run("show"));
+		host.Run("press SettingsButton");
+
+		// A second change while the tiles are still turning leaves every tile flat, in the new look.
+		World.changePhase();
+		host.Run("wait 0.65");
+		World.changePhase();
+		host.Run("wait 3");
+		Assert.Equal("tiles: night look", Line(host, "tiles:"));
+		for (int x = 0; x < 8; x++)
+			for (int y = 0; y < 8; y++)
+				Assert.Equal(Vector3.zero, PuzzleManager.Instance.getTileItem(x, y).transform.localEulerAngles);
+	}
 }
