@@ -171,6 +171,7 @@ public class Item : MonoBehaviour
 		
 		if ( current_effect_ == Effect.Explode )
 		{
+			comboes_since_effect_applied_ = 0;
 			explosion_frame_.SetActive( true );
 			explosion_frame_.transform.localEulerAngles = new Vector3( 0, 0, 0 );
 			explosion_frame_.GetComponent<SpriteCycler>().sprites = ResourceFactory.Instance.corruptionFrames;

@@ -18,6 +18,12 @@ public class PuzzleTests
 		for (int y = 0; y < 8; y++)
 			for (int x = 0; x < 8; x++)
 				Pm.getTileItem(x, y).setResource(Type(r[y][x]), true);
+		Set(tiles);
+	}
+
+	/// <summary>Changes single tiles ("col row letter").</summary>
+	static void Set(params string[] tiles)
+	{
 		foreach (string t in tiles)
 			Pm.getTileItem(t[0] - '0', t[2] - '0').setResource(Type(t[4]), true);
 	}
@@ -229,6 +235,34 @@ public class PuzzleTests
 		host.Run("tap 2 1");
 		host.Run("wait 3");
 		Assert.DoesNotContain(".", Tiles(host));
+	}
+
+	[Fact]
+	public void AnExplosionClearedByThePhaseCountsItsCombosAfreshWhenSetAgain()
+	{
+		Host host = Village("puzzle-explode-count");
+		Board(Plain);
+		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
+		for (int i = 0; i < 4; i++)
+		{
+			Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
+			Random.InitState(3);
+			host.Run("tap 1 0");
+			host.Run("tap 1 1");
+			host.Run("wait 3");
+		}
+		Assert.Contains("S*", Tiles(host));
+		WorldManager.Instance.changePhase();
+		host.Run("wait 3");
+		Assert.DoesNotContain("*", Tiles(host));
+
+		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
+		Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
+		Random.InitState(3);
+		host.Run("tap 1 0");
+		host.Run("tap 1 1");
+		host.Run("wait 3");
+		Assert.Contains("S*", Tiles(host));
 	}
 
 	[Fact]
