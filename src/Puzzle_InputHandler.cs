@@ -61,6 +61,8 @@ public class Puzzle_InputHandler : MonoBehaviour
 			// Building picks happen on touch begin whether or not a tile was hit.
 			if ( t.phase == TouchPhase.Began )
 			{
+				// A touch that begins off the grid holds no tile, so sliding onto the grid selects none.
+				clicked_element_ = tile;
 				Debug.Log( "Clicked" );
 				Transform building = clickBuilding( t.position );
 				if ( building != null )

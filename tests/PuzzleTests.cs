@@ -96,6 +96,28 @@ public class PuzzleTests
 	}
 
 	[Fact]
+	public void ATouchThatBeginsOffTheBoardSelectsNoTileItSlidesOnto()
+	{
+		Host host = Play.NewGame("puzzle-offboard");
+		Board(Plain, "0 0 S");
+		host.Run("tap 1 0");
+		Vector2 tile = Camera.main.WorldToScreenPoint(Pm.getTileItem(1, 1).GetComponent<BoxCollider2D>().bounds.center);
+		Touch(new Vector2(tile.x, Screen.height - 1), TouchPhase.Began);
+		Touch(tile, TouchPhase.Moved);
+		Touch(tile, TouchPhase.Ended);
+		host.Run("wait 1");
+		Assert.Contains(" 0  S w S G W S G W\n 1  W S G", Tiles(host));
+	}
+
+	/// <summary>One frame with one touch, as the host makes them.</summary>
+	static void Touch(Vector2 at, TouchPhase phase)
+	{
+		Input.SetTouches(new Touch { position = at, phase = phase });
+		Engine.Step(Host.FrameTime);
+		Input.SetTouches();
+	}
+
+	[Fact]
 	public void AnAdjacentTapSwapsAndTheMatchTurnsToHolesPaysAndRefills()
 	{
 		Host host = Village("puzzle-match");
