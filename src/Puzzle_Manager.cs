@@ -590,9 +590,10 @@ public class PuzzleManager : MonoBehaviour
             
 
         // The keys are walked in dictionary order, and each one takes a slice of [0,1) equal to
-        // weight/total. With Grain 2, Wood 0 and Stone 2, the total is 4, so r < 0.5 gives Grain
-        // and r >= 0.5 gives Stone. If every weight is zero, the total is 0 and each probability
-        // is NaN or infinite, so the result falls through to the last key.
+        // weight/total, a negative weight counting as 0 as it does in the total. With Grain 2,
+        // Wood 0 and Stone 2, the total is 4, so r < 0.5 gives Grain and r >= 0.5 gives Stone.
+        // If every weight is zero, the total is 0 and each probability is NaN or infinite, so
+        // the result falls through to the last key.
         float current = 0; //used to check ranges of probabilities.
         float r = Random.value; //get a random value between 0 and 1
         Resource.ResourceType fallback = Resource.ResourceType.Grain; 
@@ -602,7 +603,7 @@ public class PuzzleManager : MonoBehaviour
             // fallback is updated before the test, so if rounding lets r pass every slice, the
             // last key is returned.
             fallback = key;
-            float probability = (float)pCounts[key] / total;
+            float probability = (float)(pCounts[key] < 0 ? 0 : pCounts[key]) / total;
             //check if we are on the range corresponding to this resource probability, if so then this is the resource
             if (r < current + probability)
             {

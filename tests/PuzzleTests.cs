@@ -148,7 +148,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void GeneratedTilesFollowTheWeightsAndAFilledGridHoldsNoRun()
+	public void GeneratedTilesFollowTheWeights_ANegativeOneAsZero_AndAFilledGridHoldsNoRun()
 	{
 		Host host = Play.NewGame("puzzle-fill");
 		HashSet<Resource.ResourceType> drawn = new HashSet<Resource.ResourceType>();
@@ -157,6 +157,12 @@ public class PuzzleTests
 				{ Resource.ResourceType.Grain, 2 }, { Resource.ResourceType.Wood, 0 }, { Resource.ResourceType.Stone, 2 } }));
 		Assert.Equal(2, drawn.Count);
 		Assert.DoesNotContain(Resource.ResourceType.Wood, drawn);
+		// A pair of grain both to the left and above leaves grain at -2, which weighs as 0.
+		drawn.Clear();
+		for (int i = 0; i < 200; i++)
+			drawn.Add(Pm.generateTile(new Dictionary<Resource.ResourceType, int> {
+				{ Resource.ResourceType.Grain, -2 }, { Resource.ResourceType.Wood, 2 }, { Resource.ResourceType.Stone, 2 } }));
+		Assert.Equal(new HashSet<Resource.ResourceType> { Resource.ResourceType.Wood, Resource.ResourceType.Stone }, drawn);
 
 		for (int i = 0; i < 30; i++)
 		{
