@@ -51,6 +51,11 @@ public class Item : MonoBehaviour
 		EventDispatcher.OnSuccesfullComboMovementHandler += onComboSuccesfull;
 	}
 	
+	void OnDestroy()
+	{
+		EventDispatcher.OnSuccesfullComboMovementHandler -= onComboSuccesfull;
+	}
+	
 	public void onComboSuccesfull()
 	{
 		if ( current_effect_ == Effect.Explode && matching == false )
