@@ -66,6 +66,13 @@ public class PuzzleManager : MonoBehaviour
         EventDispatcher.OnDragonLandedHandler       += onChangeDragonActionTiles;
         EventDispatcher.OnLoadGameHandler           += onLoadGameComboCheck;
 	}
+
+    private void OnDestroy()
+    {
+        EventDispatcher.OnBuildingUpdatedHandler    -= onBuildingUpdated;
+        EventDispatcher.OnDragonLandedHandler       -= onChangeDragonActionTiles;
+        EventDispatcher.OnLoadGameHandler           -= onLoadGameComboCheck;
+    }
        
     /// <summary>
     /// Update the tiles
