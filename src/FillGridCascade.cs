@@ -67,7 +67,7 @@ public class FillGridCascade : MonoBehaviour
 				// Within a column the running maximum row sets how far each item is lifted; higher
 				// rows get a larger upOne.
 				col_max_needed_shift = Mathf.Max( col_max_needed_shift, s.grid_Pos_Y );
-				Vector3 newPos = new Vector3( s.transform.position.x, 0, s.transform.position.x );
+				Vector3 newPos = new Vector3( s.transform.position.x, 0, s.transform.position.z );
 				
 				newPos += ( Vector3.up * ( puzzzle_manager.grid_pivot_.position.y / 2f ) );//this zeroes it
 				
