@@ -809,8 +809,8 @@ public class PuzzleManager : MonoBehaviour
 					Square square = item.transform.parent.GetComponent<Square>();
 					max_row = Mathf.Max(max_row, square.grid_Pos_Y);
 
-					// The z component takes position.x, not position.z.
-					Vector3 new_item_pos = new Vector3(square.transform.position.x,0.0f, square.transform.position.x);
+					// The item keeps its square's depth (z).
+					Vector3 new_item_pos = new Vector3(square.transform.position.x,0.0f, square.transform.position.z);
 					new_item_pos += Vector3.up * grid_pivot_.position.y / 2.0f;
 					new_item_pos += Vector3.up * grid_rows_ / 2.0f * grid_square_prefab_.transform.lossyScale.y / 2.0f;
 					new_item_pos += Vector3.up * (grid_rows_ / 2 + 1) * element_spacing_;
