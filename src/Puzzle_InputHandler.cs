@@ -53,6 +53,7 @@ public class Puzzle_InputHandler : MonoBehaviour
 							PuzzleManager.Instance.OnPuzzleElementClicked( tile.GetComponent<Item>() );
 							
 							clicked_element_ = tile;
+							last_pos_ = current_pos;
 						}
 					}
 				}
