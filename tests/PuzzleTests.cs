@@ -148,7 +148,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void GeneratedTilesFollowTheWeights_ANegativeOneAsZero_AndAFilledGridHoldsNoRun()
+	public void GeneratedTilesFollowTheWeightsWithANegativeOneAsZeroAndAFilledGridHoldsNoRun()
 	{
 		Host host = Play.NewGame("puzzle-fill");
 		HashSet<Resource.ResourceType> drawn = new HashSet<Resource.ResourceType>();
