@@ -51,6 +51,11 @@ public class Item : MonoBehaviour
 		EventDispatcher.OnSuccesfullComboMovementHandler += onComboSuccesfull;
 	}
 	
+	void OnDestroy()
+	{
+		EventDispatcher.OnSuccesfullComboMovementHandler -= onComboSuccesfull;
+	}
+	
 	public void onComboSuccesfull()
 	{
 		if ( current_effect_ == Effect.Explode && matching == false )
@@ -171,6 +176,7 @@ public class Item : MonoBehaviour
 		
 		if ( current_effect_ == Effect.Explode )
 		{
+			comboes_since_effect_applied_ = 0;
 			explosion_frame_.SetActive( true );
 			explosion_frame_.transform.localEulerAngles = new Vector3( 0, 0, 0 );
 			explosion_frame_.GetComponent<SpriteCycler>().sprites = ResourceFactory.Instance.corruptionFrames;

@@ -53,6 +53,7 @@ public class Puzzle_InputHandler : MonoBehaviour
 							PuzzleManager.Instance.OnPuzzleElementClicked( tile.GetComponent<Item>() );
 							
 							clicked_element_ = tile;
+							last_pos_ = current_pos;
 						}
 					}
 				}
@@ -61,6 +62,8 @@ public class Puzzle_InputHandler : MonoBehaviour
 			// Building picks happen on touch begin whether or not a tile was hit.
 			if ( t.phase == TouchPhase.Began )
 			{
+				// A touch that begins off the grid holds no tile, so sliding onto the grid selects none.
+				clicked_element_ = tile;
 				Debug.Log( "Clicked" );
 				Transform building = clickBuilding( t.position );
 				if ( building != null )

@@ -66,6 +66,13 @@ public class PuzzleManager : MonoBehaviour
         EventDispatcher.OnDragonLandedHandler       += onChangeDragonActionTiles;
         EventDispatcher.OnLoadGameHandler           += onLoadGameComboCheck;
 	}
+
+    private void OnDestroy()
+    {
+        EventDispatcher.OnBuildingUpdatedHandler    -= onBuildingUpdated;
+        EventDispatcher.OnDragonLandedHandler       -= onChangeDragonActionTiles;
+        EventDispatcher.OnLoadGameHandler           -= onLoadGameComboCheck;
+    }
        
     /// <summary>
     /// Update the tiles
@@ -590,9 +597,10 @@ public class PuzzleManager : MonoBehaviour
             
 
         // The keys are walked in dictionary order, and each one takes a slice of [0,1) equal to
-        // weight/total. With Grain 2, Wood 0 and Stone 2, the total is 4, so r < 0.5 gives Grain
-        // and r >= 0.5 gives Stone. If every weight is zero, the total is 0 and each probability
-        // is NaN or infinite, so the result falls through to the last key.
+        // weight/total, a negative weight counting as 0 as it does in the total. With Grain 2,
+        // Wood 0 and Stone 2, the total is 4, so r < 0.5 gives Grain and r >= 0.5 gives Stone.
+        // If every weight is zero, the total is 0 and each probability is NaN or infinite, so
+        // the result falls through to the last key.
         float current = 0; //used to check ranges of probabilities.
         float r = Random.value; //get a random value between 0 and 1
         Resource.ResourceType fallback = Resource.ResourceType.Grain; 
@@ -602,7 +610,7 @@ public class PuzzleManager : MonoBehaviour
             // fallback is updated before the test, so if rounding lets r pass every slice, the
             // last key is returned.
             fallback = key;
-            float probability = (float)pCounts[key] / total;
+            float probability = (float)(pCounts[key] < 0 ? 0 : pCounts[key]) / total;
             //check if we are on the range corresponding to this resource probability, if so then this is the resource
             if (r < current + probability)
             {
@@ -801,8 +809,8 @@ public class PuzzleManager : MonoBehaviour
 					Square square = item.transform.parent.GetComponent<Square>();
 					max_row = Mathf.Max(max_row, square.grid_Pos_Y);
 
-					// The z component takes position.x, not position.z.
-					Vector3 new_item_pos = new Vector3(square.transform.position.x,0.0f, square.transform.position.x);
+					// The item keeps its square's depth (z).
+					Vector3 new_item_pos = new Vector3(square.transform.position.x,0.0f, square.transform.position.z);
 					new_item_pos += Vector3.up * grid_pivot_.position.y / 2.0f;
 					new_item_pos += Vector3.up * grid_rows_ / 2.0f * grid_square_prefab_.transform.lossyScale.y / 2.0f;
 					new_item_pos += Vector3.up * (grid_rows_ / 2 + 1) * element_spacing_;

@@ -18,6 +18,12 @@ public class PuzzleTests
 		for (int y = 0; y < 8; y++)
 			for (int x = 0; x < 8; x++)
 				Pm.getTileItem(x, y).setResource(Type(r[y][x]), true);
+		Set(tiles);
+	}
+
+	/// <summary>Changes single tiles ("col row letter").</summary>
+	static void Set(params string[] tiles)
+	{
 		foreach (string t in tiles)
 			Pm.getTileItem(t[0] - '0', t[2] - '0').setResource(Type(t[4]), true);
 	}
@@ -90,6 +96,28 @@ public class PuzzleTests
 	}
 
 	[Fact]
+	public void ATouchThatBeginsOffTheBoardSelectsNoTileItSlidesOnto()
+	{
+		Host host = Play.NewGame("puzzle-offboard");
+		Board(Plain, "0 0 S");
+		host.Run("tap 1 0");
+		Vector2 tile = Camera.main.WorldToScreenPoint(Pm.getTileItem(1, 1).GetComponent<BoxCollider2D>().bounds.center);
+		Touch(new Vector2(tile.x, Screen.height - 1), TouchPhase.Began);
+		Touch(tile, TouchPhase.Moved);
+		Touch(tile, TouchPhase.Ended);
+		host.Run("wait 1");
+		Assert.Contains(" 0  S w S G W S G W\n 1  W S G", Tiles(host));
+	}
+
+	/// <summary>One frame with one touch, as the host makes them.</summary>
+	static void Touch(Vector2 at, TouchPhase phase)
+	{
+		Input.SetTouches(new Touch { position = at, phase = phase });
+		Engine.Step(Host.FrameTime);
+		Input.SetTouches();
+	}
+
+	[Fact]
 	public void AnAdjacentTapSwapsAndTheMatchTurnsToHolesPaysAndRefills()
 	{
 		Host host = Village("puzzle-match");
@@ -120,7 +148,7 @@ public class PuzzleTests
 	}
 
 	[Fact]
-	public void GeneratedTilesFollowTheWeightsAndAFilledGridHoldsNoRun()
+	public void GeneratedTilesFollowTheWeightsWithANegativeOneAsZeroAndAFilledGridHoldsNoRun()
 	{
 		Host host = Play.NewGame("puzzle-fill");
 		HashSet<Resource.ResourceType> drawn = new HashSet<Resource.ResourceType>();
@@ -129,6 +157,12 @@ public class PuzzleTests
 				{ Resource.ResourceType.Grain, 2 }, { Resource.ResourceType.Wood, 0 }, { Resource.ResourceType.Stone, 2 } }));
 		Assert.Equal(2, drawn.Count);
 		Assert.DoesNotContain(Resource.ResourceType.Wood, drawn);
+		// A pair of grain both to the left and above leaves grain at -2, which weighs as 0.
+		drawn.Clear();
+		for (int i = 0; i < 200; i++)
+			drawn.Add(Pm.generateTile(new Dictionary<Resource.ResourceType, int> {
+				{ Resource.ResourceType.Grain, -2 }, { Resource.ResourceType.Wood, 2 }, { Resource.ResourceType.Stone, 2 } }));
+		Assert.Equal(new HashSet<Resource.ResourceType> { Resource.ResourceType.Wood, Resource.ResourceType.Stone }, drawn);
 
 		for (int i = 0; i < 30; i++)
 		{
@@ -229,6 +263,34 @@ public class PuzzleTests
 		host.Run("tap 2 1");
 		host.Run("wait 3");
 		Assert.DoesNotContain(".", Tiles(host));
+	}
+
+	[Fact]
+	public void AnExplosionClearedByThePhaseCountsItsCombosAfreshWhenSetAgain()
+	{
+		Host host = Village("puzzle-explode-count");
+		Board(Plain);
+		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
+		for (int i = 0; i < 4; i++)
+		{
+			Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
+			Random.InitState(3);
+			host.Run("tap 1 0");
+			host.Run("tap 1 1");
+			host.Run("wait 3");
+		}
+		Assert.Contains("S*", Tiles(host));
+		WorldManager.Instance.changePhase();
+		host.Run("wait 3");
+		Assert.DoesNotContain("*", Tiles(host));
+
+		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
+		Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
+		Random.InitState(3);
+		host.Run("tap 1 0");
+		host.Run("tap 1 1");
+		host.Run("wait 3");
+		Assert.Contains("S*", Tiles(host));
 	}
 
 	[Fact]
