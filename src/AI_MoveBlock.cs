@@ -41,7 +41,7 @@ public class AI_MoveBlock : AI_Action
 			if(Mathf.Abs(distance) >= 0.1f)
 			{
 				distance_remaining = -Time.deltaTime * dude_.getSpeed();
-				transform.Translate( Mathf.Abs(distance) >=  Mathf.Abs(distance_remaining) ? distance_remaining : distance, 0 ,0);
+				transform.Translate( Mathf.Abs(distance) >=  Mathf.Abs(distance_remaining) ? distance_remaining : -Mathf.Abs(distance), 0 ,0);
 			}
 			else
 			{
@@ -91,7 +91,7 @@ public class AI_MoveBlock : AI_Action
 			if(Mathf.Abs(distance) > 0.01f)
 			{
 				distance_remaining = -Time.deltaTime * dude_.getSpeed();
-				transform.Translate((Mathf.Abs(distance) > Mathf.Abs(distance_remaining)) ? distance_remaining : -distance, 0, 0);
+				transform.Translate((Mathf.Abs(distance) > Mathf.Abs(distance_remaining)) ? distance_remaining : -Mathf.Abs(distance), 0, 0);
 			}
 			else
 			{

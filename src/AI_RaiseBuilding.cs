@@ -35,7 +35,7 @@ public class AI_RaiseBuilding : AI_Action
             float step_ = - Time.deltaTime * dude_.getSpeed();
             // The final step is clamped to the remaining distance so the walk does not overshoot
             // the pivot.
-            transform.Translate( (Mathf.Abs(distance) >= Mathf.Abs(step_))? step_: distance, 0, 0);
+            transform.Translate( (Mathf.Abs(distance) >= Mathf.Abs(step_))? step_: -Mathf.Abs(distance), 0, 0);
         }
     }
 

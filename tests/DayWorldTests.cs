@@ -98,6 +98,20 @@ public class DayWorldTests
 	}
 
 	[Fact]
+	public void Job8_AStepLongerThanTheWayLeftEndsOnTheBuildPivotToTheRight()
+	{
+		Host host = Village("day-step");
+		Dude dude = World.dude_;
+		dude.base_speed_ = 12; // 0.15 a frame, more than the 0.1 within which the hero hammers
+		float pivot = Get(Building.BuildingType.Tower).build_pivot_.position.x;
+		dude.transform.position = new Vector3(pivot - 0.12f, dude.transform.position.y, 0);
+		GameManager.Instance.inventory_.gems_ = 4;
+		host.Run("wait 0.2");
+		Assert.Contains("state Building", Line(host, "hero:"));
+		Assert.Equal(pivot, dude.transform.position.x, 3);
+	}
+
+	[Fact]
 	public void Job9_TapGivesAndClearsTheStarOnlyByDayOnBuildingsWithCostBars()
 	{
 		Host host = Village("day-star");
