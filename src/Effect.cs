@@ -64,8 +64,8 @@ public class FireEffect : Effect
                 FreezeEffect freeze_effect =  WorldManager.Instance.findEffect<FreezeEffect>() as FreezeEffect;
                 if (freeze_effect !=  null)
                 {/// Cause fire to vanish if ice wave goes over the fire.
-                    // When fire and ice meet, the ice effect ends.
-                    freeze_effect.onFinished();
+                    // When fire and ice meet, the fire goes out and the ice stays.
+                    this.onFinished();
                 }
             }
         }

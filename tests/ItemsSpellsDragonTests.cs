@@ -209,31 +209,33 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void DragonQueuesAttacksByResourceAndFireMeltsTheIce()
+	public void DragonQueuesAttacksByResourceAndTheIcePutsOutTheFire()
 	{
 		Host host = Start("attacks", true);
 		Game.level_ = 10;
 		Game.health_ = 120;
 		Dragon dragon = CallDragon(host);
 		Dude hero = World.dude_;
-		foreach (Resource.ResourceType type in new[] { Resource.ResourceType.Wood, Resource.ResourceType.Clay, Resource.ResourceType.Cloth, Resource.ResourceType.Grain })
+		foreach (Resource.ResourceType type in new[] { Resource.ResourceType.Wood, Resource.ResourceType.Grain, Resource.ResourceType.Clay, Resource.ResourceType.Cloth })
 			dragon.queueAttack(type);
 		System.Collections.Generic.List<string> attacks = new System.Collections.Generic.List<string>();
-		bool frozen = false, molten = false, slid = false;
+		bool slid = false, frozen = false, burnt = false, doused = false;
 		for (int i = 0; i < 90; i++)
 		{
 			host.Run("wait 0.033");
 			string name = dragon.current_AI_Activity_ ? dragon.current_AI_Activity_.GetType().Name : "";
 			if ((name == "AI_IceBeam" || name == "AI_FireBlast" || name == "AI_WingBuffet") && !attacks.Contains(name))
 				attacks.Add(name);
-			frozen |= hero.isPaused() && World.findEffect<FreezeEffect>() != null;
-			molten |= frozen && World.findEffect<FireEffect>() != null && !hero.isPaused() && World.findEffect<FreezeEffect>() == null;
 			slid |= hero.current_AI_Activity_ is AI_Slide;
+			frozen |= hero.isPaused() && World.findEffect<FreezeEffect>() != null;
+			burnt |= frozen && World.findEffect<FireEffect>() != null;
+			doused |= burnt && World.findEffect<FireEffect>() == null && hero.isPaused() && World.findEffect<FreezeEffect>() != null;
 		}
-		Assert.Equal(new[] { "AI_IceBeam", "AI_FireBlast", "AI_WingBuffet" }, attacks);
-		Assert.True(frozen, "frozen");
-		Assert.True(molten, "molten");
+		Assert.Equal(new[] { "AI_WingBuffet", "AI_IceBeam", "AI_FireBlast" }, attacks);
 		Assert.True(slid, "slid");
+		Assert.True(frozen, "frozen");
+		Assert.True(burnt, "burnt");
+		Assert.True(doused, "doused");
 		Assert.Null(World.findEffect<FireEffect>());
 	}
 
