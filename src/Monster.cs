@@ -79,9 +79,9 @@ public class Monster : WorldEntity
         healthBar_size = healthBar.transform.localScale.x;
 		int baseHealthLocal = base_health_;
 		if (GameManager.Instance.casualMode_ == true) {
-			// Casual mode halves health by integer division, so it rounds down, while getMaxHealth
-			// rounds up. With base 5, the bar divides by 2 while health is 3.
-			baseHealthLocal = (int)(base_health_/2);
+			// Casual mode halves health rounding up, as getMaxHealth does. With base 5, the bar
+			// divides by 3 while health is 3.
+			baseHealthLocal = Mathf.CeilToInt(base_health_/2.0f);
 		}
 		healthBar.transform.localScale = new Vector3(
         Mathf.Max(((float)hp / (float)Mathf.Max(baseHealthLocal, 1)), 0f)*healthBar_size / this.multiplier_
@@ -121,7 +121,7 @@ public class Monster : WorldEntity
             }
 			int baseHealthLocal = base_health_;
 			if (GameManager.Instance.casualMode_ == true) {
-				baseHealthLocal = (int)(base_health_/2);
+				baseHealthLocal = Mathf.CeilToInt(base_health_/2.0f);
 			}
 
 			if (healthBar != null)

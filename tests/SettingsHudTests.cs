@@ -91,7 +91,14 @@ public class SettingsHudTests
 		Monster rat = (Monster)WorldManager.Instance.entities_.Find(e => e is Monster);
 		rat.base_damage_ = 3;
 		Assert.Equal(2, rat.getDamage());
+		// An odd base health: the bar is full at the health rounded up, and falls by a third a hit.
+		Monster odd = ((GameObject)Object.Instantiate(MonsterFactory.Instance.getMonsterPrefab(Monster.MonsterType.Rat))).GetComponent<Monster>();
+		odd.base_health_ = 5;
+		odd.init(1);
+		Assert.Equal(1f, odd.healthBar.transform.localScale.x);
+		odd.takeDamage(1, null);
 		host.Run("wait 3");
+		Assert.Equal(2 / 3f, odd.healthBar.transform.localScale.x, 3);
 		host.Run("press SettingsButton");
 		host.Run("press DifficultyToggle");
 		Assert.Equal(4, rat.getMaxHealth());
