@@ -56,7 +56,6 @@ public class AI_FastAttack : AI_Action
 	
 	public void onAttackLastFrame ()
 	{		
-		target_.takeDamage(entity_.getDamage(), entity_);
 		if(entity_.hasSword())
 		{
 			if(entity_.isDude())

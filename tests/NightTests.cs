@@ -116,6 +116,17 @@ public class NightTests
 	}
 
 	[Fact]
+	public void AFastAttackHitsOnceASwing()
+	{
+		Host host = Night("night-fast");
+		Monster rat = Make(Monster.MonsterType.Rat, 1);
+		rat.transform.position = World.dude_.transform.position + new Vector3(0.7f, 0, 0);
+		World.entities_.Add(rat);
+		host.Run("wait 1");
+		Assert.Equal(28, Game.health_);
+	}
+
+	[Fact]
 	public void TheSwordAddsDamageWhileChargesLastAndLevelsAddABonus()
 	{
 		Play.NewGame("night-sword");
