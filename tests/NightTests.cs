@@ -202,6 +202,18 @@ public class NightTests
 	}
 
 	[Fact]
+	public void TheGapToATargetIsTheSameOnEitherSide()
+	{
+		Play.NewGame("night-gap");
+		Dude dude = World.dude_;
+		Monster rat = Make(Monster.MonsterType.Rat, 1);
+		rat.transform.position = dude.transform.position + new Vector3(2, 0, 0);
+		Assert.Equal(1.3f, dude.distanceFrom(rat), 3);
+		rat.transform.position = dude.transform.position - new Vector3(2, 0, 0);
+		Assert.Equal(-1.3f, dude.distanceFrom(rat), 3);
+	}
+
+	[Fact]
 	public void ShootersNearABorderShootOnlyWhenTouching()
 	{
 		Play.NewGame("night-range");

@@ -251,7 +251,7 @@ namespace LFG_50
                 return 0;
             }
 
-            return distance - additional_distance;
+            return distance - Mathf.Sign(distance) * additional_distance;
         }
 
         public float getWidth()
