@@ -389,6 +389,8 @@ public class Dude : WorldEntity
 						BuildingLevel next_level = WorldManager.Instance.prioritized_building_.getNextLevel();
 						// Only full blocks (spaceLeft 0) that haven't been removed are carried.
 						if (!block.gone_ && block.spaceLeft() == 0 && next_level.getCost (block.resource_type_) > 0) {
+							if (carry_block != null)
+								carry_block.destroyAction();
 							carry_block = this.gameObject.AddComponent<AI_MoveBlock>();
 							(carry_block as AI_MoveBlock).initAction(block, WorldManager.Instance.prioritized_building_);
 						}
@@ -401,8 +403,10 @@ public class Dude : WorldEntity
 	                {
 						if (carry_block != null){
 							// Raising a ready building wins over carrying. The unused carry
-							// component is destroyed so it doesn't stay attached.
+							// or move component is destroyed so it doesn't stay attached.
 							carry_block.destroyAction();
+						} else if (raise_building != null){
+							raise_building.destroyAction();
 						}
 	                    return this.displayRaiseAction(building);
 	                }

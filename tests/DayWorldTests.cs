@@ -112,6 +112,22 @@ public class DayWorldTests
 	}
 
 	[Fact]
+	public void Job8_TheHeroKeepsOnlyTheCarryHeTakes()
+	{
+		Host host = Village("day-spare");
+		GameObject hero = World.dude_.gameObject;
+		Get(Building.BuildingType.Sawmill).addBlock(Resource.ResourceType.Wood, 10);
+		host.Run("tap Sawmill");
+		World.storage_.collectResource(Resource.ResourceType.Wood, 60);
+		host.Run("wait 0.1");
+		Assert.Single(hero.GetComponents<AI_MoveBlock>());
+		// Delivered, the Sawmill is ready: raising it wins over taking the other block to the Bricklayer.
+		host.Run("wait 3");
+		Assert.Contains("action AI_RaiseBuilding", Line(host, "hero:"));
+		Assert.Empty(hero.GetComponents<AI_MoveBlock>());
+	}
+
+	[Fact]
 	public void Job9_TapGivesAndClearsTheStarOnlyByDayOnBuildingsWithCostBars()
 	{
 		Host host = Village("day-star");
