@@ -240,6 +240,19 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
+	public void TheDragonWithNoFireballInThePoolGoesOnAndBitesTheHeroWhenHeComes()
+	{
+		Host host = Start("fireball", true);
+		Game.level_ = 10;
+		Game.health_ = 120;
+		Dragon dragon = CallDragon(host);
+		while (Pool.Instance.getItem<Projectile>() != null)
+			;
+		host.Run("wait 4");
+		Assert.IsType<AI_Bite>(dragon.current_AI_Activity_);
+	}
+
+	[Fact]
 	public void NewGamePlusResetsTheVillageAndAddsOnePrestige()
 	{
 		Host host = Start("ngplus", true);
