@@ -18,6 +18,10 @@ public class AI_Shoot : AI_Action
     /// </summary>
     public void onAttackLastFrame(){
         Projectile projectile_ = Pool.Instance.getItem<Projectile>();
+        if (projectile_ == null){
+            entity_.makeIdle();
+            return;
+        }
         projectile_.transform.parent = this.transform.parent;//It's better to reparendt myself to my parent than launch every time from the level point.
 
         Monster monster_ = entity_.GetComponent<Monster>();
