@@ -23,14 +23,14 @@ public class AI_Attack : AI_Action
 		{
 			if(entity_.isDude())
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_kill);
 			}
 			else
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
@@ -41,14 +41,14 @@ public class AI_Attack : AI_Action
 		{
 			if(entity_.isDude())
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_kill);
 			}
 			else
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_kill);

@@ -12,10 +12,10 @@ public class AI_Bite : AI_Action
     }
 
     public void onBiteLastFrame(){
-        // The damage lands on the last animation frame, and the sound choice checks the biter's
-        // own alive state rather than the target's.
+        // The damage lands on the last animation frame, and the sound choice checks whether the
+        // target is still alive.
         target_.takeDamage( entity_.getDamage(), entity_);
-        if (entity_.isAlive())
+        if (target_.isAlive())
             AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
         else
            AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_kill);

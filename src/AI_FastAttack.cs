@@ -18,14 +18,14 @@ public class AI_FastAttack : AI_Action
 		{
 			if(entity_.isDude())
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_kill);
 			}
 			else
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_slash_hit);
@@ -36,14 +36,14 @@ public class AI_FastAttack : AI_Action
 		{
 			if(entity_.isDude())
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_player_blunt_kill);
 			}
 			else
 			{
-				if(entity_.isAlive())
+				if(target_.isAlive())
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_hit);
 				else
 				AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_enemy_blunt_kill);
