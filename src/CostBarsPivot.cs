@@ -83,6 +83,7 @@ public class CostBarsPivot : MonoBehaviour {
 
 		progress_bars_enabled_ = true;
 
+		h_["time"] = 0.5f;
 		h_["y"] = 1.0f;
 		h_["x"] = 1.0f;
 		h_["oncompleteparams"] = true;
