@@ -38,4 +38,10 @@ public class AI_GetLoot : AI_Action
 	}
 
 	public void onDayChanged(int value)	{ onLootAnimationFinished(); }
+
+	public override void terminateAction ()
+	{
+		EventDispatcher.OnDayChangedHandler -= onDayChanged;
+		base.terminateAction();
+	}
 }

@@ -43,6 +43,9 @@ public class Building : WorldEntity {
         // back on the next change.
         EventDispatcher.OnDayChangedHandler += dayNightHandler;
 	}
+	void OnDestroy () {
+		EventDispatcher.OnDayChangedHandler -= dayNightHandler;
+	}
 	public enum BuildingType {
 		Home,
 		Bricklayer,
