@@ -89,9 +89,11 @@ public class Celestial : WorldEntity {
     {
         is_moving = false;
 		if (callback_ != null) {
-			callback_();
-			// Cleared after calling so one phase change never fires its callback twice.
+			Action callback = callback_;
+			// Cleared before calling so one phase change never fires its callback twice, and a
+			// callback that starts another phase change keeps the callback it sets.
 			callback_ = null;
+			callback();
 		}
     }
     public void hide() {
