@@ -48,7 +48,7 @@ public class Resource : MonoBehaviour {
     public Monster getToSpawnMonster(int level){
         // Negative levels pass this check and are clamped to 0 below.
         if (monsters_by_level_.Length > level){            
-            if (monsters_by_level_  == null){
+            if (monsters_by_level_[Mathf.Max(0, level)]  == null){
                 Debug.LogError("Reference to this prefab must be set.");
                 return null;
             }
