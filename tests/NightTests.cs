@@ -116,6 +116,17 @@ public class NightTests
 	}
 
 	[Fact]
+	public void AFastAttackHitsOnceASwing()
+	{
+		Host host = Night("night-fast");
+		Monster rat = Make(Monster.MonsterType.Rat, 1);
+		rat.transform.position = World.dude_.transform.position + new Vector3(0.7f, 0, 0);
+		World.entities_.Add(rat);
+		host.Run("wait 1");
+		Assert.Equal(28, Game.health_);
+	}
+
+	[Fact]
 	public void TheSwordAddsDamageWhileChargesLastAndLevelsAddABonus()
 	{
 		Play.NewGame("night-sword");
@@ -188,6 +199,18 @@ public class NightTests
 		World.changePhase();
 		host.Run("wait 3");
 		Assert.Matches("items: .*armor pack", host.Run("show"));
+	}
+
+	[Fact]
+	public void TheGapToATargetIsTheSameOnEitherSide()
+	{
+		Play.NewGame("night-gap");
+		Dude dude = World.dude_;
+		Monster rat = Make(Monster.MonsterType.Rat, 1);
+		rat.transform.position = dude.transform.position + new Vector3(2, 0, 0);
+		Assert.Equal(1.3f, dude.distanceFrom(rat), 3);
+		rat.transform.position = dude.transform.position - new Vector3(2, 0, 0);
+		Assert.Equal(-1.3f, dude.distanceFrom(rat), 3);
 	}
 
 	[Fact]
