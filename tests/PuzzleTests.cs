@@ -271,7 +271,7 @@ public class PuzzleTests
 		Host host = Village("puzzle-explode-count");
 		Board(Plain);
 		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
-		for (int i = 0; i < 4; i++)
+		void Combo()
 		{
 			Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
 			Random.InitState(3);
@@ -279,17 +279,15 @@ public class PuzzleTests
 			host.Run("tap 1 1");
 			host.Run("wait 3");
 		}
+		for (int i = 0; i < 4; i++)
+			Combo();
 		Assert.Contains("S*", Tiles(host));
 		WorldManager.Instance.changePhase();
 		host.Run("wait 3");
 		Assert.DoesNotContain("*", Tiles(host));
 
 		Pm.getTileItem(7, 7).setEffect(Item.Effect.Explode);
-		Set("0 0 S", "1 0 W", "2 0 S", "1 1 S");
-		Random.InitState(3);
-		host.Run("tap 1 0");
-		host.Run("tap 1 1");
-		host.Run("wait 3");
+		Combo();
 		Assert.Contains("S*", Tiles(host));
 	}
 
