@@ -221,7 +221,6 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) { Engine.invokes_.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time }); }
 		public void CancelInvoke(string methodName) { Engine.invokes_.RemoveAll(i => i.owner == this && i.method == methodName); }
-
 	}
 
 	/// <summary>
