@@ -64,7 +64,7 @@ public class GameManager : MonoBehaviour
 
 	public void gameOver()
 	{
-		Instance.count("dragons", 1);
+		Instance.count(Constants.kCount_Dragons, 1);
 		Debug.Log("Game Over");
 		saveGame();
 		EventDispatcher.onGameOver();
@@ -104,7 +104,7 @@ public class GameManager : MonoBehaviour
 
 	public void doPrestige()
 	{
-		count("prestige", 1);
+		count(Constants.kCount_Prestige, 1);
 		prestige_++;
 		saveGame();
 	}
@@ -116,7 +116,7 @@ public class GameManager : MonoBehaviour
 			lvl = level_;
 		}
 		// Level 0 means the current level; level 3 gives 20 + 30 = 50.
-		return (20 + (10 * lvl)) * 1;
+		return (Constants.kMaxLife_Base + (Constants.kMaxLife_Per_Level * lvl)) * Constants.kDebug_DudeMaxHealthMultiplier;
 	}
 
 	public int maxShield()
@@ -143,13 +143,13 @@ public class GameManager : MonoBehaviour
 
 	public int maxMana()
 	{
-		return 3;
+		return Constants.kMaxMana_Base;
 	}
 
 	public bool magicEnabled()
 	{
 		// Magic needs at least 4 gems and a Mana building of level 0 or higher.
-		return inventory_.gems_ >= 4 && WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Mana).current_level_ > -1;
+		return inventory_.gems_ >= Constants.kTower_RequiredGems_Number && WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Mana).current_level_ > -1;
 	}
 
 	public int swordDamage()
@@ -248,7 +248,7 @@ public class GameManager : MonoBehaviour
 
 	IEnumerator coroutineFadeToBlack()
 	{
-		yield return new WaitForSeconds (1.0f);
+		yield return new WaitForSeconds (Constants.kDeath_Before_Duration);
 		foreach (GameObject item in itemsToHideOnGameOver) {
 			item.SetActive (false);
 		}
@@ -269,7 +269,7 @@ public class GameManager : MonoBehaviour
 			yield return new WaitForSeconds (0.03f);
 		}
 
-		yield return new WaitForSeconds(3.0f);
+		yield return new WaitForSeconds(Constants.kDeath_After_Duration);
 		// The reload happens while the screen is fully covered, before the overlay fades out.
 		onDudeDeathEnd ();
 
@@ -400,7 +400,7 @@ public class GameManager : MonoBehaviour
 
 	private string _mySaveFile()
 	{
-		return "gridlandSavefile" + currentGameSlot.ToString() + ".sav";
+		return Constants.kSavedGamePrefix + currentGameSlot.ToString() + Constants.kSavedGameSuffix;
 	}
 
 	public string getLoadFile( int slotNumber )
@@ -410,7 +410,7 @@ public class GameManager : MonoBehaviour
 
 	private string _getLoadFile( int slotNumber )
 	{
-		return "gridlandSavefile" + slotNumber.ToString() + ".sav";
+		return Constants.kSavedGamePrefix + slotNumber.ToString() + Constants.kSavedGameSuffix;
 	}
 
 	public void onPauseChanged( bool is_paused )
