@@ -162,7 +162,7 @@ public class GameManager : MonoBehaviour
 			tile_level = cur.tile_mod;
 		}
 		// Integer division happens before the cast: tile level 4 gives 1 + 3 - 1 = 3.
-		return 1 + (tile_level - 1) - Mathf.FloorToInt((float)((tile_level - 1) / 3));
+		return 1 + (tile_level - 1) - Mathf.FloorToInt((tile_level - 1) / 3);
 	}
 
 	public void initiateNewGameVariables()
