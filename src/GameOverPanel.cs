@@ -63,18 +63,18 @@ public class GameOverPanel : MonoBehaviour
 
     void setValues()
     {
-        value_monsters_at_once.text = GameManager.Instance.getStat("atonces");
-        value_tiles_swapped.text = GameManager.Instance.getStat("tiles_swapped");
-        value_resources_gathered.text = GameManager.Instance.getStat("gathered");
-        value_longest_chain.text = GameManager.Instance.getStat("chain");
-        value_monsters_killed.text = GameManager.Instance.getStat("killed");
+        value_monsters_at_once.text = GameManager.Instance.getStat(Constants.kCount_Atonce);
+        value_tiles_swapped.text = GameManager.Instance.getStat(Constants.kCount_Swapped);
+        value_resources_gathered.text = GameManager.Instance.getStat(Constants.kCount_Gathered);
+        value_longest_chain.text = GameManager.Instance.getStat(Constants.kCount_Chain);
+        value_monsters_killed.text = GameManager.Instance.getStat(Constants.kCount_Killed);
         value_level.text = GameManager.Instance.level_.ToString();
-        value_loot_looted.text = GameManager.Instance.getStat("loot");
-        value_nights_survived.text = GameManager.Instance.getStat("nights");
-        value_consecutive_nights.text = GameManager.Instance.getStat("row");
-        value_spell_cast.text = GameManager.Instance.getStat("cast");
-        value_deaths.text = GameManager.Instance.getStat("deaths");
-        value_dragon_slain.text = GameManager.Instance.getStat("dragons");
+        value_loot_looted.text = GameManager.Instance.getStat(Constants.kCount_Loot);
+        value_nights_survived.text = GameManager.Instance.getStat(Constants.kCount_Nights);
+        value_consecutive_nights.text = GameManager.Instance.getStat(Constants.kCount_Row);
+        value_spell_cast.text = GameManager.Instance.getStat(Constants.kCount_Cast);
+        value_deaths.text = GameManager.Instance.getStat(Constants.kCount_Deaths);
+        value_dragon_slain.text = GameManager.Instance.getStat(Constants.kCount_Dragons);
     }
 
     public void continueGame()
