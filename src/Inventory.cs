@@ -31,7 +31,7 @@ public class Inventory
         // Sharp loot goes to gems, which are capped at 4; every other item is capped at 3, and the
         // dragon stone at 1.
         if (loot_ != InventoryItem.Sharp){
-            GameManager.Instance.count("loot", 1);
+            GameManager.Instance.count(Constants.kCount_Loot, 1);
             // A negative stored count is treated as 0 before it is incremented.
             int items_ = Mathf.Max(0, GameManager.Instance.inventory_.getNumber(loot_));
             items_ ++;
@@ -99,7 +99,7 @@ public class Inventory
         AudioManager.Instance.play(AudioManager.Channel.Sound,  AudioManager.Instance.fx_bomb);
         bombs_--;
         bombs_ = Mathf.Max(0, bombs_);        
-        EventDispatcher.onDamageAll(20);
+        EventDispatcher.onDamageAll(Constants.kEffect_Bomb_Damage);
     }
 
     private void useArmorPack(){
@@ -157,12 +157,12 @@ public class Inventory
 
 	public static string GetResourcesPath(InventoryItem item) {
 		switch (item){
-		    case InventoryItem.Bomb:       return "Bomb";
-		    case InventoryItem.HealthPotion:       return "Potion";
-		    case InventoryItem.Armor_Pack:       return "ArmorPack";
-		    case InventoryItem.Gem:       return "Gem";
-            case InventoryItem.Sharp:       return "Gem";
-		    case InventoryItem.CallDragon:       return "CallDragon";
+		    case InventoryItem.Bomb:       return Constants.kPath_Bomb;
+		    case InventoryItem.HealthPotion:       return Constants.kPath_Potion;
+		    case InventoryItem.Armor_Pack:       return Constants.kPath_ArmorPack;
+		    case InventoryItem.Gem:       return Constants.kPath_Gem;
+            case InventoryItem.Sharp:       return Constants.kPath_Gem;
+		    case InventoryItem.CallDragon:       return Constants.kPath_CallDragon;
 		    default:                            return string.Empty;
 		}
 	}
