@@ -79,8 +79,8 @@ public class AudioManager : MonoBehaviour
     public void Awake()
     {
         Instance = this;
-        setVolume(Channel.Music, PlayerPrefs.GetFloat("volume_music", 1.0f));
-        setVolume(Channel.Sound, PlayerPrefs.GetFloat("volume_fx", 1.0f));
+        setVolume(Channel.Music, PlayerPrefs.GetFloat(Constants.kVolume_Music, 1.0f));
+        setVolume(Channel.Sound, PlayerPrefs.GetFloat(Constants.kVolume_FX, 1.0f));
     }
 
     private void Update()
@@ -198,7 +198,7 @@ public class AudioManager : MonoBehaviour
         if (channel == Channel.Music)
         {
             music_channel_.volume = volume;
-            PlayerPrefs.SetFloat("volume_music", music_channel_.volume);
+            PlayerPrefs.SetFloat(Constants.kVolume_Music, music_channel_.volume);
         }
         else
         {
@@ -207,7 +207,7 @@ public class AudioManager : MonoBehaviour
 
             // Every effect source shares one volume, so the first source's value is the one saved;
             // an empty list would throw here.
-            PlayerPrefs.SetFloat("volume_fx", sound_channels_[0].volume);
+            PlayerPrefs.SetFloat(Constants.kVolume_FX, sound_channels_[0].volume);
         }
     }
 
