@@ -150,10 +150,10 @@ public class MainMenuPanel : MonoBehaviour
         }
 
         // Refresh list
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < Constants.kMaxGameSlots; ++i)
         {
             // Slot i has a save when its file exists; otherwise it gets a new-game entry.
-            if (ES2.Exists("gridlandSavefile" + i.ToString() + ".sav"))
+            if (ES2.Exists(Constants.kSavedGamePrefix + i.ToString() + Constants.kSavedGameSuffix))
             {
                 loadGameIntoSlot(i);
             }
@@ -188,7 +188,7 @@ public class MainMenuPanel : MonoBehaviour
 
 
         //healthbar0(20)
-        int maxHealth0 = (level * 10 + 20) * 1;
+        int maxHealth0 = (level * Constants.kMaxLife_Per_Level + Constants.kMaxLife_Base) * Constants.kDebug_DudeMaxHealthMultiplier;
 
         if (maxHealth0 > healthPerHealthbar)
         {
