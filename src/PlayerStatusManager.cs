@@ -185,7 +185,7 @@ public class PlayerStatusManager : MonoBehaviour
         currentExp = newExp;
 
         // Cap is 40*level²: level 3 needs 360 exp. At or above the cap, the bar shows empty.
-        float levelCap = 40 * (int)Mathf.Pow(GameManager.Instance.level_, 2);
+        float levelCap = Constants.kLevelProgression_Base * (int)Mathf.Pow(GameManager.Instance.level_, Constants.kLevelprogression_Exponent);
         if (newExp >= levelCap)
         {
             ExpBarImage.fillAmount = 0;
