@@ -422,11 +422,11 @@ public class SpellsAndScrip: MonoBehaviour
 			{
 			case 0:
 				WorldManager.Instance.castFreezeTime();
-				DisplaySpellEffectForSeconds(15, SpellEnabledFreeze);
+				DisplaySpellEffectForSeconds(Constants.kEffect_Spell_Freeze_Duration, SpellEnabledFreeze);
 				break;
 			case 1:
 				WorldManager.Instance.castHaste();
-				DisplaySpellEffectForSeconds(30, SpellEnabledAccelerate);
+				DisplaySpellEffectForSeconds(Constants.kEffect_Spell_Haste_Duration, SpellEnabledAccelerate);
 				break;
 			case 2:
 				WorldManager.Instance.castPhaseChange();
