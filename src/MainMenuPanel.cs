@@ -166,20 +166,20 @@ public class MainMenuPanel : MonoBehaviour
 
     private void loadGameIntoSlot(int slotNumber)
     {
-        GameObject newGameSlot = Instantiate(loadGameSlotPrefab);
-        newGameSlot.transform.SetParent(slotsList.transform);
+        GameObject loadGameSlot = Instantiate(loadGameSlotPrefab);
+        loadGameSlot.transform.SetParent(slotsList.transform);
         // Scale is set back to 1 after parenting, so the entry is not left with a scale copied
         // from the prefab.
-        newGameSlot.transform.localScale = new Vector3(1, 1, 1);
-        newGameSlot.GetComponent<LoadGameSlot>().slotNumber = slotNumber;
+        loadGameSlot.transform.localScale = new Vector3(1, 1, 1);
+        loadGameSlot.GetComponent<LoadGameSlot>().slotNumber = slotNumber;
 
         //tag=day_number
         int day_number = ES2.Load<int>(GameManager.Instance.getLoadFile(slotNumber) + "?tag=day_number_");
-        newGameSlot.GetComponent<LoadGameSlot>().updateDayLabel(day_number);
+        loadGameSlot.GetComponent<LoadGameSlot>().updateDayLabel(day_number);
 
         //tag=prestige
         int prestige = ES2.Load<int>(GameManager.Instance.getLoadFile(slotNumber) + "?tag=prestige_");
-        newGameSlot.GetComponent<LoadGameSlot>().updateNgPlusIndicator(prestige);
+        loadGameSlot.GetComponent<LoadGameSlot>().updateNgPlusIndicator(prestige);
 
         //tag=health
         int health = ES2.Load<int>(GameManager.Instance.getLoadFile(slotNumber) + "?tag=health_");
@@ -192,32 +192,32 @@ public class MainMenuPanel : MonoBehaviour
 
         if (maxHealth0 > healthPerHealthbar)
         {
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar0.fillAmount = 1;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar0.fillAmount = 1;
         }
         else
         {
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar0.fillAmount = maxHealth0 / healthPerHealthbar;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar0.fillAmount = maxHealth0 / healthPerHealthbar;
         }
 
         // Health is spread over three bars of healthPerHealthbar each. With 80, health 100 gives
         // bar1 = 1 and bar2 = 20/80 = 0.25. Zero health leaves every bar empty.
         if (health < healthPerHealthbar)
         {
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = health / healthPerHealthbar;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = 0;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = 0;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = health / healthPerHealthbar;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = 0;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = 0;
         }
         else if (health < healthPerHealthbar * 2)
         {
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = 1;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = (health - healthPerHealthbar) / healthPerHealthbar;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = 0;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = 1;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = (health - healthPerHealthbar) / healthPerHealthbar;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = 0;
         }
         else
         {
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = 1;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = 1;
-            newGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = (health - (healthPerHealthbar * 2)) / healthPerHealthbar;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar1.fillAmount = 1;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar2.fillAmount = 1;
+            loadGameSlot.GetComponent<LoadGameSlot>().HealthBar3.fillAmount = (health - (healthPerHealthbar * 2)) / healthPerHealthbar;
         }
     }
 
