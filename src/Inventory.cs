@@ -33,14 +33,14 @@ public class Inventory
         if (loot_ != InventoryItem.Sharp){
             GameManager.Instance.count(Constants.kCount_Loot, 1);
             // A negative stored count is treated as 0 before it is incremented.
-            int items_ = Mathf.Max(0, GameManager.Instance.inventory_.getNumber(loot_));
-            items_ ++;
+            int items = Mathf.Max(0, GameManager.Instance.inventory_.getNumber(loot_));
+            items ++;
             int limit = (loot_ == InventoryItem.CallDragon) ? 1: 3;
-            items_ = Mathf.Min(items_, limit);
-            GameManager.Instance.inventory_.setItem( loot_, items_);
+            items = Mathf.Min(items, limit);
+            GameManager.Instance.inventory_.setItem( loot_, items);
         } else {
-            int gems_ = GameManager.Instance.inventory_.gems_;
-            GameManager.Instance.inventory_.gems_ = (Mathf.Max(0, gems_ + 1) > 4)? 4: gems_ + 1;
+            int gems = GameManager.Instance.inventory_.gems_;
+            GameManager.Instance.inventory_.gems_ = (Mathf.Max(0, gems + 1) > 4)? 4: gems + 1;
             EventDispatcher.onUpdateGem();
         }
     }
