@@ -394,8 +394,8 @@ public class PlayerStatusManager : MonoBehaviour
 
     private void UpdateSwordType()
     {
-        var buildingType = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Stone);
-        int level = buildingType.current_level_;
+        var building = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Stone);
+        int level = building.current_level_;
 
         // Building level maps to item tier: below 2 is 0, 2 to 4 is 1, 5 and up is 2.
         if (level < 2)
@@ -415,8 +415,8 @@ public class PlayerStatusManager : MonoBehaviour
 
     private void UpdateShieldType()
     {
-        var buildingType = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Wood);
-        int level = buildingType.current_level_;
+        var building = WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Wood);
+        int level = building.current_level_;
 
         if (level < 2)
         {
@@ -433,14 +433,14 @@ public class PlayerStatusManager : MonoBehaviour
         UpdateShieldBar(WorldManager.Instance.dude_.current_shield_);
     }
 
-    void UpdateSwordAndShield(Building buildingType)
+    void UpdateSwordAndShield(Building building)
     {
         // Wood building drives the shield and stone drives the sword. Other buildings are ignored.
-        if(buildingType == WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Wood))
+        if(building == WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Wood))
         {
             UpdateShieldType();			
 		}
-        else if( buildingType == WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Stone))
+        else if( building == WorldManager.Instance.getBuildingByResource(Resource.ResourceType.Stone))
         {
             UpdateSwordType();
 		}	
