@@ -40,7 +40,7 @@ public class Inventory
             GameManager.Instance.inventory_.setItem( loot_, items);
         } else {
             int gems = GameManager.Instance.inventory_.gems_;
-            GameManager.Instance.inventory_.gems_ = (Mathf.Max(0, gems + 1) > 4)? 4: gems + 1;
+            GameManager.Instance.inventory_.gems_ = (Mathf.Max(0, gems + 1) > Constants.kTower_RequiredGems_Number)? Constants.kTower_RequiredGems_Number: gems + 1;
             EventDispatcher.onUpdateGem();
         }
     }
