@@ -54,14 +54,14 @@ public class ChangePhase_Puzzle_Movement : MonoBehaviour {
     private void launchPhase1(int index, float delay)
     {
         System.Collections.Hashtable hash = new System.Collections.Hashtable();
-        hash.Add("time", 0.3f);
-        hash.Add("delay", delay);
-        hash.Add("islocal", true);
+        hash.Add(Constants.kTweenparam_Time, 0.3f);
+        hash.Add(Constants.kTweenparam_Delay, delay);
+        hash.Add(Constants.kTweenparam_IsLocal, true);
         hash.Add("y", -90);
-        hash.Add("oncompletetarget", gameObject);
-        hash.Add("oncomplete", "launchPhase2");
-        hash.Add("oncompleteparams", index);
-        hash.Add("easetype", iTween.EaseType.linear);
+        hash.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+        hash.Add(Constants.kTweenparam_OnComplete_Callback, "launchPhase2");
+        hash.Add(Constants.kTweenparam_OnComplete_params, index);
+        hash.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
         iTween.RotateAdd(items_[index].gameObject, hash);
     }
 
@@ -83,13 +83,13 @@ public class ChangePhase_Puzzle_Movement : MonoBehaviour {
         items_[index].transform.localEulerAngles = Vector3.up * 90.0f;
 
         System.Collections.Hashtable hash = new System.Collections.Hashtable();
-        hash.Add("time", 0.3f);
-        hash.Add("islocal", true);
+        hash.Add(Constants.kTweenparam_Time, 0.3f);
+        hash.Add(Constants.kTweenparam_IsLocal, true);
         hash.Add("y", -90);
-        hash.Add("oncompletetarget", gameObject);
-        hash.Add("oncomplete", "onAnimCompleted");
-        hash.Add("oncompleteparams", index);
-        hash.Add("easetype", iTween.EaseType.linear);
+        hash.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+        hash.Add(Constants.kTweenparam_OnComplete_Callback, "onAnimCompleted");
+        hash.Add(Constants.kTweenparam_OnComplete_params, index);
+        hash.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
         iTween.RotateAdd(items_[index].gameObject, hash);
     }
 

@@ -60,15 +60,15 @@ public class ComboCascadeMovement : MonoBehaviour
 		args.Add("name", "combo");
 		// Duration scales with height: an item 4 scaled units up (localPosition.y / lossyScale.y =
 		// 4) takes 4 / 2 * 0.2 = 0.4 s.
-		args.Add("time", ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
-		args.Add("islocal", true);
-		args.Add("x", Vector3.zero.x);
-		args.Add("y", Vector3.zero.y);
-		args.Add("oncompletetarget", gameObject);
-		args.Add("oncomplete", "onTweenCompleted");
+		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
+		args.Add(Constants.kTweenparam_IsLocal, true);
+		args.Add(Constants.kTweenparam_PosX, Vector3.zero.x);
+		args.Add(Constants.kTweenparam_PosY, Vector3.zero.y);
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+		args.Add(Constants.kTweenparam_OnComplete_Callback, "onTweenCompleted");
 		// iTween passes this index back to onTweenCompleted so the matching flag can be set.
-		args.Add("oncompleteparams", index);
-		args.Add("easetype", iTween.EaseType.linear);
+		args.Add(Constants.kTweenparam_OnComplete_params, index);
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
 		
 		iTween.MoveTo( items_[index].item_.gameObject, args );
 	}

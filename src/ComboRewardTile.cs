@@ -55,20 +55,20 @@ public class ComboRewardTile : MonoBehaviour
 		
 		Hashtable args;
 		args = new Hashtable();
-		args.Add("time", .8f);
-		args.Add("islocal", true );
+		args.Add(Constants.kTweenparam_Time, .8f);
+		args.Add(Constants.kTweenparam_IsLocal, true );
 		
 		setTileDestination();
 		
-		args.Add("x", destination.position.x );
-		args.Add("y", destination.position.y );
+		args.Add(Constants.kTweenparam_PosX, destination.position.x );
+		args.Add(Constants.kTweenparam_PosY, destination.position.y );
 		
-		args.Add("oncompletetarget", gameObject);
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
 		// The move tween's completion returns the tile to the pool; the scale and fade tweens have
 		// no completion handler.
-		args.Add("oncomplete", "terminate");
+		args.Add(Constants.kTweenparam_OnComplete_Callback, "terminate");
 		
-		args.Add("easetype", iTween.EaseType.easeInBack);
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.easeInBack);
 		
 		iTween.MoveTo( this.gameObject, args );
 		
@@ -76,23 +76,23 @@ public class ComboRewardTile : MonoBehaviour
 		// Pooled tiles may come back at the 0.3 scale of a previous flight, so scale is reset
 		// before shrinking.
 		gameObject.transform.localScale = new Vector3( 1f, 1f, 1f );
-		args.Add("time", .8f);
-		args.Add("islocal", true );
-		args.Add("scale", new Vector3( .3f, .3f, 1f ) );
-		args.Add("oncompletetarget", gameObject);
-		args.Add("easetype", iTween.EaseType.easeInBack );
+		args.Add(Constants.kTweenparam_Time, .8f);
+		args.Add(Constants.kTweenparam_IsLocal, true );
+		args.Add(Constants.kTweenparam_Scale, new Vector3( .3f, .3f, 1f ) );
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.easeInBack );
 		
 		iTween.ScaleTo( this.gameObject, args );
 		
 		args = new Hashtable();
-		args.Add("time", .8f);
-		args.Add("islocal", true );
-		args.Add("from", sprite.color );
+		args.Add(Constants.kTweenparam_Time, .8f);
+		args.Add(Constants.kTweenparam_IsLocal, true );
+		args.Add(Constants.kTweenparam_From, sprite.color );
 		// Fades only alpha to 0.2; RGB stays as set by setTileColour.
-		args.Add("to", new Color( sprite.color.r, sprite.color.g, sprite.color.b, .2f ) );
-		args.Add("oncompletetarget", gameObject);
-		args.Add("onupdate", "onColorUpdated");
-		args.Add("easetype", iTween.EaseType.easeInBack );
+		args.Add(Constants.kTweenparam_To, new Color( sprite.color.r, sprite.color.g, sprite.color.b, .2f ) );
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+		args.Add(Constants.kTweenparam_OnUpdate_Callback, "onColorUpdated");
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.easeInBack );
 		
 		iTween.ValueTo( this.gameObject, args );
 	}

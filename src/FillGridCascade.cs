@@ -91,14 +91,14 @@ public class FillGridCascade : MonoBehaviour
 	void initMovement( Square s, float delay = 0f )
 	{
 		Hashtable args = new Hashtable();
-		args.Add("time", ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
-		args.Add("delay", delay );
-		args.Add("islocal", true);
-		args.Add("x", Vector3.zero.x);
-		args.Add("y", Vector3.zero.y);
-		args.Add("oncompletetarget", gameObject);
-		args.Add("oncomplete", "onTweenCompleted");
-		args.Add("easetype", iTween.EaseType.linear);
+		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
+		args.Add(Constants.kTweenparam_Delay, delay );
+		args.Add(Constants.kTweenparam_IsLocal, true);
+		args.Add(Constants.kTweenparam_PosX, Vector3.zero.x);
+		args.Add(Constants.kTweenparam_PosY, Vector3.zero.y);
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+		args.Add(Constants.kTweenparam_OnComplete_Callback, "onTweenCompleted");
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
 		
 		iTween.MoveTo( s.item_.gameObject, args );
 		// Counted per started tween; each completion decrements it.

@@ -700,11 +700,11 @@ public class PuzzleManager : MonoBehaviour
 	private void fadeIn (Square square)
     {
 		Hashtable table = new Hashtable();
-		table.Add("from", 0.0f);
-		table.Add("to", 1.0f);
-		table.Add("time", 0.2f);
-		table.Add("easetype", iTween.EaseType.linear);
-		table.Add("onupdate", "setOpacity");
+		table.Add(Constants.kTweenparam_From, 0.0f);
+		table.Add(Constants.kTweenparam_To, 1.0f);
+		table.Add(Constants.kTweenparam_Time, 0.2f);
+		table.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
+		table.Add(Constants.kTweenparam_OnUpdate_Callback, "setOpacity");
 		iTween.ValueTo(square.gameObject, table);
 	}
 
@@ -716,12 +716,12 @@ public class PuzzleManager : MonoBehaviour
 	private void startHoleAnimation (Square square) 
 	{
 		Hashtable table = new Hashtable();
-		table.Add("from", 1.0f);
-		table.Add("to", 0.0f);
-		table.Add("time", 0.2f);
-		table.Add("easetype", iTween.EaseType.linear);
-		table.Add("onupdate", "setOpacity");
-		table.Add("oncomplete", "onHoleAnimationComplete");
+		table.Add(Constants.kTweenparam_From, 1.0f);
+		table.Add(Constants.kTweenparam_To, 0.0f);
+		table.Add(Constants.kTweenparam_Time, 0.2f);
+		table.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
+		table.Add(Constants.kTweenparam_OnUpdate_Callback, "setOpacity");
+		table.Add(Constants.kTweenparam_OnComplete_Callback, "onHoleAnimationComplete");
 		iTween.ValueTo(square.gameObject, table);
 	}
 
