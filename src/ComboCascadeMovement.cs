@@ -60,7 +60,7 @@ public class ComboCascadeMovement : MonoBehaviour
 		args.Add("name", "combo");
 		// Duration scales with height: an item 4 scaled units up (localPosition.y / lossyScale.y =
 		// 4) takes 4 / 2 * 0.2 = 0.4 s.
-		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
+		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * Constants.kCascade_Time_Per_Tile );
 		args.Add(Constants.kTweenparam_IsLocal, true);
 		args.Add(Constants.kTweenparam_PosX, Vector3.zero.x);
 		args.Add(Constants.kTweenparam_PosY, Vector3.zero.y);

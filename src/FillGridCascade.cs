@@ -91,7 +91,7 @@ public class FillGridCascade : MonoBehaviour
 	void initMovement( Square s, float delay = 0f )
 	{
 		Hashtable args = new Hashtable();
-		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
+		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * Constants.kCascade_Time_Per_Tile );
 		args.Add(Constants.kTweenparam_Delay, delay );
 		args.Add(Constants.kTweenparam_IsLocal, true);
 		args.Add(Constants.kTweenparam_PosX, Vector3.zero.x);

@@ -264,7 +264,7 @@ public class Item : MonoBehaviour
 					}	
 				}
 			}
-			WorldManager.Instance.hurtDude( 30 );
+			WorldManager.Instance.hurtDude( Constants.kEffect_Explosion_Damage );
 			AudioManager.Instance.play( AudioManager.Channel.Sound, AudioManager.Instance.fx_tile_explode );
 		}
 	}

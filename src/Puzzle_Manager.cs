@@ -718,7 +718,7 @@ public class PuzzleManager : MonoBehaviour
 		Hashtable table = new Hashtable();
 		table.Add(Constants.kTweenparam_From, 1.0f);
 		table.Add(Constants.kTweenparam_To, 0.0f);
-		table.Add(Constants.kTweenparam_Time, 0.2f);
+		table.Add(Constants.kTweenparam_Time, Constants.kTime_To_Tween_Hole);
 		table.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
 		table.Add(Constants.kTweenparam_OnUpdate_Callback, "setOpacity");
 		table.Add(Constants.kTweenparam_OnComplete_Callback, "onHoleAnimationComplete");
@@ -916,7 +916,7 @@ public class PuzzleManager : MonoBehaviour
         // Side 0 and swap direction 0 mark the combos as coming from no swap.
         ComboRewardTile.Instance.swapSide(0);
 
-        GameManager.Instance.count("tiles_swapped", 1);
+        GameManager.Instance.count(Constants.kCount_Swapped, 1);
 
         List<Combo> combos = checkCombos();
         if (combos.Count > 0)
@@ -1080,7 +1080,7 @@ public class PuzzleManager : MonoBehaviour
 	{
         ComboRewardTile.Instance.swapSide(swap_direction);
 
-        GameManager.Instance.count("tiles_swapped", 1);
+        GameManager.Instance.count(Constants.kCount_Swapped, 1);
 
         List<Combo> combos =  checkCombos();
         if (combos.Count > 0) 
