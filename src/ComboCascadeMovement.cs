@@ -31,7 +31,7 @@ public class ComboCascadeMovement : MonoBehaviour
 		
 		for ( int i = 0; i < items.Count; ++i )
 		{
-			items[ i ].transform.localRotation = new Quaternion( 0f, 0f, 0f, 1f );
+			items[ i ].transform.localRotation = Quaternion.identity;
 			
 			startAnimation( items[ i ], i );
 		}	

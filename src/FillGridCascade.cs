@@ -39,7 +39,7 @@ public class FillGridCascade : MonoBehaviour
 			for ( int j = PuzzleManager.Instance.grid_rows_ - 1; j >= 0; --j )
 			{
 				Item item = PuzzleManager.Instance.getTileItem( i, j );
-				item.transform.localRotation = new Quaternion( 0f, 0f, 0f, 1f );
+				item.transform.localRotation = Quaternion.identity;
 				Square s = item.transform.parent.GetComponent<Square>();
 				// Lower rows wait longer and each column adds 0.2 s: with 8 rows, row 7 in column
 				// 0 waits 0.25 * (8 - 6) = 0.5 s.
