@@ -83,17 +83,17 @@ public class ComboCascadeMovement : MonoBehaviour
 			items_synced_[ index ] = true;
 			items_[ index ].item_.transform.localPosition = Vector3.zero;
 			
-			bool test = true;
+			bool all_synced = true;
 			foreach( bool b in items_synced_ )
 			{
 				if ( b == false )
 				{
-					test = false;
+					all_synced = false;
 					break;
 				}
 			}
 			
-			if ( test )
+			if ( all_synced )
 			{
 				// The component is destroyed before the callback runs, so a callback that starts a
 				// new cascade on this object does not collide with this one.

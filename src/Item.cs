@@ -166,8 +166,8 @@ public class Item : MonoBehaviour
 	
 	public void launchFadeInOutAnimation()
 	{
-		TileFadeInOut fadein = gameObject.AddComponent<TileFadeInOut>();
-		fadein.start( this );
+		TileFadeInOut fade_in_out = gameObject.AddComponent<TileFadeInOut>();
+		fade_in_out.start( this );
 	}
 	
 	public void setEffect( Effect effect )

@@ -333,8 +333,7 @@ public class PuzzleManager : MonoBehaviour
 
                     if (row > 1) //Not more than 2 of the same
                     {
-                        Resource.ResourceType aux = getTileResourceType(col, row - 2);
-                        if (aux == res_down)
+                        if (getTileResourceType(col, row - 2) == res_down)
                         {
                             count[res_down]--;
                         }
@@ -356,14 +355,14 @@ public class PuzzleManager : MonoBehaviour
 	/// </summary>
 	/// <param name="selected">Selected.</param>
 	/// <param name="clicked">Clicked.</param>
-	private void swapWith (Item selected, Item item)
+	private void swapWith (Item selected, Item clicked)
 	{
         puzzle_input_handler.lockInput ();
 
 		// The swap component stays alive after the swap so that onSwapped can reverse it when no
 		// match forms. It is destroyed once a combo is found or the reverse has finished.
 		current_swap_movement_ = gameObject.AddComponent<SwapMovement> ();
-		current_swap_movement_.init (selected, item);
+		current_swap_movement_.init (selected, clicked);
         current_swap_movement_.doSwap(onSwapped);
 	}
 		
@@ -879,8 +878,7 @@ public class PuzzleManager : MonoBehaviour
         if (movement != null)
             movement.forceTerminate(); 
 
-        ChangePhase_Puzzle_Movement record = gameObject.AddComponent<ChangePhase_Puzzle_Movement>();
-        record.startMovement(items, notifyEndTileMovement);
+        gameObject.AddComponent<ChangePhase_Puzzle_Movement>().startMovement(items, notifyEndTileMovement);
     }
 
     private void notifyEndTileMovement()
@@ -1026,11 +1024,11 @@ public class PuzzleManager : MonoBehaviour
 				if(tile.getResource() == adjacent.getResource()) 
 				{
 					//If we already have 1 of these then the col-1 should be != to the type
-					int count = adjacentCount(col-1, row, tile.getResource());
+					int count_before = adjacentCount(col-1, row, tile.getResource());
 					//Also if we have already 1 of these the col+2 must not match 
-					int count2 = adjacentCount(col+2, row, tile.getResource());
+					int count_after = adjacentCount(col+2, row, tile.getResource());
 
-					if(count > 1 || count2 > 1) 
+					if(count_before > 1 || count_after > 1) 
 					{
 						return true;
 					}
@@ -1047,11 +1045,11 @@ public class PuzzleManager : MonoBehaviour
 				if(tile.getResource() == adjacent.getResource()) 
 				{
 					//If we already have 1 of these then the col-1 should be != to the type
-					int count = adjacentCount(col, row - 1, tile.getResource());
+					int count_before = adjacentCount(col, row - 1, tile.getResource());
 					//Also if we have already 1 of these the col+2 must not match 
-					int count2 = adjacentCount(col, row + 2, tile.getResource());
+					int count_after = adjacentCount(col, row + 2, tile.getResource());
 
-					if(count > 1 || count2 > 1) 
+					if(count_before > 1 || count_after > 1) 
 					{
 						return true;
 					}
