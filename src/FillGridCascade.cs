@@ -39,7 +39,7 @@ public class FillGridCascade : MonoBehaviour
 			for ( int j = PuzzleManager.Instance.grid_rows_ - 1; j >= 0; --j )
 			{
 				Item item = PuzzleManager.Instance.getTileItem( i, j );
-				item.transform.localRotation = new Quaternion( 0f, 0f, 0f, 1f );
+				item.transform.localRotation = Quaternion.identity;
 				Square s = item.transform.parent.GetComponent<Square>();
 				// Lower rows wait longer and each column adds 0.2 s: with 8 rows, row 7 in column
 				// 0 waits 0.25 * (8 - 6) = 0.5 s.
@@ -91,14 +91,14 @@ public class FillGridCascade : MonoBehaviour
 	void initMovement( Square s, float delay = 0f )
 	{
 		Hashtable args = new Hashtable();
-		args.Add("time", ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * .2f );
-		args.Add("delay", delay );
-		args.Add("islocal", true);
-		args.Add("x", Vector3.zero.x);
-		args.Add("y", Vector3.zero.y);
-		args.Add("oncompletetarget", gameObject);
-		args.Add("oncomplete", "onTweenCompleted");
-		args.Add("easetype", iTween.EaseType.linear);
+		args.Add(Constants.kTweenparam_Time, ((s.item_.transform.localPosition.y / s.item_.transform.lossyScale.y) / 2f) * Constants.kCascade_Time_Per_Tile );
+		args.Add(Constants.kTweenparam_Delay, delay );
+		args.Add(Constants.kTweenparam_IsLocal, true);
+		args.Add(Constants.kTweenparam_PosX, Vector3.zero.x);
+		args.Add(Constants.kTweenparam_PosY, Vector3.zero.y);
+		args.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+		args.Add(Constants.kTweenparam_OnComplete_Callback, "onTweenCompleted");
+		args.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
 		
 		iTween.MoveTo( s.item_.gameObject, args );
 		// Counted per started tween; each completion decrements it.

@@ -166,8 +166,8 @@ public class Item : MonoBehaviour
 	
 	public void launchFadeInOutAnimation()
 	{
-		TileFadeInOut fadein = gameObject.AddComponent<TileFadeInOut>();
-		fadein.start( this );
+		TileFadeInOut fade_in_out = gameObject.AddComponent<TileFadeInOut>();
+		fade_in_out.start( this );
 	}
 	
 	public void setEffect( Effect effect )
@@ -264,7 +264,7 @@ public class Item : MonoBehaviour
 					}	
 				}
 			}
-			WorldManager.Instance.hurtDude( 30 );
+			WorldManager.Instance.hurtDude( Constants.kEffect_Explosion_Damage );
 			AudioManager.Instance.play( AudioManager.Channel.Sound, AudioManager.Instance.fx_tile_explode );
 		}
 	}
