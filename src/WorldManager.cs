@@ -184,7 +184,7 @@ public class WorldManager : MonoBehaviour
     private void initDude()
     {
         Vector3 pos = dude_.transform.position;
-        pos.y = 2.458f;
+        pos.y = Constants.kGround_Y;
         dude_.transform.position = pos;
     }
 
@@ -243,7 +243,7 @@ public class WorldManager : MonoBehaviour
 
 	                PuzzleManager.Instance.puzzle_input_handler.lockInput();
 
-	                GameManager.Instance.count ("deaths", 1);
+	                GameManager.Instance.count (Constants.kCount_Deaths, 1);
 	                GameManager.Instance.savePersistents();
 	                GameManager.Instance.onDudeDeath();
                 }
@@ -280,7 +280,7 @@ public class WorldManager : MonoBehaviour
                     if (entity.isDude())
                     {
                         gone_entities_.Push(entity);
-						GameManager.Instance.count ("deaths", 1);
+						GameManager.Instance.count (Constants.kCount_Deaths, 1);
 						GameManager.Instance.savePersistents();
 
 						GameManager.Instance.loadGame(GameManager.Instance.currentGameSlot);
@@ -296,7 +296,7 @@ public class WorldManager : MonoBehaviour
             }
 
             // Keeps the highest number of monsters alive at once as the "atonces" stat.
-            GameManager.Instance.setIfHigher("atonces", count);
+            GameManager.Instance.setIfHigher(Constants.kCount_Atonce, count);
 
             addQueuedEntities();
             removePendingGoneEntities();
@@ -338,7 +338,7 @@ public class WorldManager : MonoBehaviour
 
         foreach (Combo c in combos)
         {
-			GameManager.Instance.setIfHigher ("chain", c.length);
+			GameManager.Instance.setIfHigher (Constants.kCount_Chain, c.length);
             if (c.length > 3)
             {
                 int randomIndex = Random.Range(0, c.coords_.Count);
@@ -398,7 +398,7 @@ public class WorldManager : MonoBehaviour
                         reward *= resource_mult;
                     }
 
-                    reward *= 1;
+                    reward *= Constants.kDebug_ComboRewardMultiplier;
 
                     handleDayReward(rt, reward, swap_direction);
                 }
@@ -439,7 +439,7 @@ public class WorldManager : MonoBehaviour
     /// </summary>
     public int getMaxSteps(DayCycleType type)
     {
-        return (type == DayCycleType.Day) ? 20 : 15;
+        return (type == DayCycleType.Day) ? Constants.kCelestial_Day_Steps : Constants.kCelestial_Night_Steps;
     }
 
     /// <summary>
@@ -628,11 +628,11 @@ public class WorldManager : MonoBehaviour
             streak_++;
 
             GameManager.Instance.day_number_++;
-            GameManager.Instance.count("nights", 1);
-            GameManager.Instance.setIfHigher("row", streak_);
+            GameManager.Instance.count(Constants.kCount_Nights, 1);
+            GameManager.Instance.setIfHigher(Constants.kCount_Row, streak_);
             if(casual_night_)
             {
-                GameManager.Instance.count("casual_nights", 1);
+                GameManager.Instance.count(Constants.kCount_CasualNights, 1);
             }
             GameManager.Instance.saveGame();
         }
@@ -650,7 +650,7 @@ public class WorldManager : MonoBehaviour
 
     public void startBombExplosion()
     {
-        Instantiate (bombExplosion_, new Vector3(0.0f, 2.458f, 0.0f), Quaternion.identity);
+        Instantiate (bombExplosion_, new Vector3(0.0f, Constants.kGround_Y, 0.0f), Quaternion.identity);
     }
 
     public Building getBuilding(Building.BuildingType type)
@@ -764,14 +764,14 @@ public class WorldManager : MonoBehaviour
     private void updateSpellTimers() {
 		if (isHasteEffectActive ()) {
 			haste_timer_ += Time.deltaTime;
-			if (haste_timer_ >= 30.0f) {
+			if (haste_timer_ >= Constants.kEffect_Spell_Haste_Duration) {
 				onHasteSpelFinished ();
 			}
 		}
 
 		if (isFreezeStateActive ()) {
 			freeze_timer_ += Time.deltaTime;
-			if (freeze_timer_ >= 15.0f) {
+			if (freeze_timer_ >= Constants.kEffect_Spell_Freeze_Duration) {
 				onFreezeTimeSpellFinished ();
 			}
 		}
@@ -782,16 +782,16 @@ public class WorldManager : MonoBehaviour
 	/// animator to speed 0, which requires every entity to have an Animator.
 	/// </summary>
 	public void castFreezeTime() {
-		if (GameManager.Instance.inventory_.mana_ < 3) {
+		if (GameManager.Instance.inventory_.mana_ < Constants.kSpell_Cost) {
 			return;
 		}
 
 		int new_mana = GameManager.Instance.inventory_.mana_;
-		new_mana = Mathf.Clamp (new_mana - 3, 0, 3);
+		new_mana = Mathf.Clamp (new_mana - Constants.kSpell_Cost, 0, Constants.kMaxMana_Base);
 		GameManager.Instance.inventory_.mana_ = new_mana;
-		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, 3);
+		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, Constants.kMaxMana_Base);
 
-		GameManager.Instance.count ("cast", 1);
+		GameManager.Instance.count (Constants.kCount_Cast, 1);
 
 		AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_freeze);
 
@@ -827,16 +827,16 @@ public class WorldManager : MonoBehaviour
 	}
 
 	public void castHaste() {
-		if (GameManager.Instance.inventory_.mana_ < 3) {
+		if (GameManager.Instance.inventory_.mana_ < Constants.kSpell_Cost) {
 			return;
 		}	
 
 		int new_mana = GameManager.Instance.inventory_.mana_;
-		new_mana = Mathf.Clamp (new_mana - 3, 0, 3);
+		new_mana = Mathf.Clamp (new_mana - Constants.kSpell_Cost, 0, Constants.kMaxMana_Base);
 		GameManager.Instance.inventory_.mana_ = new_mana;
-		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, 3);
+		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, Constants.kMaxMana_Base);
 
-		GameManager.Instance.count ("cast", 1);
+		GameManager.Instance.count (Constants.kCount_Cast, 1);
 
 		AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_haste);
 
@@ -856,16 +856,16 @@ public class WorldManager : MonoBehaviour
 	}
 
 	public void castPhaseChange() {
-		if (GameManager.Instance.inventory_.mana_ < 3) {
+		if (GameManager.Instance.inventory_.mana_ < Constants.kSpell_Cost) {
 			return;
 		}
 
 		int new_mana = GameManager.Instance.inventory_.mana_;
-		new_mana = Mathf.Clamp (new_mana - 3, 0, 3);
+		new_mana = Mathf.Clamp (new_mana - Constants.kSpell_Cost, 0, Constants.kMaxMana_Base);
 		GameManager.Instance.inventory_.mana_ = new_mana;
-		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, 3);
+		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, Constants.kMaxMana_Base);
 
-		GameManager.Instance.count ("cast", 1);
+		GameManager.Instance.count (Constants.kCount_Cast, 1);
 
 		AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_phase_change);
 
@@ -873,16 +873,16 @@ public class WorldManager : MonoBehaviour
 	}
 
 	public void castResetBoard() {
-		if (GameManager.Instance.inventory_.mana_ < 3) {
+		if (GameManager.Instance.inventory_.mana_ < Constants.kSpell_Cost) {
 			return;
 		}
 
 		int new_mana = GameManager.Instance.inventory_.mana_;
-		new_mana = Mathf.Clamp (new_mana - 3, 0, 3);
+		new_mana = Mathf.Clamp (new_mana - Constants.kSpell_Cost, 0, Constants.kMaxMana_Base);
 		GameManager.Instance.inventory_.mana_ = new_mana;
-		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, 3);
+		EventDispatcher.onUpdateMana (GameManager.Instance.inventory_.mana_, Constants.kMaxMana_Base);
 
-		GameManager.Instance.count ("cast", 1);
+		GameManager.Instance.count (Constants.kCount_Cast, 1);
 
 		AudioManager.Instance.play(AudioManager.Channel.Sound, AudioManager.Instance.fx_reset);
 
@@ -900,9 +900,9 @@ public class WorldManager : MonoBehaviour
         pos.x = Mathf.Max(Instance.left_side_.position.x + 0.5f + width, pos.x);
         pos.x = Mathf.Min(Instance.right_side_.position.x - 0.5f - width, pos.x);
 
-        GameObject go = Instantiate(Resources.Load("Treasure"), pos, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(Resources.Load(Constants.kPath_Treasure), pos, Quaternion.identity) as GameObject;
         go.transform.parent = dude_.transform.parent;
-        pos.y = 2.458f;
+        pos.y = Constants.kGround_Y;
         go.transform.position = pos;
 
         TreasureChest tc = go.GetComponent<TreasureChest>();
@@ -971,7 +971,7 @@ public class WorldManager : MonoBehaviour
         {
             GameObject go = Instantiate(original.gameObject, spawn_point.position, Quaternion.identity) as GameObject;
             Vector3 position = go.transform.position;
-            position.y = 2.458f;
+            position.y = Constants.kGround_Y;
             go.transform.position = position;
             go.transform.parent = world_pivot_;
             Monster m = go.GetComponent<Monster>();
@@ -979,7 +979,7 @@ public class WorldManager : MonoBehaviour
 
             // Monster level is 0.5 * prestige + 1, truncated. For example, prestige 3 gives level
             // 2.
-            m.init((int)(0.5f * GameManager.Instance.prestige_ + 1), tiles);
+            m.init((int)(Constants.kPrestige_Multiplier * GameManager.Instance.prestige_ + 1), tiles);
         }
         else
         {
@@ -1183,7 +1183,7 @@ public class WorldManager : MonoBehaviour
             }
         }
 
-        GameManager.Instance.count ("killed", 1);
+        GameManager.Instance.count (Constants.kCount_Killed, 1);
         monster.rollForLoot();
     }
 
