@@ -43,7 +43,7 @@ public class Celestial : WorldEntity {
         float step_position_y = node_first_step_.position.y + Mathf.Sin(((float)target_step / (float)max_steps) * 180.0f * Mathf.Deg2Rad) * max_Y_difference_;
 
         iTween.Stop(gameObject);
-        iTween.MoveTo(gameObject, iTween.Hash("time", 1.0f, "islocal", true, "x", step_position_x, "y", step_position_y));
+        iTween.MoveTo(gameObject, iTween.Hash(Constants.kTweenparam_Time, Constants.kCelestial_Move_Step_Anim_Duration, Constants.kTweenparam_IsLocal, true, Constants.kTweenparam_PosX, step_position_x, Constants.kTweenparam_PosY, step_position_y));
     }
 
     private void launchSunset()
@@ -51,7 +51,7 @@ public class Celestial : WorldEntity {
         is_moving = true;
         iTween.Stop(gameObject);
         // oncomplete is sent by name to this object, chaining sunset into sunrise.
-        iTween.MoveTo(gameObject, iTween.Hash("time", 1.0f, "islocal", true, "x", node_sunset_.position.x, "y", node_sunset_.position.y, "oncomplete", "onSunsetFinished"));
+        iTween.MoveTo(gameObject, iTween.Hash(Constants.kTweenparam_Time, 1.0f, Constants.kTweenparam_IsLocal, true, Constants.kTweenparam_PosX, node_sunset_.position.x, Constants.kTweenparam_PosY, node_sunset_.position.y, Constants.kTweenparam_OnComplete_Callback, "onSunsetFinished"));
     }
 
     void onSunsetFinished()
@@ -80,9 +80,9 @@ public class Celestial : WorldEntity {
 
         // Jumps to the sunrise node so the rise always starts from the same place.
         transform.position = node_sunrise_.position;
-        animator_.SetBool("is_day", WorldManager.Instance.isDay());
+        animator_.SetBool(Constants.kParam_IsDay, WorldManager.Instance.isDay());
         iTween.Stop(gameObject);
-        iTween.MoveTo(gameObject, iTween.Hash("time", 1.0f, "islocal", true, "x", node_first_step_.position.x, "y", node_first_step_.position.y, "oncomplete", "onSunriseFinished"));
+        iTween.MoveTo(gameObject, iTween.Hash(Constants.kTweenparam_Time, 1.0f, Constants.kTweenparam_IsLocal, true, Constants.kTweenparam_PosX, node_first_step_.position.x, Constants.kTweenparam_PosY, node_first_step_.position.y, Constants.kTweenparam_OnComplete_Callback, "onSunriseFinished"));
     }
 
     void onSunriseFinished()

@@ -18,14 +18,14 @@ public class CostBarsPivot : MonoBehaviour {
 	/// </summary>
 	void Start(){
 		h_ = new Hashtable();
-		h_.Add("time", 0.5f);
-		h_.Add("islocal", true);
-		h_.Add("y", -0.0f);
-		h_.Add("oncompletetarget", this.gameObject);
-		h_.Add("oncomplete", "onTweenCompleted");
+		h_.Add(Constants.kTweenparam_Time, 0.5f);
+		h_.Add(Constants.kTweenparam_IsLocal, true);
+		h_.Add(Constants.kTweenparam_PosY, -0.0f);
+		h_.Add(Constants.kTweenparam_OnComplete_Target, this.gameObject);
+		h_.Add(Constants.kTweenparam_OnComplete_Callback, "onTweenCompleted");
 		// Passed to onTweenCompleted to tell whether the tween was showing or hiding the bars.
-		h_.Add("oncompleteparams", true);
-		h_.Add("easetype", iTween.EaseType.easeOutElastic);
+		h_.Add(Constants.kTweenparam_OnComplete_params, true);
+		h_.Add(Constants.kTweenparam_EaseType, iTween.EaseType.easeOutElastic);
 	}
 
 	public void Init(){
@@ -69,10 +69,10 @@ public class CostBarsPivot : MonoBehaviour {
 	public void tweenOffProgressBars(){
 		progress_bars_enabled_ = false;
 
-		h_["time"] = 0.0f;
-		h_["x"] = 0.5f;
-		h_["y"] = 0.5f;
-		h_["oncompleteparams"] = false;
+		h_[Constants.kTweenparam_Time] = 0.0f;
+		h_[Constants.kTweenparam_PosX] = 0.5f;
+		h_[Constants.kTweenparam_PosY] = 0.5f;
+		h_[Constants.kTweenparam_OnComplete_params] = false;
 
 		iTween.ScaleTo(this.gameObject, h_);
 	}
@@ -83,10 +83,10 @@ public class CostBarsPivot : MonoBehaviour {
 
 		progress_bars_enabled_ = true;
 
-		h_["time"] = 0.5f;
-		h_["y"] = 1.0f;
-		h_["x"] = 1.0f;
-		h_["oncompleteparams"] = true;
+		h_[Constants.kTweenparam_Time] = 0.5f;
+		h_[Constants.kTweenparam_PosY] = 1.0f;
+		h_[Constants.kTweenparam_PosX] = 1.0f;
+		h_[Constants.kTweenparam_OnComplete_params] = true;
 
 		iTween.ScaleTo(this.gameObject, h_);
 	}
