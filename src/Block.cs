@@ -8,12 +8,12 @@ public class Block : WorldEntity {
 
 	public int spaceLeft(){
 		// Capacity is 30, the same limit used in addQuantity and updateBlock.
-		return 30 - current_quantity_;
+		return Constants.kBlock_Max_Space - current_quantity_;
 	}
 
 	public void addQuantity(int quantity){
 		current_quantity_ += quantity;
-		current_quantity_ = Mathf.Min(current_quantity_, 30);
+		current_quantity_ = Mathf.Min(current_quantity_, Constants.kBlock_Max_Space);
 
 		updateBlock();
 	}
@@ -25,6 +25,6 @@ public class Block : WorldEntity {
 
 	void updateBlock(){
 		// Width grows from 0 to 2 as quantity goes from 0 to 30, e.g. 15 gives 1.0.
-		transform.localScale = new Vector3(Mathf.Min(current_quantity_*2.0f/30.0f, 2.0f), transform.localScale.y, 1.0f);
+		transform.localScale = new Vector3(Mathf.Min(current_quantity_*2.0f/Constants.kBlock_Max_Space, 2.0f), transform.localScale.y, 1.0f);
 	}
 }

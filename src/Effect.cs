@@ -44,23 +44,23 @@ public class FireEffect : Effect
     {
         base.initEffect(target, launcher);
 
-        this.timer_ = 5.0f;
+        this.timer_ = Constants.kEffect_Dragon_Fire_Duration;
         // Starts 0.2 s above the timer, so the first burn happens on the first update and then
         // every 0.2 s, about 25 ticks over 5 s.
-        this.last_burn_ = 5.2f;
+        this.last_burn_ = Constants.kEffect_Dragon_Fire_Duration + Constants.kEffect_Dragon_Fire_Burn_Delay;
         EventDispatcher.OnDayChangedHandler += onFinish;
     }
 
     public override void updateEntity()
     {
-        if (this.timer_ <= this.last_burn_ - 0.2f)
+        if (this.timer_ <= this.last_burn_ - Constants.kEffect_Dragon_Fire_Burn_Delay)
         {
-            this.last_burn_ = this.last_burn_ - 0.2f;
+            this.last_burn_ = this.last_burn_ - Constants.kEffect_Dragon_Fire_Burn_Delay;
             // Only burns while the target overlaps half the fire's collider width.
             if (Mathf.Abs(target_.transform.position.x - this.transform.position.x) <= this.GetComponent<Collider2D>().bounds.size.x/2)
             {
 				AudioManager.Instance.play( AudioManager.Channel.Sound, AudioManager.Instance.fx_fire);
-                target_.takeDamage(2);
+                target_.takeDamage(Constants.kEffect_Dragon_Fire_Damage);
                 FreezeEffect freeze_effect =  WorldManager.Instance.findEffect<FreezeEffect>() as FreezeEffect;
                 if (freeze_effect !=  null)
                 {/// Cause fire to vanish if ice wave goes over the fire.
@@ -99,7 +99,7 @@ public class FreezeEffect : Effect
         base.initEffect(target, launcher);
 		AudioManager.Instance.play (AudioManager.Channel.Sound, AudioManager.Instance.fx_ice);
 
-        this.timer_ = 4.0f;
+        this.timer_ = Constants.kEffect_Dragon_Freeze_Duration;
         // The target is paused for 4 s or until the day changes, whichever comes first. onFinished
         // unpauses it.
         this.target_.pause();

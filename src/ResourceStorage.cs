@@ -68,7 +68,7 @@ public class ResourceStorage : MonoBehaviour
             // blocks, and only the part that fits is counted in this call.
             int exceedingMaterial = amount - representative_block.spaceLeft();
             
-            GameManager.Instance.count("gathered", amount > representative_block.spaceLeft()? representative_block.spaceLeft(): amount);
+            GameManager.Instance.count(Constants.kCount_Gathered, amount > representative_block.spaceLeft()? representative_block.spaceLeft(): amount);
             
             representative_block.addQuantity(amount);
 

@@ -10,6 +10,6 @@ public class Tower : Building
 	}
 
 	bool enoughGems() {
-		return GameManager.Instance.inventory_.gems_ >= 4;
+		return GameManager.Instance.inventory_.gems_ >= Constants.kTower_RequiredGems_Number;
 	}
 }
