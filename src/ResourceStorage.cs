@@ -179,7 +179,7 @@ public class ResourceStorage : MonoBehaviour
             
             foreach (var block in block_storage_){
                 resources.Add((int)block.resource_type_);
-                amounts.Add((int)block.current_quantity_);
+                amounts.Add(block.current_quantity_);
             }
 
             ES2.Save(resources, path + "?tag=block_storage_keys_");

@@ -487,7 +487,7 @@ public class WorldManager : MonoBehaviour
                 {
 					// Loot entities are expected to carry a TreasureChest. Without one, this line
 					// would throw.
-					TreasureChest chest = ((Component)etty).GetComponent<TreasureChest>();
+					TreasureChest chest = etty.GetComponent<TreasureChest>();
 
 					if (!chest.opened_) {
 						if (closest == null)
@@ -615,7 +615,7 @@ public class WorldManager : MonoBehaviour
             {
                 if (e.isLoot())
                 {
-                    TreasureChest tc = ((Component)e).GetComponent<TreasureChest>();
+                    TreasureChest tc = e.GetComponent<TreasureChest>();
                     if (!tc.opened_)
                     {
                         GameManager.Instance.inventory_.loot(tc.getLoot());
