@@ -228,7 +228,7 @@ public class Building : WorldEntity {
     protected void dayNightHandler(int dayNight)
     {
         // A value of 1 hides the bars; any other value shows them.
-        if (dayNight == 1) 
+        if (dayNight == (int)WorldManager.DayCycleType.Night) 
         {
             showHideProgressBars(false);
         }

@@ -63,7 +63,7 @@ public class DayNight_Art_Toggle : MonoBehaviour {
 	/// </summary>
 	private void onDayChanged(int day_state)
 	{
-		if (day_state == 0)
+		if (day_state == (int)WorldManager.DayCycleType.Day)
 		{
 			changeToDay();
 		}

@@ -162,7 +162,7 @@ public class ResourceStorage : MonoBehaviour
     
     private void dayNightHandler(int dayNight){
         // The storage is hidden at night (value 1) and shown at any other value.
-        if (dayNight == 1){ // By default, the day is 0: so at night it's 1:
+        if (dayNight == (int)WorldManager.DayCycleType.Night){ // By default, the day is 0: so at night it's 1:
             gameObject.SetActive(false);
         }
         else{
