@@ -146,8 +146,6 @@ public class Building : WorldEntity {
             yield return new WaitForEndOfFrame();
         }
         pivot_.tweenOffProgressBars();
-        Sprite currentDaySprite = daySpriteRenderer.sprite;
-        Sprite currentNightSprite = nightSpriteRenderer.sprite;
 
         daySpriteRenderer.sprite = this.getNextLevel().daySprite_;
         nightSpriteRenderer.sprite = this.getNextLevel().nightSprite_;
