@@ -101,9 +101,9 @@ public class DayNight_Art_Toggle : MonoBehaviour {
 		day_sprite.sortingOrder = night_sprite.sortingOrder;
 		night_sprite.sortingOrder = s;
 		
-		Color dayColor = night_sprite.color;
-		dayColor.a = 1;
-		night_sprite.color = new Color(dayColor.r, dayColor.g, dayColor.b, 255);
+		Color nightColor = night_sprite.color;
+		nightColor.a = 1;
+		night_sprite.color = new Color(nightColor.r, nightColor.g, nightColor.b, 255);
 		night_sprite.gameObject.SetActive(false);
 		
 		SpellsAndScrip.Instance.unlockInput();
