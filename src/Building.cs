@@ -146,8 +146,6 @@ public class Building : WorldEntity {
             yield return new WaitForEndOfFrame();
         }
         pivot_.tweenOffProgressBars();
-        Sprite currentDaySprite = daySpriteRenderer.sprite;
-        Sprite currentNightSprite = nightSpriteRenderer.sprite;
 
         daySpriteRenderer.sprite = this.getNextLevel().daySprite_;
         nightSpriteRenderer.sprite = this.getNextLevel().nightSprite_;
@@ -228,7 +226,7 @@ public class Building : WorldEntity {
     protected void dayNightHandler(int dayNight)
     {
         // A value of 1 hides the bars; any other value shows them.
-        if (dayNight == 1) 
+        if (dayNight == (int)WorldManager.DayCycleType.Night) 
         {
             showHideProgressBars(false);
         }

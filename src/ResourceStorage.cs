@@ -68,7 +68,7 @@ public class ResourceStorage : MonoBehaviour
             // blocks, and only the part that fits is counted in this call.
             int exceedingMaterial = amount - representative_block.spaceLeft();
             
-            GameManager.Instance.count("gathered", amount > representative_block.spaceLeft()? representative_block.spaceLeft(): amount);
+            GameManager.Instance.count(Constants.kCount_Gathered, amount > representative_block.spaceLeft()? representative_block.spaceLeft(): amount);
             
             representative_block.addQuantity(amount);
 
@@ -162,7 +162,7 @@ public class ResourceStorage : MonoBehaviour
     
     private void dayNightHandler(int dayNight){
         // The storage is hidden at night (value 1) and shown at any other value.
-        if (dayNight == 1){ // By default, the day is 0: so at night it's 1:
+        if (dayNight == (int)WorldManager.DayCycleType.Night){ // By default, the day is 0: so at night it's 1:
             gameObject.SetActive(false);
         }
         else{
@@ -179,7 +179,7 @@ public class ResourceStorage : MonoBehaviour
             
             foreach (var block in block_storage_){
                 resources.Add((int)block.resource_type_);
-                amounts.Add((int)block.current_quantity_);
+                amounts.Add(block.current_quantity_);
             }
 
             ES2.Save(resources, path + "?tag=block_storage_keys_");
