@@ -92,22 +92,22 @@ public class Dragon : Monster
         {
             case EntityState.Idle:
                 // Every return to Idle plays the landing animation.
-                animator_.SetTrigger("land");
+                animator_.SetTrigger(Constants.kParam_Land);
                 break;
             case EntityState.WingBuffet:
-                animator_.SetTrigger("wing_buffet_s");
+                animator_.SetTrigger(Constants.kParam_WingBuffet);
                 break;
             case EntityState.FireBlast:
-                animator_.SetTrigger("fire_blast_s");
+                animator_.SetTrigger(Constants.kParam_FireBlast);
                 break;
             case EntityState.IceBeam:
-                animator_.SetTrigger("ice_beam_s");
+                animator_.SetTrigger(Constants.kParam_IceBeam);
                 break;
             case EntityState.Bite:
-                animator_.SetTrigger("bite");
+                animator_.SetTrigger(Constants.kParam_Bite);
                 break;
             case EntityState.ShootFireBall:
-                animator_.SetTrigger("shoot_fire_ball");
+                animator_.SetTrigger(Constants.kParam_ShootFireBall);
                 break;
             default:
                 break;

@@ -58,7 +58,7 @@ public class Dude : WorldEntity
         this.gone_            = false;
         this.paused_          = false;
 		this.makeIdle();
-        animator_.SetTrigger("reset");
+        animator_.SetTrigger(Constants.kParam_Reset);
     }
     public void startBehaviour()
     {
@@ -66,11 +66,11 @@ public class Dude : WorldEntity
         // fast_start animation.
         this.transform.localPosition = new Vector3(WorldManager.Instance.right_side_.transform.position.x * 1.2f, this.transform.localPosition.y, 0);
         this.enable_thinking_        = true;
-		this.animator_.SetTrigger("fast_start");
+		this.animator_.SetTrigger(Constants.kParam_FastStart);
     }
 	public void fastStartBehaviour(){
 		this.enable_thinking_        = true;
-		this.animator_.SetTrigger("fast_start");
+		this.animator_.SetTrigger(Constants.kParam_FastStart);
 	}
     public override void pause()
     {
@@ -243,23 +243,23 @@ public class Dude : WorldEntity
         switch (new_state)
         {
             case WorldEntity.EntityState.Idle:
-                animator_.SetBool("building",    false);
-                animator_.SetBool("carry_block", false);
-                animator_.SetBool("looting",     false);
+                animator_.SetBool(Constants.kParam_Building,    false);
+                animator_.SetBool(Constants.kParam_CarryBlock, false);
+                animator_.SetBool(Constants.kParam_Looting,     false);
                 break;
             case WorldEntity.EntityState.Building:
                 // Going to Idle first clears the other animator bools, so only one of building,
                 // carry_block or looting is ever true.
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("building", true);
+                animator_.SetBool(Constants.kParam_Building, true);
                 break;
             case WorldEntity.EntityState.CarryBlock:
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("carry_block", true);
+                animator_.SetBool(Constants.kParam_CarryBlock, true);
                 break;
             case WorldEntity.EntityState.Looting:
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("looting", true);
+                animator_.SetBool(Constants.kParam_Looting, true);
                 break;
             default:
                 break;
@@ -273,7 +273,7 @@ public class Dude : WorldEntity
     /// </summary>
     public void changePhase(WorldManager.DayCycleType new_time)
     {
-        animator_.SetBool("is_day", new_time == WorldManager.DayCycleType.Day);
+        animator_.SetBool(Constants.kParam_IsDay, new_time == WorldManager.DayCycleType.Day);
     }
 
     /// <summary>
@@ -300,8 +300,8 @@ public class Dude : WorldEntity
             act_lvl = 3;
         }
         this.current_sword_ = amount;
-        animator_.SetInteger("sword_level", act_lvl);
-        animator_.SetBool("has_sword", amount > 0);
+        animator_.SetInteger(Constants.kParam_SwordLevel, act_lvl);
+        animator_.SetBool(Constants.kParam_HasSword, amount > 0);
         EventDispatcher.onUpdateSword(current_sword_, GameManager.Instance.maxSword());
     }
     /// <summary>

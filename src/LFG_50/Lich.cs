@@ -104,17 +104,17 @@ namespace LFG_50
             switch (new_state)
             {
                 case EntityState.Idle:
-                    animator_.SetBool("spell", false);
+                    animator_.SetBool(Constants.kParam_Spell, false);
                     break;
 
                 case EntityState.Teleport:
                     changeState(EntityState.Idle);
-                    animator_.SetTrigger("teleport");
+                    animator_.SetTrigger(Constants.kParam_Teleport);
                     break;
 
                 case EntityState.Spell:
                     changeState(EntityState.Idle);
-                    animator_.SetBool("spell", true);
+                    animator_.SetBool(Constants.kParam_Spell, true);
                     break;
             }
 

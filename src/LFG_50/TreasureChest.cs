@@ -87,7 +87,7 @@ namespace LFG_50
             switch (new_state)
             {
                 case EntityState.Opened:
-                    animator_.SetTrigger("open");
+                    animator_.SetTrigger(Constants.kParam_Open);
                     break;
             }
 

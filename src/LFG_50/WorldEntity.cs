@@ -71,7 +71,7 @@ namespace LFG_50
 		{
 			get
 			{
-                return animator_ != null ? animator_.GetFloat("direction") : 0.0f;
+                return animator_ != null ? animator_.GetFloat(Constants.kParam_Direction) : 0.0f;
 			}
 			set
 			{
@@ -84,7 +84,7 @@ namespace LFG_50
                 }
                 if (animator_ != null)
 				{
-					animator_.SetFloat("direction", value);
+					animator_.SetFloat(Constants.kParam_Direction, value);
 				}
 			}
 		}
@@ -288,13 +288,13 @@ namespace LFG_50
             switch (new_state)
             {
                 case EntityState.Idle:
-                    animator_.SetBool("walking", false);
-                    animator_.SetBool("attack", false);
+                    animator_.SetBool(Constants.kParam_Walking, false);
+                    animator_.SetBool(Constants.kParam_Attack, false);
                     break;
 
                 case EntityState.Walking:
                     changeState(EntityState.Idle);
-                    animator_.SetBool("walking", true);
+                    animator_.SetBool(Constants.kParam_Walking, true);
                     break;
 
                 case EntityState.Attacking:
@@ -319,14 +319,14 @@ namespace LFG_50
                         sword_level = 3;
                     }
 
-                    animator_.SetInteger("sword_level", sword_level);
-                    animator_.SetBool("has_sword", WorldManager.Instance.dude_.current_sword_ > 0);
-                    animator_.SetBool("attack", true);
+                    animator_.SetInteger(Constants.kParam_SwordLevel, sword_level);
+                    animator_.SetBool(Constants.kParam_HasSword, WorldManager.Instance.dude_.current_sword_ > 0);
+                    animator_.SetBool(Constants.kParam_Attack, true);
                     break;
 
                 case EntityState.Die:
                     changeState(EntityState.Idle);
-                    animator_.SetTrigger("die");
+                    animator_.SetTrigger(Constants.kParam_Die);
                     break;
 
             }
