@@ -30,14 +30,14 @@ public class AI_Land : AI_Action
         GameManager.Instance.playDragonMusicPhase1();
 
         var h = new Hashtable();
-        h.Add("time", 3.0f);
-        h.Add("islocal", true);
+        h.Add(Constants.kTweenparam_Time, Constants.kDragon_Land_Duration);
+        h.Add(Constants.kTweenparam_IsLocal, true);
         //NOTE: The animation is broken. It's a sprite inside an object. The pivot have a strange offset. 
         // It has to offset originally.
-        h.Add("y", 2.458f);
-        h.Add("oncompletetarget", gameObject);
-        h.Add("oncomplete", "onLanded");
-        h.Add("easetype", iTween.EaseType.linear);        
+        h.Add(Constants.kTweenparam_PosY, Constants.kGround_Y);
+        h.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+        h.Add(Constants.kTweenparam_OnComplete_Callback, "onLanded");
+        h.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);        
 
         iTween.MoveTo(gameObject, h);
     }
@@ -55,12 +55,12 @@ public class AI_Land : AI_Action
      
     private void startShakingEffect(){
         var h = new Hashtable();
-        h.Add("amount", (Vector3.up + Vector3.right)*0.2f);
-        h.Add("islocal", true);
-        h.Add("time", 3.0f);
-        h.Add("oncompletetarget", gameObject);
-        h.Add("oncomplete", "onFinish");
-        h.Add("ignoretimescale", true);
+        h.Add(Constants.kTweenparam_Amount, (Vector3.up + Vector3.right)*0.2f);
+        h.Add(Constants.kTweenparam_IsLocal, true);
+        h.Add(Constants.kTweenparam_Time, Constants.kDragon_Roar_Duration);
+        h.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+        h.Add(Constants.kTweenparam_OnComplete_Callback, "onFinish");
+        h.Add(Constants.kTweenparam_IgnoreTimeScale, true);
         iTween.ShakePosition(GameManager.Instance.gameObject, h);
     }
     /// <summary>

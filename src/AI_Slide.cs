@@ -20,12 +20,12 @@ public class AI_Slide : AI_Action
                                         WorldManager.Instance.right_side_.transform.localPosition.x - entity_.GetComponent<Collider2D>().bounds.size.x / 2);
 
         var h = new Hashtable();
-        h.Add("time", 0.25f);
-        h.Add("islocal", true);
-        h.Add("x", offset);
-        h.Add("oncompletetarget", gameObject);
-        h.Add("oncomplete", "onTweenCompleted");
-        h.Add("easetype", iTween.EaseType.linear);        
+        h.Add(Constants.kTweenparam_Time, Constants.kEffect_Slide_Duration);
+        h.Add(Constants.kTweenparam_IsLocal, true);
+        h.Add(Constants.kTweenparam_PosX, offset);
+        h.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+        h.Add(Constants.kTweenparam_OnComplete_Callback, "onTweenCompleted");
+        h.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);        
 
         iTween.MoveTo(gameObject, h);
     }

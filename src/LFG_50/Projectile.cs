@@ -136,13 +136,13 @@ namespace LFG_50
 
             // Time scales with the fraction of the arena crossed: crossing half the width takes
             // 0.5 seconds.
-            hash.Add("time", (distance / totalDistance) * 1.0f);
-            hash.Add("islocal", true);
-            hash.Add("x", to_.x);
-            hash.Add("y", to_.y);
-            hash.Add("oncompletetarget", gameObject);
-            hash.Add("oncomplete", "onFireballTrajectoryFinished");
-            hash.Add("easetype", iTween.EaseType.linear);
+            hash.Add(Constants.kTweenparam_Time, (distance / totalDistance) * 1.0f);
+            hash.Add(Constants.kTweenparam_IsLocal, true);
+            hash.Add(Constants.kTweenparam_PosX, to_.x);
+            hash.Add(Constants.kTweenparam_PosY, to_.y);
+            hash.Add(Constants.kTweenparam_OnComplete_Target, gameObject);
+            hash.Add(Constants.kTweenparam_OnComplete_Callback, "onFireballTrajectoryFinished");
+            hash.Add(Constants.kTweenparam_EaseType, iTween.EaseType.linear);
 
             iTween.MoveTo(gameObject, hash);
         }
