@@ -123,7 +123,7 @@ public class Dude : WorldEntity
         // level 10 gives 3.
         int bonus = (GameManager.Instance.level_ < 7) 
                   ? 1 : Mathf.FloorToInt((GameManager.Instance.level_ - 1) / 3);
-        bonus = bonus * 1;
+        bonus = bonus * Constants.kDebug_DudeAttackMultiplier;
 
         if (this.hasSword())
         {// Swords have limited uses based on upgrade level of stone castle.
@@ -177,7 +177,7 @@ public class Dude : WorldEntity
             {
                 GameManager.Instance.xp_ -= this.expToLevel();
                 GameManager.Instance.level_++;
-                GameManager.Instance.count("levl", GameManager.Instance.level_);
+                GameManager.Instance.count(Constants.kCount_Level, GameManager.Instance.level_);
                 // A level-up restores full health.
                 GameManager.Instance.health_ = GameManager.Instance.maxHealth();
                 EventDispatcher.onUpdateLife(GameManager.Instance.health_, GameManager.Instance.health_);
@@ -213,7 +213,7 @@ public class Dude : WorldEntity
 
     public override float getSpeed()
     {
-        float speed = base_speed_ * 1.5f;
+        float speed = base_speed_ * Constants.kDebug_ActorSpeed_Mulplier;
         // Movement runs at a quarter of the boosted speed normally, and at half of it while haste
         // is active.
         return WorldManager.Instance.isHasteEffectActive() ? speed / 2 : speed / 4;
@@ -320,7 +320,7 @@ public class Dude : WorldEntity
     private int expToLevel()
     {
         // Level 1 needs 40 xp, level 2 needs 160 and level 5 needs 1000.
-        return 40*(int)Mathf.Pow(GameManager.Instance.level_, 2);
+        return Constants.kLevelProgression_Base*(int)Mathf.Pow(GameManager.Instance.level_, Constants.kLevelprogression_Exponent);
     }
     /// <summary>
     /// Returns idle state from current state machine.

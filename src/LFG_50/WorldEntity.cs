@@ -214,7 +214,7 @@ namespace LFG_50
         /// </summary>
         public virtual float getSpeed()
         {
-            return base_speed_ * 1.5f;
+            return base_speed_ * Constants.kDebug_ActorSpeed_Mulplier;
         }
 
         /// <summary>
