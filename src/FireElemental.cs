@@ -41,6 +41,6 @@ public class FireElemental : Monster
             }
         }
         // Otherwise it shoots from up to 2 units away.
-        return dist_from_target <= 2.0f;
+        return dist_from_target <= Constants.kAttackRange_FireElemental;
     }
 }

@@ -4,8 +4,8 @@ namespace LFG_50
 {
     public class Lich : Monster
     {
-        float spell_cooldown_ = 2.4f;
-        float teleport_cooldown_ = 8.0f;
+        float spell_cooldown_ = Constants.kLich_Cooldown_Spell;
+        float teleport_cooldown_ = Constants.kLich_Cooldown_Teleport;
 
         /// <summary>
         /// Cooldowns start at 1.6 and 5.2 seconds after init, so the first spell and teleport come
@@ -29,7 +29,7 @@ namespace LFG_50
                 if ((spell_cooldown_ -= Time.deltaTime) <= 0 &&
                 current_state_ == EntityState.Idle)
                 {
-                    spell_cooldown_ = 2.4f;
+                    spell_cooldown_ = Constants.kLich_Cooldown_Spell;
 
                     // makeIdle terminates and clears the running action so the spell replaces it
                     // instead of running alongside it.
@@ -51,7 +51,7 @@ namespace LFG_50
                 if ((teleport_cooldown_ -= Time.deltaTime) <= 0 &&
                 current_state_ == EntityState.Idle)
                 {
-                    teleport_cooldown_ = 8.0f;
+                    teleport_cooldown_ = Constants.kLich_Cooldown_Teleport;
 
                     if (current_AI_Activity_ != null)
                     {

@@ -43,7 +43,7 @@ namespace LFG_50
                     return false;
                 }
             }
-            return distance <= 2.00f;
+            return distance <= Constants.kAttackRange_Lizardman;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace LFG_50
 		{
             // Damage is dealt only if the target is still within 0.1 of the landing point, so a
             // target that moved away is missed.
-            if (Mathf.Abs(to_.x - target_.transform.position.x) <= 0.1f)
+            if (Mathf.Abs(to_.x - target_.transform.position.x) <= Constants.kProjectile_MaxCollision_Distance)
             {
                 if (is_fire_)
                 {

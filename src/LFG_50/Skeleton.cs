@@ -10,7 +10,7 @@ namespace LFG_50
         public override void init(int multiplier, int num_of_tiles)
         {
             base.init(multiplier, num_of_tiles);
-            range_ = 2.0f;
+            range_ = Constants.kAttackRange_Skeleton;
         }
 
         public override bool think()

@@ -38,7 +38,7 @@ namespace LFG_50
 			opened_ = true;
 
 			// Base 5% chance for Sharp, doubled after day 20 (10%) and again after day 40 (20%).
-			float rareness_modifier = 0.05f;
+			float rareness_modifier = Constants.kTreasure_GemDropRate;
 
 			if (GameManager.Instance.day_number_ > 20) rareness_modifier *= 2;
 			if (GameManager.Instance.day_number_ > 40) rareness_modifier *= 2;
@@ -47,7 +47,7 @@ namespace LFG_50
             {
                 item = force_loot_;
             }
-            else if (GameManager.Instance.inventory_.gems_ < 4 && Random.value < rareness_modifier * 1.0f)
+            else if (GameManager.Instance.inventory_.gems_ < Constants.kTower_RequiredGems_Number && Random.value < rareness_modifier * Constants.kDebug_GemDrop_Day_Multiplier)
             {
                 item = Inventory.InventoryItem.Sharp;
             }
@@ -65,15 +65,15 @@ namespace LFG_50
         /// </summary>
         public static Inventory.InventoryItem GetLoot(float prob)
         {
-            if (prob < 0.15f)
+            if (prob < Constants.kTreasure_Probabilities_Rare)
             {
                 return Inventory.InventoryItem.Bomb;
             }
-            else if (prob < 0.35f)
+            else if (prob < Constants.kTreasure_Probabilities_Uncommon)
             {
                 return Inventory.InventoryItem.Armor_Pack;
             }
-            else if (prob < 1.0f)
+            else if (prob < Constants.kTreasure_Probabilities_Common)
             {
                 return Inventory.InventoryItem.HealthPotion;
             }

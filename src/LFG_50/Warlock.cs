@@ -42,7 +42,7 @@ namespace LFG_50
                     return false;
                 }
             }
-            return distance <= 2.00f;
+            return distance <= Constants.kAttackRange_Warlock;
         }
     }
 }
