@@ -93,7 +93,7 @@ public class Dude : WorldEntity
             if (freeze_effect != null)
             {//damage reduced by half when in ice world
                 // Integer halving rounds down: 5 damage becomes 2 and 1 damage becomes 0.
-                damage = (int)(damage / 2);
+                damage = damage / 2;
             }
             if (current_shield_ > 0)
             {/// Damage protected by shield first.
@@ -423,9 +423,8 @@ public class Dude : WorldEntity
 							{
 								if (!block.gone_ && block.spaceLeft() == 0)
 								{
-									Resource.ResourceType type2 = block.resource_type_;
 									BuildingLevel level = building.getNextLevel();
-									int cost_of_block = level.getCost(type2);
+									int cost_of_block = level.getCost(block.resource_type_);
 									// A lower priority_ number wins. On equal priority, the block
 									// type with the larger remaining cost wins.
 									bool valid   = ( (max_prio == -1 || level.priority_ < max_prio)

@@ -183,7 +183,7 @@ public class Monster : WorldEntity
 	private void updateHPBar(float newHp, float currentMaxHealth)
 	{
 		healthBar.transform.localScale = 
-            new Vector3(Mathf.Max(((float)newHp / (float)currentMaxHealth), 0f)*healthBar_size / this.multiplier_, 
+            new Vector3(Mathf.Max((newHp / currentMaxHealth), 0f)*healthBar_size / this.multiplier_, 
                          healthBar.transform.localScale.y, 
                          healthBar.transform.localScale.z);
 	}
