@@ -32,7 +32,7 @@ public class AI_MoveBlock : AI_Action
 	
 	public override void updateAction ()
 	{
-		float distance, distance_remaining;
+		float distance, step;
 		switch(current_phase_)
 		{
 		case MoveBlockPhase.GoResourceStorage:
@@ -40,8 +40,8 @@ public class AI_MoveBlock : AI_Action
 			
 			if(Mathf.Abs(distance) >= 0.1f)
 			{
-				distance_remaining = -Time.deltaTime * dude_.getSpeed();
-				transform.Translate( Mathf.Abs(distance) >=  Mathf.Abs(distance_remaining) ? distance_remaining : -Mathf.Abs(distance), 0 ,0);
+				step = -Time.deltaTime * dude_.getSpeed();
+				transform.Translate( Mathf.Abs(distance) >=  Mathf.Abs(step) ? step : -Mathf.Abs(distance), 0 ,0);
 			}
 			else
 			{
@@ -90,8 +90,8 @@ public class AI_MoveBlock : AI_Action
 			
 			if(Mathf.Abs(distance) > 0.01f)
 			{
-				distance_remaining = -Time.deltaTime * dude_.getSpeed();
-				transform.Translate((Mathf.Abs(distance) > Mathf.Abs(distance_remaining)) ? distance_remaining : -Mathf.Abs(distance), 0, 0);
+				step = -Time.deltaTime * dude_.getSpeed();
+				transform.Translate((Mathf.Abs(distance) > Mathf.Abs(step)) ? step : -Mathf.Abs(distance), 0, 0);
 			}
 			else
 			{
