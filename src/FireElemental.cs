@@ -27,12 +27,12 @@ public class FireElemental : Monster
     /// </summary>
     public override bool attackRange(WorldEntity target)
     {
-        float ideal_distance = .5f;
+        float border_threshold = .5f;
         float dist_from_target = Mathf.Abs(target.transform.position.x - this.transform.position.x);
         // Within 0.5 units of a world edge, it shoots only when touching the target, so it isn't
         // left firing from the border.
-        if (this.transform.position.x - WorldManager.Instance.left_side_.position.x < ideal_distance
-         || WorldManager.Instance.right_side_.position.x - this.transform.position.x < ideal_distance)
+        if (this.transform.position.x - WorldManager.Instance.left_side_.position.x < border_threshold
+         || WorldManager.Instance.right_side_.position.x - this.transform.position.x < border_threshold)
         {
             if (dist_from_target > this.GetComponent<Collider2D>().bounds.size.x * 0.5f
                                   + target.GetComponent<Collider2D>().bounds.size.x * 0.5f + 0.01f)
