@@ -58,7 +58,7 @@ public class Dude : WorldEntity
         this.gone_            = false;
         this.paused_          = false;
 		this.makeIdle();
-        animator_.SetTrigger("reset");
+        animator_.SetTrigger(Constants.kParam_Reset);
     }
     public void startBehaviour()
     {
@@ -66,11 +66,11 @@ public class Dude : WorldEntity
         // fast_start animation.
         this.transform.localPosition = new Vector3(WorldManager.Instance.right_side_.transform.position.x * 1.2f, this.transform.localPosition.y, 0);
         this.enable_thinking_        = true;
-		this.animator_.SetTrigger("fast_start");
+		this.animator_.SetTrigger(Constants.kParam_FastStart);
     }
 	public void fastStartBehaviour(){
 		this.enable_thinking_        = true;
-		this.animator_.SetTrigger("fast_start");
+		this.animator_.SetTrigger(Constants.kParam_FastStart);
 	}
     public override void pause()
     {
@@ -93,7 +93,7 @@ public class Dude : WorldEntity
             if (freeze_effect != null)
             {//damage reduced by half when in ice world
                 // Integer halving rounds down: 5 damage becomes 2 and 1 damage becomes 0.
-                damage = (int)(damage / 2);
+                damage = damage / 2;
             }
             if (current_shield_ > 0)
             {/// Damage protected by shield first.
@@ -123,7 +123,7 @@ public class Dude : WorldEntity
         // level 10 gives 3.
         int bonus = (GameManager.Instance.level_ < 7) 
                   ? 1 : Mathf.FloorToInt((GameManager.Instance.level_ - 1) / 3);
-        bonus = bonus * 1;
+        bonus = bonus * Constants.kDebug_DudeAttackMultiplier;
 
         if (this.hasSword())
         {// Swords have limited uses based on upgrade level of stone castle.
@@ -177,7 +177,7 @@ public class Dude : WorldEntity
             {
                 GameManager.Instance.xp_ -= this.expToLevel();
                 GameManager.Instance.level_++;
-                GameManager.Instance.count("levl", GameManager.Instance.level_);
+                GameManager.Instance.count(Constants.kCount_Level, GameManager.Instance.level_);
                 // A level-up restores full health.
                 GameManager.Instance.health_ = GameManager.Instance.maxHealth();
                 EventDispatcher.onUpdateLife(GameManager.Instance.health_, GameManager.Instance.health_);
@@ -213,7 +213,7 @@ public class Dude : WorldEntity
 
     public override float getSpeed()
     {
-        float speed = base_speed_ * 1.5f;
+        float speed = base_speed_ * Constants.kDebug_ActorSpeed_Mulplier;
         // Movement runs at a quarter of the boosted speed normally, and at half of it while haste
         // is active.
         return WorldManager.Instance.isHasteEffectActive() ? speed / 2 : speed / 4;
@@ -243,23 +243,23 @@ public class Dude : WorldEntity
         switch (new_state)
         {
             case WorldEntity.EntityState.Idle:
-                animator_.SetBool("building",    false);
-                animator_.SetBool("carry_block", false);
-                animator_.SetBool("looting",     false);
+                animator_.SetBool(Constants.kParam_Building,    false);
+                animator_.SetBool(Constants.kParam_CarryBlock, false);
+                animator_.SetBool(Constants.kParam_Looting,     false);
                 break;
             case WorldEntity.EntityState.Building:
                 // Going to Idle first clears the other animator bools, so only one of building,
                 // carry_block or looting is ever true.
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("building", true);
+                animator_.SetBool(Constants.kParam_Building, true);
                 break;
             case WorldEntity.EntityState.CarryBlock:
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("carry_block", true);
+                animator_.SetBool(Constants.kParam_CarryBlock, true);
                 break;
             case WorldEntity.EntityState.Looting:
                 this.changeState(WorldEntity.EntityState.Idle);
-                animator_.SetBool("looting", true);
+                animator_.SetBool(Constants.kParam_Looting, true);
                 break;
             default:
                 break;
@@ -273,7 +273,7 @@ public class Dude : WorldEntity
     /// </summary>
     public void changePhase(WorldManager.DayCycleType new_time)
     {
-        animator_.SetBool("is_day", new_time == WorldManager.DayCycleType.Day);
+        animator_.SetBool(Constants.kParam_IsDay, new_time == WorldManager.DayCycleType.Day);
     }
 
     /// <summary>
@@ -300,8 +300,8 @@ public class Dude : WorldEntity
             act_lvl = 3;
         }
         this.current_sword_ = amount;
-        animator_.SetInteger("sword_level", act_lvl);
-        animator_.SetBool("has_sword", amount > 0);
+        animator_.SetInteger(Constants.kParam_SwordLevel, act_lvl);
+        animator_.SetBool(Constants.kParam_HasSword, amount > 0);
         EventDispatcher.onUpdateSword(current_sword_, GameManager.Instance.maxSword());
     }
     /// <summary>
@@ -320,7 +320,7 @@ public class Dude : WorldEntity
     private int expToLevel()
     {
         // Level 1 needs 40 xp, level 2 needs 160 and level 5 needs 1000.
-        return 40*(int)Mathf.Pow(GameManager.Instance.level_, 2);
+        return Constants.kLevelProgression_Base*(int)Mathf.Pow(GameManager.Instance.level_, Constants.kLevelprogression_Exponent);
     }
     /// <summary>
     /// Returns idle state from current state machine.
@@ -423,9 +423,8 @@ public class Dude : WorldEntity
 							{
 								if (!block.gone_ && block.spaceLeft() == 0)
 								{
-									Resource.ResourceType type2 = block.resource_type_;
 									BuildingLevel level = building.getNextLevel();
-									int cost_of_block = level.getCost(type2);
+									int cost_of_block = level.getCost(block.resource_type_);
 									// A lower priority_ number wins. On equal priority, the block
 									// type with the larger remaining cost wins.
 									bool valid   = ( (max_prio == -1 || level.priority_ < max_prio)
