@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The world by day: the sun (job 7), building (8), priority (9) and day and night art (23).</summary>
+/// <summary>The world by day: the sun, building, priority and day and night art.</summary>
 public class DayWorldTests
 {
 	static WorldManager World { get { return WorldManager.Instance; } }
@@ -41,7 +41,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job7_SwapsMoveTheSunToNightAndKillsBringTheNextDay()
+	public void SwapsMoveTheSunToNightAndKillsBringTheNextDay()
 	{
 		Host host = Village("day-sun");
 		host.Run("drag 0 7 1 7");
@@ -72,7 +72,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job8_HeroCarriesFullBlocksAndRaisesBuildingsAndHome()
+	public void HeroCarriesFullBlocksAndRaisesBuildingsAndHome()
 	{
 		Host host = Village("day-build");
 		Assert.Contains("Home       level 0", Line(host, "Home"));
@@ -98,7 +98,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job8_AStepLongerThanTheWayLeftEndsOnTheBuildPivotToTheRight()
+	public void AStepLongerThanTheWayLeftEndsOnTheBuildPivotToTheRight()
 	{
 		Host host = Village("day-step");
 		Dude dude = World.dude_;
@@ -112,7 +112,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job8_TheHeroKeepsOnlyTheCarryHeTakes()
+	public void TheHeroKeepsOnlyTheCarryHeTakes()
 	{
 		Host host = Village("day-spare");
 		GameObject hero = World.dude_.gameObject;
@@ -128,7 +128,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job9_TapGivesAndClearsTheStarOnlyByDayOnBuildingsWithCostBars()
+	public void TapGivesAndClearsTheStarOnlyByDayOnBuildingsWithCostBars()
 	{
 		Host host = Village("day-star");
 		Assert.Equal("", host.Run("tap Sawmill"));
@@ -154,7 +154,7 @@ public class DayWorldTests
 	}
 
 	[Fact]
-	public void Job23_BuildingsCrossFadeAtEachPhaseChangeWithItemsLocked()
+	public void BuildingsCrossFadeAtEachPhaseChangeWithItemsLocked()
 	{
 		Host host = Village("day-art");
 		World.changePhase();

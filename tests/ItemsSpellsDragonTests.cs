@@ -41,10 +41,10 @@ public class ItemsSpellsDragonTests
 		return (Dragon)Object.FindObjectOfType(typeof(Dragon));
 	}
 
-	// ---- One short run per job
+	// ---- Items, spells and the dragon in play
 
 	[Fact]
-	public void Job13_ItemsShowAtNightAndDoTheirWork()
+	public void ItemsShowAtNightAndDoTheirWork()
 	{
 		Host host = Start("items", false);
 		Game.inventory_.bombs_ = 2;
@@ -76,7 +76,7 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void Job14_SpellContainerOpensAndAFreezeCostsThreeMana()
+	public void SpellContainerOpensAndAFreezeCostsThreeMana()
 	{
 		Host host = Start("spells", true);
 		Monster rat = Spawn(Monster.MonsterType.Rat, 3f);
@@ -92,7 +92,7 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void Job15_DragonLandsWipesFightsAndEndsTheGame()
+	public void DragonLandsWipesFightsAndEndsTheGame()
 	{
 		Host host = Start("dragon", true);
 		Game.level_ = 10;

@@ -40,7 +40,7 @@ public class NightTests
 		return m;
 	}
 
-	// ---- One test per job, from the start
+	// ---- A night played from a new game: matches, a fight, loot, the hero's death
 
 	[Fact]
 	public void NightMatchesFillShieldAndSwordAndSpawnTheBuildingsMonsterAtTheSwapSide()

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5 and 6: swaps, combos, rewards, cascades and special tiles.</summary>
+/// <summary>Swaps, combos, rewards, cascades and special tiles.</summary>
 public class PuzzleTests
 {
 	// No run and no move anywhere; each test changes a few tiles of it.
