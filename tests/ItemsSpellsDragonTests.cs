@@ -157,7 +157,7 @@ public class ItemsSpellsDragonTests
 	[Fact]
 	public void EachSpellNeedsThreeManaAndManaStopsAtThree()
 	{
-		Host host = Start("mana", false);
+		Start("mana", false);
 		Game.inventory_.mana_ = 2;
 		World.castFreezeTime();
 		World.castHaste();

@@ -11,7 +11,7 @@ public class LibraryTests
 	[Fact]
 	public void ClipAndSpriteComeBackFromTheirSaves()
 	{
-		Host host = Play.Start("library-es2");
+		Play.Start("library-es2");
 		AudioClip clip = AudioClip.Create("theme", 3, 2, 8000, false);
 		clip.SetData(new float[] { 0.5f, -0.25f, 1, 0, -1, 0.125f }, 0);
 		Sprite sprite = Sprite.Create(new Texture2D(64, 32), new Rect(16, 8, 32, 16), new Vector2(0.25f, 0.75f), 16);

@@ -138,7 +138,7 @@ public class PuzzleTests
 	[Fact]
 	public void RunsAcrossAndDownWithTheirLengths_RemovalTilesLeftOut()
 	{
-		Host host = Play.NewGame("puzzle-runs");
+		Play.NewGame("puzzle-runs");
 		Board(Plain, "0 1 G", "0 2 G", "2 7 T", "3 7 T", "4 7 T", "5 7 T", "6 0 S", "7 0 S");
 		Pm.getTileItem(7, 0).setEffect(Item.Effect.Remove2);
 		List<string> found = new List<string>();
@@ -150,7 +150,7 @@ public class PuzzleTests
 	[Fact]
 	public void GeneratedTilesFollowTheWeightsWithANegativeOneAsZeroAndAFilledGridHoldsNoRun()
 	{
-		Host host = Play.NewGame("puzzle-fill");
+		Play.NewGame("puzzle-fill");
 		HashSet<Resource.ResourceType> drawn = new HashSet<Resource.ResourceType>();
 		for (int i = 0; i < 200; i++)
 			drawn.Add(Pm.generateTile(new Dictionary<Resource.ResourceType, int> {
@@ -174,7 +174,7 @@ public class PuzzleTests
 	[Fact]
 	public void MovesAreFoundBesideAPairAcrossOrDown()
 	{
-		Host host = Play.NewGame("puzzle-moves");
+		Play.NewGame("puzzle-moves");
 		Board(Plain);
 		Assert.False((bool)Call("areMovesAvailable"));
 		Board(Plain, "1 0 G", "2 0 W");
