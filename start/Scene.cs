@@ -376,8 +376,8 @@ public static class Scene
 		WorldManager world = go.AddComponent<WorldManager>();
 		Transform pivot = Make("WorldPivot", go.transform, 0, 0).transform;
 		world.world_pivot_ = pivot;
-		world.left_side_ = Make("LeftSide", pivot, -4.5f, 2.458f).transform;
-		world.right_side_ = Make("RightSide", pivot, 4.5f, 2.458f).transform;
+		world.left_side_ = Make("LeftSide", pivot, -4.5f, Constants.kGround_Y).transform;
+		world.right_side_ = Make("RightSide", pivot, 4.5f, Constants.kGround_Y).transform;
 		world.star_pivot_ = Make("Star", go.transform, 0, 0, false);
 		Renderer(world.star_pivot_, "star");
 		world.entities_ = new List<WorldEntity>();
@@ -407,7 +407,7 @@ public static class Scene
 		celestial.node_sunset_ = Make("NodeSunset", go.transform, 4.5f, 5.5f).transform;
 		world.celestial_ = celestial;
 
-		GameObject hero = Make("Dude", pivot, 0, 2.458f);
+		GameObject hero = Make("Dude", pivot, 0, Constants.kGround_Y);
 		Dude dude = hero.AddComponent<Dude>();
 		Renderer(hero, "hero");
 		Box(hero, 0.6f, 1.0f);

@@ -25,7 +25,7 @@ public class ItemsSpellsDragonTests
 
 	static Monster Spawn(Monster.MonsterType type, float x)
 	{
-		GameObject go = (GameObject)Object.Instantiate(MonsterFactory.Instance.getMonsterPrefab(type), new Vector3(x, 2.458f, 0), Quaternion.identity);
+		GameObject go = (GameObject)Object.Instantiate(MonsterFactory.Instance.getMonsterPrefab(type), new Vector3(x, Constants.kGround_Y, 0), Quaternion.identity);
 		go.transform.parent = World.world_pivot_;
 		Monster m = go.GetComponent<Monster>();
 		m.init(1);

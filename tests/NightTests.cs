@@ -222,13 +222,13 @@ public class NightTests
 		foreach (Monster.MonsterType type in new[] { Monster.MonsterType.Skeleton, Monster.MonsterType.LizardMan, Monster.MonsterType.Warlock, Monster.MonsterType.FireElemental })
 		{
 			Monster m = Make(type, 1);
-			m.transform.position = new Vector3(left + 0.2f, 2.458f, 0);
-			dude.transform.position = new Vector3(left + 1.7f, 2.458f, 0);
+			m.transform.position = new Vector3(left + 0.2f, Constants.kGround_Y, 0);
+			dude.transform.position = new Vector3(left + 1.7f, Constants.kGround_Y, 0);
 			Assert.False(m.attackRange(dude));
-			dude.transform.position = new Vector3(left + 0.905f, 2.458f, 0);
+			dude.transform.position = new Vector3(left + 0.905f, Constants.kGround_Y, 0);
 			Assert.True(m.attackRange(dude));
-			m.transform.position = new Vector3(left + 1.2f, 2.458f, 0);
-			dude.transform.position = new Vector3(left + 2.7f, 2.458f, 0);
+			m.transform.position = new Vector3(left + 1.2f, Constants.kGround_Y, 0);
+			dude.transform.position = new Vector3(left + 2.7f, Constants.kGround_Y, 0);
 			Assert.True(m.attackRange(dude));
 		}
 	}
