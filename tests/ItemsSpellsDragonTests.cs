@@ -25,7 +25,7 @@ public class ItemsSpellsDragonTests
 
 	static Monster Spawn(Monster.MonsterType type, float x)
 	{
-		GameObject go = (GameObject)Object.Instantiate(MonsterFactory.Instance.getMonsterPrefab(type), new Vector3(x, 2.458f, 0), Quaternion.identity);
+		GameObject go = (GameObject)Object.Instantiate(MonsterFactory.Instance.getMonsterPrefab(type), new Vector3(x, Constants.kGround_Y, 0), Quaternion.identity);
 		go.transform.parent = World.world_pivot_;
 		Monster m = go.GetComponent<Monster>();
 		m.init(1);
@@ -41,10 +41,10 @@ public class ItemsSpellsDragonTests
 		return (Dragon)Object.FindObjectOfType(typeof(Dragon));
 	}
 
-	// ---- One short run per job
+	// ---- Items, spells and the dragon in play
 
 	[Fact]
-	public void Job13_ItemsShowAtNightAndDoTheirWork()
+	public void ItemsShowAtNightAndDoTheirWork()
 	{
 		Host host = Start("items", false);
 		Game.inventory_.bombs_ = 2;
@@ -76,7 +76,7 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void Job14_SpellContainerOpensAndAFreezeCostsThreeMana()
+	public void SpellContainerOpensAndAFreezeCostsThreeMana()
 	{
 		Host host = Start("spells", true);
 		Monster rat = Spawn(Monster.MonsterType.Rat, 3f);
@@ -92,7 +92,7 @@ public class ItemsSpellsDragonTests
 	}
 
 	[Fact]
-	public void Job15_DragonLandsWipesFightsAndEndsTheGame()
+	public void DragonLandsWipesFightsAndEndsTheGame()
 	{
 		Host host = Start("dragon", true);
 		Game.level_ = 10;
@@ -157,7 +157,7 @@ public class ItemsSpellsDragonTests
 	[Fact]
 	public void EachSpellNeedsThreeManaAndManaStopsAtThree()
 	{
-		Host host = Start("mana", false);
+		Start("mana", false);
 		Game.inventory_.mana_ = 2;
 		World.castFreezeTime();
 		World.castHaste();
