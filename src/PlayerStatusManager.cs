@@ -451,7 +451,7 @@ public class PlayerStatusManager : MonoBehaviour
     {
         // A value of 1 shows the durability bars and hides the star. Any other value restores the
         // star state saved when night began.
-        if (dayNight == 1)
+        if (dayNight == (int)WorldManager.DayCycleType.Night)
         {
             ShieldDurability.gameObject.SetActive(true);
             SwordDurability.gameObject.SetActive(true);

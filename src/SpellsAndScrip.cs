@@ -283,7 +283,7 @@ public class SpellsAndScrip: MonoBehaviour
 	{
 		lockInput();
 
-		if (dayNight == 1)		// Night
+		if (dayNight == (int)WorldManager.DayCycleType.Night)		// Night
 		{
 			ItemDragon.GetComponent<Button>().interactable = true;
 			enableItemsFlag = true;
