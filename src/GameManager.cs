@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour
 			BuildingLevel cur = sword.getCurrentLevel();
 			tile_level = cur.tile_mod;
 		}
-		// Integer division happens before the cast: tile level 4 gives 1 + 3 - 1 = 3.
+		// Integer division rounds down: tile level 4 gives 1 + 3 - 1 = 3.
 		return 1 + (tile_level - 1) - Mathf.FloorToInt((tile_level - 1) / 3);
 	}
 
