@@ -38,7 +38,7 @@ public class Celestial : WorldEntity {
         int max_steps = (WorldManager.Instance.isDay() ? WorldManager.Instance.getMaxSteps(WorldManager.DayCycleType.Day) : WorldManager.Instance.getMaxSteps(WorldManager.DayCycleType.Night));
         // x divides by max_steps - 1 so the last step lands on node_last_step_, while y divides by
         // max_steps so the arc never quite returns to the base height.
-        float step_position_x = node_first_step_.position.x + (node_last_step_.position.x - node_first_step_.position.x) * (target_step / (max_steps - 1f)); ;
+        float step_position_x = node_first_step_.position.x + (node_last_step_.position.x - node_first_step_.position.x) * (target_step / (max_steps - 1f));
         // Height follows a half sine, peaking at max_Y_difference_ at the middle step.
         float step_position_y = node_first_step_.position.y + Mathf.Sin(((float)target_step / (float)max_steps) * 180.0f * Mathf.Deg2Rad) * max_Y_difference_;
 
